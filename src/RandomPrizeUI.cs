@@ -1,0 +1,154 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Sound;
+
+
+public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomPrizeUI> {
+	public GameObject[] _prizePrefabs;
+	public int _currentUniqueId;
+	public List<PrizeObject> _prizeObjects = new List<PrizeObject>();
+	
+	protected float _randomRange = 3.0f;
+	
+	
+	public void AddPrize() {
+		AddPrizeID(-1);
+	}
+	
+	public PrizeObject AddPrizeID(int prizeId = -1, int uniqueKey = -1) {
+
+		SoundManager.instance.PlaySE((int)SoundManager.SeIndex.CommonGetItem);
+
+		int prizeIndex = prizeId;
+		if (prizeIndex == -1) {
+			prizeIndex = Random.Range(0, _prizePrefabs.Length);
+		}
+
+		var prize2 = GameObject.Instantiate(_prizePrefabs[prizeIndex]) as GameObject;
+		
+		float x = Random.Range(-1.0f, 1.0f);
+		float z = Random.Range(-1.0f, 1.0f);
+
+		var pos = new Vector3(_randomRange * x, 2f, _randomRange * z);
+		prize2.transform.position = pos;
+		
+		var info = prize2.GetComponent<PrizeObject>();
+		if (uniqueKey == -1) {
+			info.unique_key = _currentUniqueId;
+			_currentUniqueId++;
+		} else {
+			info.unique_key = uniqueKey;
+		}
+		info.prize_id = prizeIndex;
+		_prizeObjects.Add(info);
+		return info;
+	}
+	
+	public void AddPrizeAtCenter(int index = 1) {
+		SoundManager.instance.PlaySE((int)CommonSeSettingInfo.Index.CommonGetItem);
+
+		var prize2 = GameObject.Instantiate(_prizePrefabs[index]) as GameObject;
+		prize2.transform.position = new Vector3(0.0f, 0.0f, 0.0f);
+		_prizeObjects.Add(prize2.GetComponent<PrizeObject>());
+	}
+	
+	public void RemoveAllPrize() {
+		foreach(var eachObj in _prizeObjects) {
+			Destroy(eachObj.gameObject);
+		}
+		_prizeObjects.Clear();
+	}
+	
+	
+	public string ToOutData() {
+		string returnText = string.Empty;
+		foreach (var eachObj in _prizeObjects) {
+			returnText += eachObj.unique_key.ToString() + ",";
+			returnText += eachObj.transform.position.x.ToString() + "," + eachObj.transform.position.y.ToString() + "," + eachObj.transform.position.z.ToString() + ",";
+			var euler = eachObj.transform.eulerAngles;
+			returnText += euler.x.ToString() + "," + euler.y.ToString() + "," + euler.z.ToString() + ",";
+		}
+		return returnText + ";";
+	}
+	
+	public void InToData(string data) {
+		var datas = data.Split(new char[]{','});
+		int current_ide = 0;
+		
+		while(current_ide < datas.Length) {
+			if((current_ide+7) > datas.Length) { break; }
+			var pos = new Vector3();
+			var angle = new Vector3();
+			int uniqueKey = -1;
+			int.TryParse(datas[current_ide], out uniqueKey);
+			float.TryParse(datas[current_ide+1], out pos.x);
+			float.TryParse(datas[current_ide+2], out pos.y);
+			float.TryParse(datas[current_ide+3], out pos.z);
+			float.TryParse(datas[current_ide+4], out angle.x);
+			float.TryParse(datas[current_ide+5], out angle.y);
+			float.TryParse(datas[current_ide+6], out angle.z);
+			current_ide += 7;
+			
+			foreach(var _prize in _prizeObjects) {
+				if (_prize.unique_key == uniqueKey) {
+					_prize._ReplayRotation = Quaternion.Euler(angle);
+					_prize._ReplayPosition = pos;
+					_prize.rigidbody.velocity = Vector3.zero;
+					_prize.rigidbody.angularVelocity = Vector3.zero;
+					break;
+				}
+			}
+		}
+	}
+	
+	public string ToSaveData() {
+		string returnText = string.Empty;
+		foreach (var eachObj in _prizeObjects) {
+			returnText += eachObj.unique_key.ToString() + ",";
+			returnText += eachObj.prize_id.ToString() + ",";
+			returnText += eachObj.transform.position.x.ToString() + "," + eachObj.transform.position.y.ToString() + "," + eachObj.transform.position.z.ToString() + ",";
+			var euler = eachObj.transform.eulerAngles;
+			returnText += euler.x.ToString() + "," + euler.y.ToString() + "," + euler.z.ToString() + ",";
+		}
+		return returnText + ";";
+	}
+	
+	public void FromSaveData(string data) {
+		RemoveAllPrize();
+		
+		var datas = data.Split(new char[]{','});
+		int current_ide = 0;
+		
+		while(current_ide < datas.Length) {
+			if((current_ide+8) > datas.Length) { break; }
+			var pos = new Vector3();
+			var angle = new Vector3();
+			int uniqueKey = -1;
+			int.TryParse(datas[current_ide], out uniqueKey);
+			int prizeId = -1;
+			int.TryParse(datas[current_ide+1], out prizeId);
+			
+			float.TryParse(datas[current_ide+2], out pos.x);
+			float.TryParse(datas[current_ide+3], out pos.y);
+			float.TryParse(datas[current_ide+4], out pos.z);
+			float.TryParse(datas[current_ide+5], out angle.x);
+			float.TryParse(datas[current_ide+6], out angle.y);
+			float.TryParse(datas[current_ide+7], out angle.z);
+			current_ide += 8;
+			
+			
+			var info = AddPrizeID(prizeId);
+			info.unique_key = uniqueKey;
+			info.transform.rotation = Quaternion.Euler(angle);
+			info.rigidbody.MovePosition(pos);
+			info.rigidbody.velocity = Vector3.zero;
+			info.rigidbody.angularVelocity = Vector3.zero;
+		}
+	}
+	
+	public void SetAllPrizeRelpayMode(bool value) {
+		foreach (var eachObj in _prizeObjects) {
+			eachObj.SetReplayMode(value);
+		}
+	}
+}

@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+public class SelectOption : GeneralUI.ContentBody {
+
+	/// <summary>
+	/// One dropdown's data: its title, the distinct labels and the child that shows them, which is
+	/// linked back once the child starts.
+	/// </summary>
+	public class OptionValues
+	{
+		public string title		       = null;
+		public SelectOptionChild linkedOptionChild = null;
+		public List<string> optionValues = new List<string>();
+	}
+
+
+	public MCraneCategory	 _category		= null;
+	public MCranePrize[]	 _prizes	    = null;
+	public UIExtention.UIList _optionList    = null;
+	public GameObject        _optionPrefab   = null;
+	protected List<OptionValues> optionValues = new List<OptionValues>();
+
+    public SelectOptionChild[] selectOptionChild;
+
+
+    public override bool isReplaseChange()
+	{
+		return true;
+	} 
+
+	/// <summary>
+	/// Starts the run.
+	/// </summary>
+	public override void StartRun()
+	{
+		base.StartRun();
+		_category = GetContextData<MCraneCategory>("category");
+		if(_category != null) {
+			MCraneCategory cc = null;
+			_prizes				  = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCache<MCranePrize[]>(@"m_crane_prize");
+            if ( _prizes.Length > 0 ){
+				cc				  = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCraneCategory( _category.CraneCategoryId );
+			}
+			// Options are built only when the category is found and the prize cache is not empty.
+			if ( cc != null && _prizes.Length >= 1 ){
+				OptionValues n = new OptionValues();
+				n.title = cc.option_title1 ;
+				// Only options with a title are added, so their position in optionValues can
+				// differ from their label number when a title is empty.
+				if( !string.IsNullOrEmpty(n.title) ) {
+                   // Distinct keeps the first-seen order, and that order becomes the order of the
+                   // dropdown items.
+                   n.optionValues  = _prizes.Select(p => p.option_label1).Distinct().ToList();
+					optionValues.Add(n);
+				}
+
+				OptionValues n2 = new OptionValues();
+				n2.title = cc.option_title2 ;
+				if( !string.IsNullOrEmpty(n2.title) ) {
+					n2.optionValues = _prizes.Select(p => p.option_label2).Distinct().ToList();
+				   	optionValues.Add(n2);
+				}
+
+				OptionValues n3 = new OptionValues();
+				n3.title = cc.option_title3 ;
+				if( !string.IsNullOrEmpty(n3.title) ) {
+					n3.optionValues = _prizes.Select(p => p.option_label3).Distinct().ToList();
+					optionValues.Add(n3);
+				}
+
+				OptionValues n4 = new OptionValues();
+				n4.title = cc.option_title4 ;
+				if( !string.IsNullOrEmpty(n4.title) ) {
+					n4.optionValues = _prizes.Select(p => p.option_label4).Distinct().ToList();
+				    optionValues.Add(n4);
+				}
+
+				OptionValues n5 = new OptionValues();
+				n5.title = cc.option_title5 ;
+				if( !string.IsNullOrEmpty(n5.title) ) {
+					n5.optionValues = _prizes.Select(p => p.option_label5).Distinct().ToList();
+					optionValues.Add(n5);
+				}
+
+				foreach(OptionValues o in optionValues ) {
+					this.AddOptionField(o);
+				}
+
+
+			}
+		}
+
+		// SetDefautButton
+		this._UIBtnDic[@"btn_start"].SetOnClick(OnStartBtn);
+		CustomContents.VisibleSubHeader(@"景品詳細",true,true);
+
+        selectOptionChild = GetComponentsInChildren<SelectOptionChild>();
+
+        foreach(SelectOptionChild soc in selectOptionChild){
+            // Sets every child to 1 without changing the dropdowns themselves, and ChangeButton is
+            // not run until a choice changes.
+            soc.selectedValue = 1;
+            soc.SetOnChange(() => {
+                ChangeButton();
+            });
+        }
+    }
+
+	/// <summary>
+	/// Raises the start button event.
+	/// </summary>
+	public void OnStartBtn()
+	{
+		List<MCrane> CraneList = new List<MCrane>();
+		foreach( MCranePrize prize in _prizes ) {
+			// The Count guards skip option checks beyond the number of titled options; prizes with
+			// an empty label for a checked option never match.
+			if ( optionValues.Count >= 1 && ( string.IsNullOrEmpty( prize.option_label1 ) || !prize.option_label1.Equals( optionValues[0].linkedOptionChild.GetSelectValue() ) ) ) {
+				continue;
+			}
+
+			if ( optionValues.Count >= 2 && ( string.IsNullOrEmpty( prize.option_label2 ) || !prize.option_label2.Equals( optionValues[1].linkedOptionChild.GetSelectValue() ) ) ) {
+				continue;
+			}
+
+			if ( optionValues.Count >= 3 && ( string.IsNullOrEmpty( prize.option_label3 ) || !prize.option_label3.Equals( optionValues[2].linkedOptionChild.GetSelectValue() ) ) ) {
+				continue;
+			}
+
+			if ( optionValues.Count >= 4 && ( string.IsNullOrEmpty( prize.option_label4 ) || !prize.option_label4.Equals( optionValues[3].linkedOptionChild.GetSelectValue() ) ) ) {
+				continue;
+			}
+
+			if ( optionValues.Count >= 5 && ( string.IsNullOrEmpty( prize.option_label5 ) || !prize.option_label5.Equals( optionValues[4].linkedOptionChild.GetSelectValue() ) ) ) {
+				continue;
+			}
+
+			var crane = ApiResponseDB.instance.GetCache<MCrane[]>(@"m_crane").Where( mc => mc.CraneId == prize.CraneId );
+			foreach( MCrane c in crane ) {
+				CraneList.Add( c );
+			}
+
+			// Called once for each matching prize under the same key.
+			GlobalOptions.AddOption( @"activePrize", prize, null );
+			UnityEngine.Debug.Log( @"AddOption_ActivePrize PrizeId:" + prize.PrizeId );
+		}
+		if(CraneList.Count > 0){
+			// The room is opened by dropdown indices rather than by label text.
+			CustomContents.OpenSelectRoom( _category.CraneCategoryId, selectOptionChild.Select( v => v.selectedValue ).ToArray() );
+        } else {
+			UnityEngine.Debug.LogError(@"SelectOption.OnStartBtn : error not matching prize");
+		}
+	}
+
+	public void AddOptionField(OptionValues optionValue)
+	{
+		var item = this._optionList.AddItem<SelectOptionChild>(this._optionPrefab,optionValue);
+	}
+
+    public void ChangeButton(){
+        int prize = ApiResponseDB.instance.GetPrizeCountByOption(_category.CraneCategoryId,selectOptionChild.Select(v => v.selectedValue).ToArray());
+        // Start and the no-item marker are shown exclusively of each other, according to the prize
+        // count for the current choices.
+        _UIBtnDic["btn_start"].gameObject.SetActive(prize > 0);
+        _UIBtnDic["btn_noitem"].gameObject.SetActive(prize <= 0);
+    }
+}
