@@ -9,6 +9,7 @@ public class ApiPlayEnd : ApiRequestBase<ApiPlayEndResponce>
 {
 	public enum Status
 	{
+		NoInput=0,
 		Retire=1,
 		TimeUp=2
 	}

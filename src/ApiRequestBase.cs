@@ -30,9 +30,10 @@ public class ApiRequestBase<T> where T:TBaseResponse
 		
 	}
 	
-	public void SetOnSuccess (Action<T> onSuccess)
+	public ApiRequestBase<T> SetOnSuccess (Action<T> onSuccess)
 	{
 		_onSuccess = onSuccess;
+		return this;
 	}
 	
 	public bool requestFinished {

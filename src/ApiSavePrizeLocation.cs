@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using Dictionary = JSONObject;
 
 public class ApiSavePrizeLocation : ApiRequestBase<TBaseResponse>{
 	/// <summary>

@@ -112,7 +112,7 @@ public class CaptureController : MonoBehaviour
             Debug.Log("自動録画がオフのため、録画を開始しませんでした");
             return;
         }
-        if (supportedStatus != RECXSDKSupportedStatus.RECXSDKSupportedStatusNotSupport)
+        if (supportedStatus != RECXSDKSupportedStatus.RECXSDKSupportedStatusNotSupported)
         {
             if (!IsRecording)
             {
@@ -135,7 +135,7 @@ public class CaptureController : MonoBehaviour
 
     public void StopRecording()
     {
-        if (supportedStatus != RECXSDKSupportedStatus.RECXSDKSupportedStatusNotSupport)
+        if (supportedStatus != RECXSDKSupportedStatus.RECXSDKSupportedStatusNotSupported)
         {
             if (IsRecording)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using UnityClassExtentions;
+using ClassExtentions;
 
 using UnityEngine;
 using UnityEngine.UI;

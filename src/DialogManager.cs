@@ -70,7 +70,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
         }
     }
 
-    public DialogBase OpenDialogOneButton(string title, string message, string button_text, System.Action onButton)
+    public DialogBase OpenDialogOneButton(string title, string message, string button_text, System.Action onButton = null)
     {
         GameObject go = (GameObject)Instantiate(_dialogBasePrefab);
 
@@ -106,7 +106,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
         return null;
     }
 
-    public DialogBase OpenDialogTwoButton(string title, string message, string positive_text, System.Action onPositive, string negative_text, System.Action onNegative, bool longVersion = false)
+    public DialogBase OpenDialogTwoButton(string title, string message, string positive_text, System.Action onPositive, string negative_text, System.Action onNegative = null, bool longVersion = false)
     {
 
         GameObject go;

@@ -115,7 +115,7 @@ public class GlobalOptions : SingletonClass<GlobalOptions> {
         }
     }
 
-    public static T GetOption<T>(string key, T defaultValue, System.Action defaultOnChange = null)
+    public static T GetOption<T>(string key, T defaultValue = default(T), System.Action defaultOnChange = null)
     {
         
         if(SingletonClass<GlobalOptions>.instance.option.ContainsKey(key))

@@ -34,6 +34,15 @@ public class MCrane {
 		}
 	}
 
+	/// <summary>
+	/// 機種 (crane_type の値)
+	/// </summary>
+	public enum CraneTypeId {
+		Normal = 1,			//通常
+		Unused = 2,			//ボーナス抽選
+		Progressive = 3,	//複数景品
+	}
+
 	public string crane_type;		//機種
 	public int CraneType {
 		get {

@@ -173,6 +173,7 @@ public class MainGameMachine : UnityClassExtentions.ExtendMonoBehaviour
 		TimeUpCatchClose,
 		TimeUpReturnArm_Up,
 		TimeUpReturnArm,
+		OPEN,
 	}
 
 	public override void UpdateRun()

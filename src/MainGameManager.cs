@@ -1453,7 +1453,7 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
             });
             // The countdown delay before the dialog depends on the crane type.
             count.SetCountDown(m_currentCrane.CraneType);//最初のディレイをタイプによって分ける
-            count.SetDialogContent((usePoint == 0 ? UsageType.FREE : UsageType.NORMAL_POINT), usePoint);
+            count.SetDialogContent((usePoint == 0 ? UsageType.FREE : UsageType.POINT), usePoint);
             dialog.SetTwoButton("連続プレイ確認", string.Empty,
                     "はい",
                     () =>

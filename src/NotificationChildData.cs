@@ -1,5 +1,27 @@
 using System;
 
+/**
+ * Date:
+ * 通知日時
+ *
+ * NewTag:
+ * 既読、未読 ※ 「NEW」のタグ表示を判定に使う
+ *
+ * Category:
+ * お知らせ種別：（0：なし、1：お知らせ、2：イベント、3：不具合、4：個別）
+ *
+ * Title:
+ * タイトル
+ *
+ * Contents:
+ * 内容
+ *
+ * ShowButton:
+ * 【詳細情報を見る】ボタンの表示可否：（0：非表示、1：表示）
+ *
+ * Url:
+ * ボタン押下時遷移するURLパス
+ */
 public struct NotificationChildData
 {
     public NotificationChildData(

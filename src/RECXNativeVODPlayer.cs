@@ -22,6 +22,7 @@ public enum RECXFaceCameraSettingType
     RECXFaceCameraSettingTypeVideo = 0,
     RECXFaceCameraSettingTypeVideoCamera,
     RECXFaceCameraSettingTypeVideoVoice,
+    RECXFaceCameraSettingTypeHide,
 }
 
 public enum RECXCompositeVideoMode

@@ -4,7 +4,6 @@ using System;
 using UnityEngine.SceneManagement;
 using UnityClassExtentions;
 using Sound;
-using DG.Tweening;
 
 public class SelectCategoryUI : GeneralUI.ContentBody
 {

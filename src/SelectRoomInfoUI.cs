@@ -7,9 +7,7 @@ using LitJson;
 using System;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Network;
 using System.Collections.Generic;
-using ControllSocket;
 
 /// <summary>
 /// A room list entry that shows one crane's live status and starts play when selected.

@@ -1,4 +1,3 @@
-using CraneResponse;
 using GeneralUI;
 using UnityEngine;
 using AssemblyCSharp;
@@ -11,7 +10,6 @@ using Sound;
 using UIExtention;
 using UnityClassExtentions;
 using UnityEngine.UI;
-using IxneRio.Server;
 
 public class SelectRoomUI : ContentBody
 {

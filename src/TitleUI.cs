@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Facebook.Unity;
 using LitJson;
 using System.Collections.Generic;
 using System;

@@ -1,5 +1,4 @@
 using UIExtention;
-using UIExtention.Observers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -123,10 +123,10 @@ public class TopUI : GeneralUI.ContentBody
         }
 
         SelectCategoryUI.CheckCraneIndex(
-            onFinished: () =>
+            () =>
             {
                 CustomContents.OpenCategorySelector();
-            }, touchPanelVisible: false, shadeRoll: true);
+            });
     }
 
     public static void GotoRanking(Action preTransitionAction = null)

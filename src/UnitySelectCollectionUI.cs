@@ -6,6 +6,7 @@ using UnityEngine;
 using UIExtention;
 using Sound;
 using AssemblyCSharp;
+using GeneralUI;
 
 //案件 #25426
 public class SelectCollectionChild : UIListChild {

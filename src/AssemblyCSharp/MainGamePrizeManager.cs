@@ -255,7 +255,7 @@ namespace AssemblyCSharp
         /// <summary>
         /// GameObjectにscriptをアタッチして扱う前提
         /// </summary>
-        public PrizeObject CreatePrizeObject(GameObject prefab, MCranePrize a_MCranePrize)
+        public PrizeObject CreatePrizeObject(GameObject prefab, MCranePrize a_MCranePrize = null)
         {
             if(prefab == null)
                 return null;

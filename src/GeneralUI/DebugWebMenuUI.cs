@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityExtentionMethod;
 using OpenRecProtocol;
 using UnityEngine.Networking;
 using UnityEngine.Sprites;

@@ -2,7 +2,6 @@ using UnityEngine;
 using GeneralUI;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityExtentionMethod;
 using OpenRecProtocol;
 
 namespace GeneralUI

@@ -16,6 +16,24 @@ namespace Sound
 	{
 		#region Public variables
 
+		/// <summary>BGMリストのインデックス</summary>
+		public enum BgmIndex
+		{
+			Collection = 9,		//景品画面
+		}
+
+		/// <summary>SEリストのインデックス</summary>
+		public enum SeIndex
+		{
+			CommonGetItem = 3,	//アイテム・景品の追加
+		}
+
+		/// <summary>ボイスリストのインデックス</summary>
+		public static class VoiceType
+		{
+			public const int WAIT = 2;	//プレイ開始
+		}
+
 		/// <summary>BGM音量</summary>
 		public const float DEFAULT_BGM_VOLUME = 0.6f;
 		/// <summary>SE音量</summary>

@@ -1,0 +1,178 @@
+// Stand-in for Unity's audio types: AudioSource, AudioClip, AudioListener, AudioSettings. Nothing is heard; Play prints `sound: <clip>`.
+using System;
+
+namespace UnityEngine
+{
+    public enum AudioType
+    {
+        UNKNOWN = 0,
+        MPEG = 13,
+        OGGVORBIS = 14,
+        WAV = 20,
+    }
+
+    public enum AudioDataLoadState
+    {
+        Unloaded,
+        Loading,
+        Loaded,
+        Failed,
+    }
+
+    public struct AudioConfiguration
+    {
+        public int sampleRate;
+    }
+
+    public static class AudioSettings
+    {
+        static AudioConfiguration config = new AudioConfiguration { sampleRate = 48000 };
+
+        public static int outputSampleRate { get { return config.sampleRate; } }
+
+        public static AudioConfiguration GetConfiguration()
+        {
+            return config;
+        }
+
+        public static bool Reset(AudioConfiguration configuration)
+        {
+            config = configuration;
+            return true;
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public delegate void PCMReaderCallback(float[] data);
+        public delegate void PCMSetPositionCallback(int position);
+
+        float[] data = new float[0];
+
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public AudioDataLoadState loadState { get; private set; }
+
+        // seconds
+        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return Create(name, lengthSamples, channels, frequency, false, stream, null, null);
+        }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream,
+            PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
+        {
+            AudioClip clip = new AudioClip();
+            clip.name = name;
+            clip.samples = lengthSamples;
+            clip.channels = channels;
+            clip.frequency = frequency;
+            clip.data = new float[Math.Max(0, lengthSamples * channels)];
+            clip.loadState = AudioDataLoadState.Loaded;
+            return clip;
+        }
+
+        public bool LoadAudioData()
+        {
+            loadState = AudioDataLoadState.Loaded;
+            return true;
+        }
+
+        public bool SetData(float[] source, int offsetSamples)
+        {
+            int start = offsetSamples * channels;
+            int n = Math.Min(source.Length, data.Length - start);
+            if (n > 0)
+            {
+                Array.Copy(source, 0, data, start, n);
+            }
+            return true;
+        }
+
+        public bool GetData(float[] target, int offsetSamples)
+        {
+            int start = offsetSamples * channels;
+            int n = Math.Min(target.Length, data.Length - start);
+            if (n > 0)
+            {
+                Array.Copy(data, start, target, 0, n);
+            }
+            return true;
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        // Play marks the source as playing until the clip's length has passed in real time.
+        bool playing;
+        bool paused;
+        float endTime;
+        float remaining;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (!playing || paused)
+                {
+                    return false;
+                }
+                if (!loop && Time.realtimeSinceStartup >= endTime)
+                {
+                    playing = false;
+                }
+                return playing;
+            }
+        }
+
+        public void Play()
+        {
+            paused = false;
+            if (clip == null)
+            {
+                playing = false;
+                return;
+            }
+            Debug.Log("sound: " + clip.name);
+            playing = true;
+            endTime = Time.realtimeSinceStartup + clip.length;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+            paused = false;
+        }
+
+        public void Pause()
+        {
+            if (playing && !paused)
+            {
+                paused = true;
+                remaining = endTime - Time.realtimeSinceStartup;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (paused)
+            {
+                paused = false;
+                endTime = Time.realtimeSinceStartup + remaining;
+            }
+        }
+    }
+}
