@@ -104,7 +104,8 @@ namespace CraneGame.Tests
 				process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
 				process.BeginOutputReadLine();
 				process.BeginErrorReadLine();
-				process.StandardInput.Write(commands.Replace("\r", "").Trim() + "\nquit\n");
+				// The boot scene takes about two seconds to reach the title.
+				process.StandardInput.Write("wait 2\n" + commands.Replace("\r", "").Trim() + "\nquit\n");
 				process.StandardInput.Close();
 				if (!process.WaitForExit(240000)) { try { process.Kill(true); } catch (Exception) { } }
 				process.WaitForExit();

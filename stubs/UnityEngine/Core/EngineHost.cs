@@ -229,7 +229,7 @@ namespace UnityEngine
                 foreach (var mb in pendingStart.ToArray())
                 {
                     if (mb.destroyed) { pendingStart.Remove(mb); continue; }
-                    if (!mb.live) continue;
+                    if (!mb.live || Dying(mb)) continue;
                     pendingStart.Remove(mb);
                     mb.started = true;
                     any = true;
@@ -237,6 +237,19 @@ namespace UnityEngine
                 }
                 if (!any) break;
             }
+        }
+
+        /// Destroyed later this frame: Unity never starts such a behaviour.
+        static bool Dying(MonoBehaviour mb)
+        {
+            foreach (var d in destroyQueue)
+            {
+                if (d.Value > Time.time) continue;
+                if (ReferenceEquals(d.Key, mb)) return true;
+                for (var t = mb.transform; t != null; t = t.parentTransform)
+                    if (ReferenceEquals(t.gameObject, d.Key)) return true;
+            }
+            return false;
         }
 
         static void Broadcast(string message)
