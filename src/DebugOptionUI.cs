@@ -103,6 +103,15 @@ public class DebugOptionUI : MonoBehaviour
     /// </summary>
     public void SaveAllOptionsAsSimulation()
     {
-
+        // Keeps the rows' values, then uploads them over the loaded simulation file as the
+        // "key,value" lines SimulationCreationUI writes.
+        SaveAllOption();
+        string csv = string.Empty;
+        foreach (DebugOptionParameter param in _contents)
+        {
+            csv += string.Format("{0},{1}\n", param._paramName, SingletonClass<GlobalOptions>.instance.option[param._paramName].value);
+        }
+        StartCoroutine(TitleUI.UploadFile(NetworkUtill.GetServerURL() + "ghb/upload_file.php", "simulator/" + SingletonClass<GlobalOptions>.instance.FileName + ".csv",
+            new System.Text.UTF8Encoding(false).GetBytes(csv), null, null, null));
     }
 }

@@ -58,16 +58,15 @@ public class GlobalOptions : SingletonClass<GlobalOptions> {
 
                             int valueInt;
 
-                            // Float is tried first, so an integer text like "3" is stored as
-                            // float; the int branch is reached only in rare cases such as
-                            // overflow.
-                            if (float.TryParse(valueString, out valueFloat))
-                            {
-                                AddOption<float>(keyvalue[0], valueFloat);
-                            }
-                            else if (int.TryParse(valueString, out valueInt))
+                            // Int is tried first, so an integer text like "3" is stored as
+                            // int (as GetOption<int> reads "simulate") and "1.5" as float.
+                            if (int.TryParse(valueString, out valueInt))
                             {
                                 AddOption<int>(keyvalue[0], valueInt);
+                            }
+                            else if (float.TryParse(valueString, out valueFloat))
+                            {
+                                AddOption<float>(keyvalue[0], valueFloat);
                             }
                             else
                             {

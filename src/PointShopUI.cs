@@ -311,13 +311,21 @@ public class PointShopUI : GeneralUI.ContentBody
                 }
                 else
                 {
-                    // The same limit message is shown for parse failures, store errors and confirm
-                    // failures alike.
+                    // The same limit message is shown for parse failures and confirm failures
+                    // alike.
                     DialogManager.instance.OpenDialogOneButton("課金年齢制限", "月額課金額の上限に達しているため購入が出来ませんでした。", "ＯＫ");
                 }
             }, error =>
             {
-                DialogManager.instance.OpenDialogOneButton("課金年齢制限", "月額課金額の上限に達しているため購入が出来ませんでした。", "ＯＫ");
+                // As on iOS: a store cancel shows the cancel notice, any other store error the purchase error.
+                if(error == "cancel : historyId")
+                {
+                    DialogManager.instance.OpenDialogOneButton("購入キャンセル", "Pt購入がキャンセルされました。", "ＯＫ");
+                }
+                else
+                {
+                    DialogManager.instance.OpenDialogOneButton("購入エラー", "Pt購入処理がエラーとなりました。", "ＯＫ");
+                }
             });
 
         });

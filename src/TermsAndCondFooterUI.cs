@@ -48,7 +48,13 @@ public class TermsAndCondFooterUI : ContentBody {
     /// </summary>
     private void OnApprovalGranted()
     {
-        CustomContents.OpenTop();
+        // Acceptance is kept on the server: finishing the tutorial moves tutorial_scene past 99, which
+        // UserDataManager.GetAcceptTerms reads.
+        var api = new ApiTutorialFinish();
+        api.SetData(UserDataManager.TUTORIAL_SCENE_TERMS_ACCEPTED);
+        api.SetOnSuccess(result => CustomContents.OpenTop());
+        api.SetOnFailed(result => DialogManager.instance.OpenDialogOneButton(DefConst.String.TITLE_NETWORK_ERR, DefConst.String.MESSAGE_TUTORIAL_FINISH_FAILED, DefConst.String.BUTTON_OK));
+        api.SendRequest();
     }
 
 }

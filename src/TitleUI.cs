@@ -125,7 +125,7 @@ public class TitleUI : MonoBehaviour {
     /// </summary>
     public void DownloadOptionFileList(string url)
     {
-        var urlString = "https://apps.example/ghb/";
+        var urlString = NetworkUtill.GetServerURL() + "ghb/";
         _progress_panel.SetActive(true);
         StartCoroutine(DownloadFile(
             urlString + url,
@@ -166,7 +166,7 @@ public class TitleUI : MonoBehaviour {
 
     public void DownloadOptionFile(string url, Action OnSuccess = null, Action OnFailed = null)
     {
-        var urlString = "https://apps.example/ghb/";
+        var urlString = NetworkUtill.GetServerURL() + "ghb/";
         _progress_panel.SetActive(true);
         StartCoroutine(DownloadFile(
             urlString + url,

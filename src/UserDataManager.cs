@@ -65,12 +65,17 @@ public class UserDataManager : ClassExtentions.SingletonClass<UserDataManager>
 	}
 
 	/// <summary>
+	/// 規約に同意した時に tutorial/finish で送る tutorial_scene（登録後のチュートリアルの次の段階）
+	/// </summary>
+	public const int TUTORIAL_SCENE_TERMS_ACCEPTED = 100;
+
+	/// <summary>
 	/// 利用規約に同意済みか
-	/// 規約（第1条 3）により、ユーザー登録を済ませた時点で同意したものとする
-	/// 登録前のユーザーは tutorial_scene が 0
+	/// 規約画面の同意ボタン (TermsAndCondFooterUI) が tutorial/finish で tutorial_scene を 100 にする
+	/// 登録前は 0、チュートリアル中は 1〜98、登録とチュートリアルを終えて未同意なら 99
 	/// </summary>
 	public static bool GetAcceptTerms ()
 	{
-		return instance.user != null && instance.user.TutorialScene != 0;
+		return instance.user != null && instance.user.TutorialScene >= TUTORIAL_SCENE_TERMS_ACCEPTED;
 	}
 }

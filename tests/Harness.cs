@@ -117,5 +117,14 @@ namespace CraneGame.Tests
 		{
 			try { Directory.Delete(Data, true); } catch (Exception) { }
 		}
+
+		/// <summary>What each `show` of a run printed, in order.</summary>
+		public static string[] Shows(string output)
+		{
+			var shows = new System.Collections.Generic.List<string>();
+			foreach (var step in ("\n" + output).Split("\n> "))
+				if (step.StartsWith("show\n") || step == "show") shows.Add(step);
+			return shows.ToArray();
+		}
 	}
 }

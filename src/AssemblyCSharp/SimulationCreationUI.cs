@@ -25,7 +25,7 @@ namespace AssemblyCSharp
 
 		private Dictionary<string, string> sliderNamesValues = new Dictionary<string, string> ();
 
-		private const string PhpUploader = "https://uploads.example/ghb/upload_file.php";
+		private static readonly string PhpUploader = NetworkUtill.GetServerURL() + "ghb/upload_file.php";
 		private const string SimulatorDir = "simulator/";
 		private const string SimulationMainMenu = "sim_main_menu";
 

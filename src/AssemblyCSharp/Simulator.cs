@@ -18,7 +18,7 @@ namespace AssemblyCSharp
 		static List<string> fileUrlPaths = new List<string>();
 		static List<string> resultFileUrlPaths = new List<string>();
 
-		private const string BaseUrl = "https://apps.example/ghb/";
+		private static readonly string BaseUrl = NetworkUtill.GetServerURL() + "ghb/";
 		private const string FilePhpPrinter = "get_simulation_files.php";
 		private const string OutPhpPrinter = "get_simulation_result_files.php";
 		private const string ResultUiGameObjName = "ResultsPanel";

@@ -7,7 +7,6 @@ namespace AssemblyCSharp
 	public class WebViewMainUI : ContentBody
 	{
 	    const string ProgressPanelImgName = "ProgressPanel";
-	    const string Url = "https://google.com";
 	    const int TopOffset = 120;
 	    const int LeftOffset = 20;
 	    const int BottomOffset = 140;
@@ -32,13 +31,13 @@ namespace AssemblyCSharp
 	    private void SetupWebView()
 	    {
 	        webView = GetComponent<UniWebView>();
-	        webView.url = Url;
 	        webView.insets = new UniWebViewEdgeInsets(TopOffset, LeftOffset, BottomOffset, RightOffset);
 
 	        webView.OnLoadBegin += OnLoadBegin;
 	        webView.OnLoadComplete += OnLoadComplete;
 
-	        webView.Load();
+	        // The terms are the app's own text (DefConst), not a page on a server.
+	        webView.LoadHTMLString(DefConst.String.SERVICE_TERMS, null);
 		}
 
 	    /// <summary>

@@ -43,7 +43,7 @@ namespace GeneralUI
 			base.StartRun ();
 			_UIBtnDic ["btn_next"].SetOnClick (CustomContents.CloseDebugWebMenu);
 			CustomContents.VisibleSubHeader (string.Empty, false, false, new KeyValuePair<string, System.Action> (), new KeyValuePair<string, System.Action> ());
-			webView.url = "http://dev-server.example/debug/index";
+			webView.url = NetworkUtill.GetServerURL() + "debug/index";
 			// Offsets are given in density-independent units and converted to pixels so the inset
 			// looks the same across screen densities.
 			webView.insets = new UniWebViewEdgeInsets(

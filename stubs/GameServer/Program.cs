@@ -60,7 +60,19 @@ public static class Program
         {
             var f = await Form(req);
             lock (state.Lock)
+            {
                 state.ForcedStatus = State.I(f.GetValueOrDefault("res_status"));
+                // With count=N the status is answered N times, then the server answers normally again.
+                state.ForcedCount = State.I(f.GetValueOrDefault("count"));
+            }
+            return "ok";
+        });
+        // Sets the date of a device's last token update (form: device, date), so a test can age it past a day.
+        app.MapPost("/_control/token_date", async (HttpRequest req) =>
+        {
+            var f = await Form(req);
+            lock (state.Lock)
+                state.UserForDevice(f.GetValueOrDefault("device") ?? "", DateTime.Now).TokenDate = f.GetValueOrDefault("date");
             return "ok";
         });
         app.MapMethods("/api/{**path}", new[] { "GET", "POST" }, async (HttpContext http, string path) =>
@@ -68,7 +80,15 @@ public static class Program
             var f = await Form(http.Request);
             string json;
             lock (state.Lock)
-                json = Dispatch(state, apis, path, f, http.Request);
+            {
+                int forced = state.ForcedStatus;
+                if (forced != 0 && state.ForcedCount > 0 && --state.ForcedCount == 0)
+                    state.ForcedStatus = 0;
+                // A forced status of 100 or more is an HTTP error: the client sees a network failure.
+                if (forced >= 100)
+                    return Results.StatusCode(forced);
+                json = Dispatch(state, apis, path, f, http.Request, forced);
+            }
             return json == null ? Results.NotFound() : Results.Content(json, "application/json; charset=utf-8");
         });
         app.MapGet("/contents/{**path}", (HttpRequest req, string path) =>
@@ -102,7 +122,7 @@ public static class Program
         return d;
     }
 
-    static string Dispatch(State s, Dictionary<string, Api> apis, string path, Dictionary<string, string> f, HttpRequest req)
+    static string Dispatch(State s, Dictionary<string, Api> apis, string path, Dictionary<string, string> f, HttpRequest req, int forced)
     {
         if (!apis.TryGetValue(path, out var api))
             return null;
@@ -111,9 +131,9 @@ public static class Program
         string device = req.Headers["X-Device-Id"].ToString();
         if (string.IsNullOrEmpty(device))
             device = "default";
-        if (s.ForcedStatus != 0 || s.MovedDevices.Contains(device))
+        if (forced != 0 || s.MovedDevices.Contains(device))
         {
-            res["res_status"] = s.ForcedStatus != 0 ? s.ForcedStatus : 7;
+            res["res_status"] = forced != 0 ? forced : 7;
             Console.WriteLine($"api {path} device {device}: res_status {res["res_status"]}");
             return JsonSerializer.Serialize(res, Json);
         }

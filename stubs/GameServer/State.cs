@@ -82,7 +82,7 @@ public class State
     public Dictionary<string, int> SingleCodesUsed = new();
     public Dictionary<string, byte[]> Files = new();
     public Random Lottery = new(12345);
-    public int ForcedStatus;
+    public int ForcedStatus, ForcedCount;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
 
     public static string D(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);

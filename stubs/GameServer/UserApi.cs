@@ -12,8 +12,9 @@ public static class UserApi
     }
 
     /// <summary>
-    /// A login (the client's start-up call): the first of a day grants the login bonuses, and every present not yet
-    /// received is granted once. Both wait in the user's ledger until the next top answer reports them.
+    /// A login (the client's start-up call): the first of a day grants the login bonuses, and a login without
+    /// bonuses grants every present not yet received, once. Both wait in the user's ledger until the next top
+    /// answer reports them.
     /// </summary>
     static void Login(Ctx c)
     {
@@ -28,6 +29,10 @@ public static class UserApi
                 u.PendingBonus.Add(b);
             }
         }
+        // The top page shows either the login bonuses or the presents of one answer, so presents wait for a
+        // login that grants no bonus.
+        if (u.PendingBonus.Count > 0)
+            return;
         foreach (var p in c.S.Seed.presents.Where(p => !u.PresentsGot.Contains(p["id"])))
         {
             State.Grant(u, p["resource_type"], p["resource_id"], p.Int("amount"));

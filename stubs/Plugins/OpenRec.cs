@@ -40,11 +40,17 @@ internal static class RecxDevice
 	internal static int frameRate = 30;
 	internal static int bitRate = 10000;
 	internal static int skipFirstFrameCount;
+	internal static int unposted, posted;
 
-	internal static void Notify(string method, string argument = null)
+	/// <summary>Sends the callback on a later frame; <paramref name="screen"/> is what the SDK's own screen shows then.</summary>
+	internal static void Notify(string method, string argument = null, string screen = null)
 	{
 		PluginRunner.Post(() =>
 		{
+			if (screen != null)
+			{
+				Debug.Log("openrec: " + screen);
+			}
 			var type = EngineHost.FindType("OpenRecCaptureController");
 			var controller = type == null ? null : UnityEngine.Object.FindObjectOfType(type) as Component;
 			if (controller == null)
@@ -81,13 +87,29 @@ internal static class RecxDevice
 		}
 		recording = false;
 		paused = false;
+		unposted++;
 		Notify("RecxRecordingStopped");
 	}
 
-	/// <summary>The SDK's own screens (video list, my page) open and are closed at once.</summary>
+	/// <summary>The SDK's other screens (my page, a filtered video list) open and are closed at once.</summary>
 	internal static void ShowScreen()
 	{
 		Notify("recxShown");
+		Notify("recxHidden");
+	}
+
+	/// <summary>The video view posts each capture stopped since it was last shown (as OPENREC videos) and closes.</summary>
+	internal static void ShowVideoView()
+	{
+		Notify("recxShown");
+		for (; unposted > 0; unposted--)
+		{
+			string id = "video" + (++posted);
+			Notify("videoWillUpload", id + ";1", "posting " + id);
+			Notify("videoUploadProgressed", id + ";1;0.5", "posting " + id + " 50%");
+			Notify("videoUploadProgressed", id + ";1;1", "posting " + id + " 100%");
+			Notify("videoFinishedUploading", id + ";1;1", "posted " + id);
+		}
 		Notify("recxHidden");
 	}
 
@@ -118,7 +140,7 @@ public static class OpenRecAndroidCaptureInterface
 	public static void OPENREC_setOutPutVideoSize(int width, int height) { }
 	public static void OPENREC_setGameViewRect(int originX, int originY, int width, int height) { }
 	public static int OPENREC_getRecorderInstance() { return 0; }
-	public static void OPENREC_showVideoView() { RecxDevice.ShowScreen(); }
+	public static void OPENREC_showVideoView() { RecxDevice.ShowVideoView(); }
 	public static void OPENREC_showMyPage() { RecxDevice.ShowScreen(); }
 	public static void OPENREC_showFaceCameraSetting() { RecxDevice.ShowFaceCameraSetting(); }
 	public static void OPENREC_showVideoWithJsonFilter(string filter) { RecxDevice.ShowScreen(); }

@@ -121,15 +121,20 @@ public class UniWebView : MonoBehaviour
 		});
 	}
 
-	/// <summary>Shows the given HTML; OnLoadComplete comes on a later frame.</summary>
+	/// <summary>Shows the given HTML; OnLoadBegin and then OnLoadComplete come on later frames.</summary>
 	public void LoadHTMLString(string htmlString, string baseUrl)
 	{
 		PluginRunner.Post(() =>
 		{
-			if (this != null)
+			if (this == null)
 			{
-				Finish(true, null, htmlString);
+				return;
 			}
+			if (OnLoadBegin != null)
+			{
+				OnLoadBegin(this, baseUrl);
+			}
+			PluginRunner.Post(() => Finish(true, null, htmlString));
 		});
 	}
 

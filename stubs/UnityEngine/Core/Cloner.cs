@@ -91,7 +91,12 @@ namespace UnityEngine
             if (v is Delegate || v is IDictionary || depth > 6) return false;
             var type = v.GetType();
             var cloneMethod = type.GetMethod("CloneForInstantiate", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-            if (cloneMethod != null) { result = cloneMethod.Invoke(v, null); return true; }
+            if (cloneMethod != null)
+            {
+                result = cloneMethod.Invoke(v, null);
+                if (result is Events.UnityEventBase e) e.RemapTargets(o => map.TryGetValue(o, out var m) ? (Object)m : o);
+                return true;
+            }
             if (v is Array arr)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), arr.Length);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's scene and prefab files: reader of the plain text form (DESIGN.md "Prefabs and scenes in plain
 // text"): one object a line, 2 spaces of indent per level, "!" = starts inactive, "name: Comp1 Comp2",
-// ".field = value" / "Comp.field = value" lines set a member on the object above, "#" + space starts a comment.
+// ".field = value" / "Comp.field = value" lines set a member on the object above, "#" + space starts a comment;
+// an event's value "PATH Comp.Method" is the inspector's call of a public method on a component at PATH.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -212,6 +213,20 @@ namespace UnityEngine
                 return n.Length == 4 ? new Quaternion(n[0], n[1], n[2], n[3]) : Quaternion.Euler(n[0], n[1], n[2]);
             }
             if (type == typeof(Rect)) { var n = Numbers(text); return new Rect(n[0], n[1], n[2], n[3]); }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type))
+            {
+                int space = text.LastIndexOf(' '), dot = text.LastIndexOf('.');
+                if (space < 0 || dot < space) throw new ArgumentException("an event takes PATH Component.Method");
+                var path = text.Substring(0, space).Trim();
+                var t = path.StartsWith("/") ? FindFromRoot(at, path) : at.transform.Find(path);
+                if (t == null) throw new ArgumentException("no object at path " + path);
+                var compName = text.Substring(space + 1, dot - space - 1);
+                var target = t.gameObject.components.FirstOrDefault(c => IsNamed(c.GetType(), compName));
+                if (target == null) throw new ArgumentException("'" + t.name + "' has no " + compName);
+                var ev = (Events.UnityEventBase)Activator.CreateInstance(type);
+                ev.AddPersistentCall(target, text.Substring(dot + 1));
+                return ev;
+            }
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var t = text.StartsWith("/") ? FindFromRoot(at, text) : at.transform.Find(text);

@@ -87,7 +87,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -113,6 +113,17 @@ namespace UnityEngine.UI
         {
             get { return m_MaxValue == m_MinValue ? 0f : (value - m_MinValue) / (m_MaxValue - m_MinValue); }
             set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Mathf.Clamp(value, 0f, 1f); }
+        }
+
+        // A touch or a drag sets the value from the pointer's place across the slider's width, left to right.
+        public override void OnPointerDown(PointerEventData eventData) { UpdateDrag(eventData); }
+        public virtual void OnDrag(PointerEventData eventData) { UpdateDrag(eventData); }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            var r = ((RectTransform)transform).rect;
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable() && r.width > 0)
+                normalizedValue = (eventData.position.x - transform.position.x - r.x) / r.width;
         }
 
         void Set(float input)

@@ -1,0 +1,44 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace CraneGame.Tests
+{
+	/// <summary>The rules the start-up and registration rest on: name check, date window, response parsing.</summary>
+	public class NetworkUtillTests
+	{
+		[Fact]
+		public void UserNameMustBeShortPlainAndFreeOfNgWords()
+		{
+			ApiResponseDB.instance.UpdateCache("m_ng_word_list", new[] { new MNgWord { ng_word = "ばか" } });
+			Assert.True(NetworkUtill.IsValidUserName("くまきち01"));
+			Assert.False(NetworkUtill.IsValidUserName(""));
+			Assert.False(NetworkUtill.IsValidUserName("くまきち01234"));
+			Assert.False(NetworkUtill.IsValidUserName("くま きち"));
+			Assert.False(NetworkUtill.IsValidUserName("おおばかもの"));
+		}
+
+		[Fact]
+		public void InTermComparesWithTheServerClock()
+		{
+			TimeEx.Init(new DateTime(2026, 1, 10, 12, 0, 0));
+			Assert.True(NetworkUtill.isInTerm("2026-01-01 00:00:00", "2026-01-31 00:00:00"));
+			Assert.False(NetworkUtill.isInTerm("2026-01-11 00:00:00", "2026-01-31 00:00:00"));
+			Assert.False(NetworkUtill.isInTerm("2026-01-01 00:00:00", "2026-01-10 11:00:00"));
+		}
+
+		[Fact]
+		public void RequestResultSucceedsOnlyOnStatusZero()
+		{
+			string outcome = null;
+			Action<string> parse = json => NetworkUtill.ApiRequestResult<TBaseResponse>(Encoding.UTF8.GetBytes(json),
+				ok => outcome = "ok", failed => outcome = failed == null ? "null" : "failed " + failed.err_cd);
+			parse("{\"res_status\":0,\"err_cd\":\"0\"}");
+			Assert.Equal("ok", outcome);
+			parse("{\"res_status\":1,\"err_cd\":\"32\"}");
+			Assert.Equal("failed 32", outcome);
+			parse("<html>not json</html>");
+			Assert.Equal("null", outcome);
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace CraneGame.Tests
+{
+	/// <summary>Start on the title screen, registration, the returning user and the server status dialogs.</summary>
+	public class StartupTests
+	{
+		static string After(string output, string command)
+		{
+			int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
+			Assert.True(at >= 0, "no command " + command);
+			return output.Substring(at);
+		}
+
+		[Fact]
+		public void NewUserReachesRegistrationAndGetsRandomNames()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				var output = device.Run("tap title_btn_start\nwait 1\nshow\ntap reg_btn_random_nick\nshow\ntap reg_btn_random_nick\nshow");
+				Assert.Contains("reg_btn_complete [Button]", After(output, "show"));
+				Assert.Contains("reg_input_field [InputField] \"あかいくま\"", output);
+				Assert.Contains("reg_input_field [InputField] \"あかいうさぎ\"", After(output, "show"));
+			}
+		}
+
+		[Fact]
+		public void RegisterRefusesInvalidNamesThenRegistersAndStartsTheGame()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				var output = device.Run(
+					"tap title_btn_start\nwait 1\ntap reg_btn_complete\nshow\ntap btn_one\n" +
+					"type reg_input_field あほくま\ntap reg_btn_complete\nshow\ntap btn_one\n" +
+					"type reg_input_field くまきち\ntap reg_btn_complete\nshow\ntap btn_positive\nshow\ntap btn_one\nwait 2");
+				var shows = Device.Shows(output);
+				Assert.Contains("\"無効なユーザー名です\\n\"", shows[0]);
+				Assert.Contains("\"無効なユーザー名です\\n\"", shows[1]);
+				Assert.Contains("lbl_nick_value [Text] \"くまきち\"", shows[2]);
+				Assert.Contains("lbl_title [Text] \"登録完了！\"", shows[3]);
+				Assert.DoesNotContain("couldn't be loaded", output);
+				Assert.Contains("%E3%81%8F%E3%81%BE%E3%81%8D%E3%81%A1", server.Post("api/top", device.Id));
+			}
+		}
+
+		[Fact]
+		public void ReturningUserGoesPastRegistration()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("api/user/regist", device.Id, ("name", "くまきち"));
+				var shown = After(device.Run("tap title_btn_start\nwait 2\nshow"), "show");
+				Assert.DoesNotContain("content_register_main_new", shown);
+				Assert.DoesNotContain("content_title_main", shown);
+			}
+		}
+
+		[Fact]
+		public void ServerStatusesShowTheirDialogs()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("_control/status", device.Id, ("res_status", "2"));
+				var update = device.Run("tap title_btn_start\nshow\ntap btn_one");
+				Assert.Contains("lbl_title [Text] \"アップデート\"", update);
+				Assert.Contains("open url: market://details?id=com.example.cranegame", update);
+
+				server.Post("_control/status", device.Id, ("res_status", "3"));
+				var maintenance = device.Run("tap title_btn_start\nshow\ntap btn_one");
+				Assert.Contains("lbl_title [Text] \"メンテナンス\"", maintenance);
+				Assert.Contains("application quit", maintenance);
+
+				server.Post("_control/status", device.Id, ("res_status", "6"));
+				var limit = device.Run("tap title_btn_start\nshow\ntap btn_one\nshow");
+				Assert.Contains("24時間以内に", limit);
+				Assert.Contains("title_btn_start [Button]", After(limit, "show"));
+				Assert.Equal(2, limit.Split("icon badge cleared").Length - 1);
+
+				server.Post("_control/status", device.Id, ("res_status", "503"), ("count", "1"));
+				var network = device.Run("tap title_btn_start\nshow\ntap btn_positive\nwait 1\nshow");
+				Assert.Contains("lbl_title [Text] \"通信エラー\"", network.Substring(network.IndexOf("> show")));
+				Assert.Contains("btn_positive [Button] \"リトライ\"", network);
+				Assert.Contains("reg_btn_complete [Button]", After(network, "show"));
+			}
+		}
+	}
+}
