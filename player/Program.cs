@@ -262,6 +262,13 @@ static class Program
                     var second = first != null ? Find(Next(ref rest)) : null;
                     if (second == null)
                         break;
+                    // As the physics engine: no contact without an enabled collider on each side.
+                    var still = new[] { first, second }.FirstOrDefault(g => !g.GetComponentsInChildren<Collider>(true).Any(c => c.enabled));
+                    if (still != null)
+                    {
+                        Console.WriteLine("error: " + still.name + " has no enabled collider");
+                        break;
+                    }
                     second.SendMessage("OnCollisionEnter", new Collision(first), SendMessageOptions.DontRequireReceiver);
                     first.SendMessage("OnCollisionEnter", new Collision(second), SendMessageOptions.DontRequireReceiver);
                     break;
@@ -331,6 +338,12 @@ static class Program
 
     static GameObject Find(string name)
     {
+        // "NAME#N" picks the N-th (from 1, in tree order) of several objects of that name or path.
+        int hash = name.LastIndexOf('#'), nth;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) && nth > 0)
+            name = name.Substring(0, hash);
+        else
+            nth = 0;
         var all = EngineHost.RootObjects.ToList().SelectMany(Active);
         List<GameObject> found;
         if (name.Contains("/"))
@@ -340,8 +353,8 @@ static class Program
         }
         else
             found = all.Where(go => go.name == name).ToList();
-        if (found.Count == 1)
-            return found[0];
+        if (found.Count == 1 && nth <= 1 || nth > 0 && nth <= found.Count)
+            return found[Math.Max(nth, 1) - 1];
         if (found.Count == 0)
             Console.WriteLine("error: no object named " + name);
         else

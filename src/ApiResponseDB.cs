@@ -285,7 +285,8 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 		List<MCranePrize> _list  = new List<MCranePrize>();
 		if (datas != null) {
 			foreach (MCranePrize m in datas) {
-				if (getHidePrize) {
+				// Without getHidePrize, only prizes of cranes whose display switch is on.
+				if (getHidePrize || (m.crane != null && m.crane.DispFlag == 1)) {
 					// m.crane is null when the prize's crane is not in m_crane, and such prizes
 					// are skipped rather than matched.
 					if (m.crane != null && m.crane.CraneCategoryId == category_id) {

@@ -173,7 +173,8 @@ public class MainGameMachine : UnityClassExtentions.ExtendMonoBehaviour
 		TimeUpCatchClose,
 		TimeUpReturnArm_Up,
 		TimeUpReturnArm,
-		OPEN,
+		// The simulator menu's name for the step a machine is left in before it is powered on.
+		OPEN = PowerOff,
 	}
 
 	public override void UpdateRun()

@@ -42,7 +42,8 @@ public class SelectOptionChild : UIListChild
     }
 
     public void ChangeOption(int value){
-        selectedValue = value;
+        // The dropdown gives a 0-based index; option values (and the starting 1) are 1-based.
+        selectedValue = value + 1;
         // Requires SetOnChange to have been called first, since _onChange is invoked without a
         // null check.
         _onChange();

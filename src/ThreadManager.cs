@@ -71,6 +71,8 @@ public class ThreadManager : MonoBehaviour {
 
 		public void AddWork( params System.Action[] actions )
 		{
+			// The worker thread takes this list over while the engine's thread adds to it.
+			lock( _addStackWork )
 			foreach( System.Action act in actions )
 				_addStackWork.Add( act );
 		}
@@ -100,8 +102,11 @@ public class ThreadManager : MonoBehaviour {
 				if(_addStackWork.Count>0)
 				{
 					// Background work runs one action per loop pass, in the order it was added.
-					_stackWork.AddRange( _addStackWork );
-					_addStackWork.Clear();
+					lock( _addStackWork )
+					{
+						_stackWork.AddRange( _addStackWork );
+						_addStackWork.Clear();
+					}
 				}
 				
 				// 実行中リストにある分を１つ実行する

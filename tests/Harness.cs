@@ -91,12 +91,24 @@ namespace CraneGame.Tests
 		/// <summary>Starts the player, types the commands, and returns what it printed.</summary>
 		public string Run(string commands, string scene = null)
 		{
-			var args = "\"" + Repo.Dll("player", "Player") + "\" --server " + server.Url + " --data \"" + Data + "\" --device " + Id;
-			if (scene != null) args += " --scene " + scene;
-			var info = new ProcessStartInfo("dotnet", args)
+			return Run(new[] { Repo.Dll("player", "Player") }, commands, scene);
+		}
+
+		/// <summary>As Run, but the store stand-in completes the next purchase with the data this test gives.</summary>
+		public string RunWithPaidPurchase(string signedData, string signature, string commands)
+		{
+			return Run(new[] { Repo.Dll("tests/PurchaseHost", "PurchaseHost"), signedData, signature }, commands, null);
+		}
+
+		string Run(string[] program, string commands, string scene)
+		{
+			var info = new ProcessStartInfo("dotnet")
 			{
 				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
 			};
+			foreach (var arg in program) info.ArgumentList.Add(arg);
+			foreach (var arg in new[] { "--server", server.Url, "--data", Data, "--device", Id }) info.ArgumentList.Add(arg);
+			if (scene != null) { info.ArgumentList.Add("--scene"); info.ArgumentList.Add(scene); }
 			using (var process = Process.Start(info))
 			{
 				var output = new System.Text.StringBuilder();

@@ -10,14 +10,18 @@ namespace CraneGame.Tests
 	{
 		const string Start = "tap title_btn_start\nwait 3\n";
 
-		/// <summary>Registers the device's user and takes today's login bonus and presents on the server, so the
-		/// top page opens no dialog over the shop.</summary>
+		/// <summary>Registers the device's user with the terms accepted and takes today's login bonus and presents
+		/// on the server, so the top page opens no dialog over the shop.</summary>
 		static void Register(Server server, Device device)
 		{
 			server.Post("api/user/regist", device.Id, ("name", "shopper"));
-			server.Post("api/user/get_ng_word_list", device.Id);
-			server.Post("api/top", device.Id);
-			server.Post("api/top", device.Id);
+			server.Post("api/tutorial/finish", device.Id, ("scene_no", "100"));
+			for (int i = 0; i < 3; i++)
+			{
+				server.Post("api/user/get_ng_word_list", device.Id);
+				server.Post("api/top", device.Id);
+				server.Post("api/top", device.Id);
+			}
 		}
 
 		static JsonElement Api(Server server, string device, string path, params (string, string)[] fields)
@@ -77,9 +81,9 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				Register(server, device);
-				var output = device.Run(Start + "tap btn_shop\ntap PointShopItemTemplate_2/btn_submit\nshow\ntap swt_age_child\nshow\n"
-					+ "tap btn_positive\nshow\ntap btn_one\ntap PointShopItemTemplate_2/btn_submit\nshow");
-				var asked = After(output, "tap PointShopItemTemplate_2/btn_submit");
+				var output = device.Run(Start + "tap btn_shop\ntap btn_submit#2\nshow\ntap swt_age_child\nshow\n"
+					+ "tap btn_positive\nshow\ntap btn_one\ntap btn_submit#2\nshow");
+				var asked = After(output, "tap btn_submit#2");
 				Assert.Contains("lbl_title [Text] \"年齢確認\"", asked);
 				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", asked);
 				Assert.Contains("lbl_age_child [Text] \"15歳以下\"", asked);
@@ -88,7 +92,7 @@ namespace CraneGame.Tests
 				var notice = After(output, "tap btn_positive");
 				Assert.Contains("未成年の方が有料ポイントを購入する場合", notice);
 				Assert.Equal("1", Api(server, device.Id, "user/get_setting_info").GetProperty("t_user_status").GetProperty("age_type").GetString());
-				var again = After(notice, "tap PointShopItemTemplate_2/btn_submit");
+				var again = After(notice, "tap btn_submit#2");
 				Assert.DoesNotContain("年齢確認", again);
 				Assert.Contains("lbl_message [Text] \"520 Ptを 600 円で購入しますか？\"", again);
 			}
@@ -102,8 +106,8 @@ namespace CraneGame.Tests
 			{
 				Register(server, device);
 				int before = Points(server, device.Id);
-				var output = device.Run(Start + "tap btn_shop\ntap PointShopItemTemplate_2/btn_submit\ntap swt_age_adult\ntap btn_positive\n"
-					+ "tap PointShopItemTemplate_2/btn_submit\ntap btn_positive\nwait 1\nshow");
+				var output = device.Run(Start + "tap btn_shop\ntap btn_submit#2\ntap swt_age_adult\ntap btn_positive\n"
+					+ "tap btn_submit#2\ntap btn_positive\nwait 1\nshow");
 				var result = After(output, "wait 1");
 				Assert.Contains("lbl_title [Text] \"購入キャンセル\"", result);
 				Assert.Contains("lbl_user_point_value [Text] \"" + before + "\"", result);
@@ -113,7 +117,7 @@ namespace CraneGame.Tests
 		}
 
 		/// <summary>The store stand-in completes the purchase only because this test asks it to (through the
-		/// player's test hook, environment variable CRANE_TEST_PURCHASE = signed data, newline, signature).</summary>
+		/// test-only host tests/PurchaseHost).</summary>
 		[Fact]
 		public void CompletedPurchaseCreditsThePoints()
 		{
@@ -123,17 +127,8 @@ namespace CraneGame.Tests
 				Register(server, device);
 				int before = Points(server, device.Id);
 				const string signed = "{\"orderId\":\"GPA.0001\",\"packageName\":\"com.example.cranegame\",\"productId\":\"pt_500\",\"purchaseTime\":1700000000000,\"purchaseState\":0}";
-				string output;
-				Environment.SetEnvironmentVariable("CRANE_TEST_PURCHASE", signed + "\nsignature-0001");
-				try
-				{
-					output = device.Run(Start + "tap btn_shop\ntap PointShopItemTemplate_2/btn_submit\ntap swt_age_adult\ntap btn_positive\n"
-						+ "tap PointShopItemTemplate_2/btn_submit\ntap btn_positive\nwait 1\nshow\ntap btn_one\ntap btn_history\nshow");
-				}
-				finally
-				{
-					Environment.SetEnvironmentVariable("CRANE_TEST_PURCHASE", null);
-				}
+				var output = device.RunWithPaidPurchase(signed, "signature-0001", Start + "tap btn_shop\ntap btn_submit#2\ntap swt_age_adult\ntap btn_positive\n"
+					+ "tap btn_submit#2\ntap btn_positive\nwait 1\nshow\ntap btn_one\ntap btn_history\nshow");
 				Assert.Contains("lbl_message [Text] \"【520 Pt】を購入しました！\"", After(output, "wait 1"));
 				var history = After(output, "tap btn_history");
 				Assert.Contains("lbl_user_point_value [Text] \"" + (before + 520) + "\"", history);
@@ -150,8 +145,8 @@ namespace CraneGame.Tests
 			{
 				Register(server, device);
 				int before = Points(server, device.Id);
-				var output = device.Run(Start + "tap btn_shop\ntap PointShopItemTemplate_4/btn_submit\ntap swt_age_child\ntap btn_positive\ntap btn_one\n"
-					+ "tap PointShopItemTemplate_4/btn_submit\ntap btn_positive\nwait 1\nshow");
+				var output = device.Run(Start + "tap btn_shop\ntap btn_submit#4\ntap swt_age_child\ntap btn_positive\ntap btn_one\n"
+					+ "tap btn_submit#4\ntap btn_positive\nwait 1\nshow");
 				var result = After(output, "wait 1");
 				Assert.Contains("lbl_title [Text] \"課金年齢制限\"", result);
 				Assert.Contains("月額課金額の上限に達しているため購入が出来ませんでした。", result);
@@ -173,13 +168,13 @@ namespace CraneGame.Tests
 				var output = device.Run(Start + "tap btn_shop\ntap btn_history\nshow\ntap btn_next\nwait 1\nshow");
 				var first = After(output, "tap btn_history");
 				first = first.Substring(0, first.IndexOf("> tap btn_next"));
-				Assert.Contains("PointShopHistoryTemplate_1\n            lbl_info_text [Text] \"520pt 600円\"", first.Replace("\r", ""));
-				Assert.Contains("PointShopHistoryTemplate_10", first);
-				Assert.DoesNotContain("PointShopHistoryTemplate_11", first);
+				var rows = first.Split("lbl_info_text [Text] ");
+				Assert.Equal(11, rows.Length);
+				Assert.StartsWith("\"520pt 600円\"", rows[1]);
+				Assert.StartsWith("\"100pt 120円\"", rows[10]);
 				Assert.Contains("lbl_page [Text] \"1/2\"", first);
 				var second = After(output, "tap btn_next");
-				Assert.Contains("PointShopHistoryTemplate_2", second);
-				Assert.DoesNotContain("PointShopHistoryTemplate_3", second);
+				Assert.Equal(3, second.Split("lbl_info_text [Text] \"100pt 120円\"").Length);
 				Assert.DoesNotContain("520pt", second);
 				Assert.Contains("lbl_page [Text] \"2/2\"", second);
 			}

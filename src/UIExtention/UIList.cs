@@ -22,8 +22,6 @@ namespace UIExtention
 		public T AddItem<T> (GameObject template, object data = null, Action<T> onClick = null) where T : UIListChild
 		{
 			GameObject go = (GameObject)Instantiate (template);
-			// Rows are named by their place in the list (Row_1, Row_2, ...) so each can be told apart.
-			go.name = template.name + "_" + (_list_childs.Count + 1);
 			go.transform.SetParent (transform, false);
 			go.transform.localScale = Vector3.one;
 			// The template may be an inactive object kept in the scene; the item is shown and set

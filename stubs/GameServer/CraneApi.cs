@@ -59,6 +59,9 @@ public static class CraneApi
     {
         var s = c.S;
         var cranes = s.Seed.cranes.Where(cr => cr["crane_category_id"] == c["crane_category_id"] && cr["disp_flag"] == "1").ToList();
+        // A category under maintenance puts every crane in it under maintenance (the client shows maintenance per crane).
+        var cat = s.Category(c["crane_category_id"]);
+        bool down = cat != null && State.Maintenance(cat, c.Now);
         var slots = cranes.SelectMany(cr => s.Slots(cr["crane_id"])).Select(sl => (sl, o: s.PrizeOut(sl))).ToList();
         if (withOptions)
         {
@@ -72,7 +75,14 @@ public static class CraneApi
             return new Dictionary<string, object> { ["playing_crane_list"] = playing };
         var res = new Dictionary<string, object>
         {
-            ["m_crane"] = cranes.Select(cr => cr.Out()).ToList(),
+            ["m_crane"] = cranes.Select(cr =>
+            {
+                var o = cr.Out();
+                if (down)
+                    foreach (var k in new[] { "maintenance_flag", "maintenance_start_date", "maintenance_end_date" })
+                        o[k] = cat[k];
+                return o;
+            }).ToList(),
             ["m_crane_1_prize"] = slots.Select(x => x.o).ToList(),
             ["playing_crane_list"] = playing,
         };
@@ -174,7 +184,8 @@ public static class CraneApi
             var cr = c.S.Crane(id);
             if (cr == null)
                 return new Refusal(NoCrane);
-            if (State.Maintenance(cr, c.Now) || !State.InTerm(cr, "play_start_date", "play_end_date", c.Now))
+            if (State.Maintenance(cr, c.Now) || State.Maintenance(c.S.Category(cr["crane_category_id"]), c.Now)
+                || !State.InTerm(cr, "play_start_date", "play_end_date", c.Now))
                 return new Refusal(NotPlayable);
             if (c.S.Holders.TryGetValue(id, out var holder) && holder != u.Id)
                 return new Refusal(AnyonePlaying);

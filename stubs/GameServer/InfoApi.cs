@@ -95,8 +95,8 @@ public static class InfoApi
                 ["m_code_event_lock_list"] = c.U.CodeLock.Where(l => l.Value > c.Now).Select(l => l.Key).ToList(),
             };
         };
-        // Rewards: resource_type "0" opens the event's category, "1" gives tickets (resource_id = ticket_id), "2"
-        // gives an item, which is points.
+        // Rewards: resource_type "0" opens the event's category; "1" points and "2" tickets (resource_id = ticket_id),
+        // numbered as login bonuses and presents, since the client shows each reward in the same item dialog.
         api["code/send_reward"] = c =>
         {
             var id = c["code_event_id"];
@@ -110,7 +110,7 @@ public static class InfoApi
                 if (r["resource_type"] == "0")
                     c.U.Opened.Add(ev["crane_category_id"]);
                 else
-                    State.Grant(c.U, r["resource_type"] == "1" ? "2" : "1", r["resource_id"], r.Int("amount"));
+                    State.Grant(c.U, r["resource_type"], r["resource_id"], r.Int("amount"));
             }
             return new Dictionary<string, object> { ["m_code_event_reward"] = rewards.Select(r => r.Out()).ToList() };
         };

@@ -202,6 +202,7 @@ namespace UnityEngine
             RunInvokes();
             Broadcast("LateUpdate");
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
+            AudioSource.Hear();
             foreach (var d in destroyQueue.ToArray())
                 if (d.Value <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
             if (pendingScene != null) { var s = pendingScene; pendingScene = null; LoadSceneNow(s); }
@@ -217,7 +218,7 @@ namespace UnityEngine
                 RunFrame();
                 frame++;
                 double wait = frame / 60.0 - sw.Elapsed.TotalSeconds;
-                if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(Math.Min(wait, seconds - sw.Elapsed.TotalSeconds + 0.001)));
+                if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, Math.Min(wait, seconds - sw.Elapsed.TotalSeconds + 0.001))));
             }
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's audio types: AudioSource, AudioClip, AudioListener, AudioSettings. Nothing is heard; Play prints `sound: <clip>`.
+// Stand-in for Unity's audio types: AudioSource, AudioClip, AudioListener, AudioSettings. Nothing is heard; a sound that is
+// started and still plays at the end of that frame, with the listener on, prints `sound: <clip>`.
 using System;
 
 namespace UnityEngine
@@ -118,6 +119,9 @@ namespace UnityEngine
         float endTime;
         float remaining;
 
+        // Sources started or resumed this frame; see Hear.
+        static readonly System.Collections.Generic.List<AudioSource> started = new System.Collections.Generic.List<AudioSource>();
+
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
@@ -146,9 +150,22 @@ namespace UnityEngine
                 playing = false;
                 return;
             }
-            Debug.Log("sound: " + clip.name);
             playing = true;
             endTime = Time.realtimeSinceStartup + clip.length;
+            if (!started.Contains(this))
+                started.Add(this);
+        }
+
+        /// At the end of a frame: what was started or resumed in it and still plays is heard, unless the listener
+        /// is muted (a sound stopped or paused in the frame it started is never heard).
+        internal static void Hear()
+        {
+            foreach (var s in started.ToArray())
+            {
+                if (s != null && s.playing && !s.paused && s.clip != null && AudioListener.volume > 0f && !AudioListener.pause)
+                    Debug.Log("sound: " + s.clip.name);
+            }
+            started.Clear();
         }
 
         public void Stop()
@@ -172,6 +189,8 @@ namespace UnityEngine
             {
                 paused = false;
                 endTime = Time.realtimeSinceStartup + remaining;
+                if (!started.Contains(this))
+                    started.Add(this);
             }
         }
     }

@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace CraneGame.Tests
+{
+	/// <summary>Device change, the title options, the recording settings and capture, and sound.</summary>
+	public class SettingsTests
+	{
+		// A registered user's way from the title to the top page (terms on the first start, then the login bonus).
+		const string ToTop = "tap title_btn_start\nwait 3\ntap btn_accept_term_cond\nwait 3\ntap btn_one\n";
+
+		[Fact]
+		public void DeviceChangeMovesTheAccount()
+		{
+			using (var server = new Server())
+			using (var old = new Device(server))
+			using (var young = new Device(server))
+			{
+				server.Post("api/user/regist", old.Id, ("name", "taro"));
+				var issued = old.Run(ToTop + "tap btn_menu\ntap btn_change\nwait 1\ntap _FormBtn_Reissue\nwait 1\nshow");
+				Assert.Contains("lbl_confirm_title_name [Text] \"taro\"", issued);
+				var password = Regex.Match(issued, "lbl_confirm_title_password \\[Text\\] \"(\\w+)\"").Groups[1].Value;
+				Assert.NotEqual("-", password);
+				Assert.Contains("lbl_confirm_title_password [Text] \"" + password + "\"", old.Run(ToTop + "tap btn_menu\ntap btn_change\nwait 1\nshow"));
+
+				var moved = young.Run("tap title_btn_settings\ntap btn_password\nwait 1\ntype input_name taro\ntype input_password wrong\n"
+					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\ntype input_password " + password + "\n"
+					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\nwait 4\ntap title_btn_settings\ntap btn_contact\nwait 1\ntap btn_information");
+				Assert.Contains("lbl_title [Text] \"引継ぎ失敗\"", moved);
+				Assert.Contains("lbl_title [Text] \"引継ぎ成功\"", moved);
+				// After the restart the session is the moved account: the contact mail carries its name and id.
+				Assert.Matches("open url: mailto:.*%EF%BC%9Ataro%0A2.*%EF%BC%9A1001%0A", moved);
+				Assert.Contains("lbl_message [Text] \"この端末は既に機種変更されています\"", old.Run("tap title_btn_start\nwait 2\nshow"));
+			}
+		}
+
+		[Fact]
+		public void TitleOptionsOpenContactCacheClearAndPassword()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				var bundles = Path.Combine(device.Data, "cache", "bundles");
+				Directory.CreateDirectory(bundles);
+				File.WriteAllText(Path.Combine(bundles, "sound.1"), "x");
+				var output = device.Run("tap title_btn_settings\ntap btn_contact\nwait 1\nshow\ntap btn_prev\nwait 1\n"
+					+ "tap title_btn_settings\ntap btn_cache_clear\nshow\ntap btn_positive\nwait 1\nshow\n"
+					+ "tap title_btn_settings\ntap btn_password\nwait 1\nshow");
+				var contact = output.Substring(output.IndexOf("> show"));
+				Assert.Contains("lbl_page_title [Text] \"お問い合わせ\"", contact);
+				Assert.Contains("btn_information [Button]", contact);
+				var clear = output.Substring(output.IndexOf("> tap btn_cache_clear"));
+				Assert.Contains("lbl_message [Text] \"ダウンロードデータを初期化します。\\n本当によろしいですか？\"", clear);
+				Assert.Contains("title_btn_start [Button]", clear.Substring(clear.IndexOf("> tap btn_positive")));
+				Assert.False(Directory.Exists(bundles));
+				var password = output.Substring(output.IndexOf("> tap btn_password"));
+				Assert.Contains("lbl_page_title [Text] \"機種変更\"", password);
+				Assert.Contains("_FormBtn_Regist [Button]", password);
+			}
+		}
+
+		[Fact]
+		public void RecordSwitchesAreKept()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("api/user/regist", device.Id, ("name", "jiro"));
+				var first = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nwait 1\nshow\ntoggle toggle_record\ntoggle toggle_mike\ntap btn_upload_movie\nwait 1");
+				Assert.Contains("toggle_record [Toggle] on", first);
+				Assert.Contains("toggle_mike [Toggle] off", first);
+				Assert.Contains("StopBGM", first);
+				var second = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nwait 1\nshow");
+				Assert.Contains("IsRecordEnabled: False", second);
+				Assert.Contains("toggle_record [Toggle] off", second);
+				Assert.Contains("toggle_mike [Toggle] on", second);
+			}
+		}
+
+		/// <summary>A RIFF WAV file of PCM samples, all zero.</summary>
+		static byte[] Wav(int channels, int rate, int bits, int frames)
+		{
+			int size = frames * channels * bits / 8;
+			var m = new MemoryStream();
+			var w = new BinaryWriter(m);
+			w.Write(Encoding.ASCII.GetBytes("RIFF"));
+			w.Write(36 + size);
+			w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+			w.Write(16);
+			w.Write((short)1);
+			w.Write((short)channels);
+			w.Write(rate);
+			w.Write(rate * channels * bits / 8);
+			w.Write((short)(channels * bits / 8));
+			w.Write((short)bits);
+			w.Write(Encoding.ASCII.GetBytes("data"));
+			w.Write(size);
+			w.Write(new byte[size]);
+			return m.ToArray();
+		}
+
+		[Fact]
+		public void WavHeaderIsRead()
+		{
+			var stereo = new WavManager.WavFile(Wav(2, 22050, 16, 11025));
+			Assert.Equal(1, stereo.formatId);
+			Assert.Equal(2, stereo.channel);
+			Assert.Equal(22050, stereo.samplingRate);
+			Assert.Equal(88200, stereo.dataSpeed);
+			Assert.Equal(4, stereo.blockSize);
+			Assert.Equal(16, stereo.bitRate);
+			Assert.Equal(22050, stereo.sampleDataSize);
+			var mono = new WavManager.WavFile(Wav(1, 8000, 8, 2000));
+			Assert.Equal(1, mono.channel);
+			Assert.Equal(8, mono.bitRate);
+			Assert.Equal(2000, mono.sampleDataSize);
+			Assert.Equal(0.25f, mono.ToAudioClip("beep").length, 3);
+		}
+
+		[Fact]
+		public void WavGivenToPreloadBecomesAClip()
+		{
+			var scenes = Path.Combine(Path.GetTempPath(), "cranegame-wav-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(scenes);
+			try
+			{
+				File.WriteAllText(Path.Combine(scenes, "sound.scene"), "SoundManager: SoundManager\n  ._BGMSource = [null, null]\n  ._SESource = [null]\n  ._VoiceSource = [null]\n");
+				EngineHost.ResourcesRoot = Path.Combine(Repo.Root, "src", "Resources");
+				EngineHost.ScenesRoot = scenes;
+				EngineHost.LoadFirstScene("sound");
+				EngineHost.RunFrame();
+				Sound.Play.PreloadSoundFileWav("jingle", Wav(2, 44100, 16, 66150));
+				var clip = Sound.SoundManager.instance._preloader.GetPreloadClip("jingle");
+				Assert.Equal("jingle", clip.name);
+				Assert.Equal(2, clip.channels);
+				Assert.Equal(1.5f, clip.length, 3);
+			}
+			finally
+			{
+				Directory.Delete(scenes, true);
+			}
+		}
+	}
+}
