@@ -87,6 +87,8 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
     public MCity GetCityByName(string name)
     {
         var datas = GetCache<MCity[]>("m_city");
+        if (datas == null)
+            return null;
         foreach (var param in datas)
         {
             // string.Equals here is ordinal and case-sensitive.

@@ -168,6 +168,16 @@ public class SelectRoomNetworkManager : SingletonMonoBehaviour<SelectRoomNetwork
 		return token;
 	}
 
+	/// <summary>
+	/// The lobby connection ends with the scene, as MainGameManager.OnDestroy ends the game's: the
+	/// game scene's owner loop joins its room only after it has connected anew.
+	/// </summary>
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		PhotonNetwork.Disconnect();
+	}
+
 	void OnReceivedRoomListUpdate()
 	{
 		CacheRoomList();

@@ -195,9 +195,9 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			} else {
 				// The ids are captured at response time, so a click sends this snapshot even if
 				// the list changes later.
-				List<string> ids = result.t_user_prize_list.ToList().Where(p=>p.send_flag == "0").Select(i=>i.prize_id).ToList();
+				List<long> ids = result.t_user_prize_list.ToList().Where(p=>p.send_flag == "0").Select(i=>i.UserPrizeId).ToList();
 				this._UIBtnDic[@"btn_send"].SetOnClick(() => {
-					MCranePrize[] showprizes = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").ToList().Where(p=>ids.Contains(p.prize_id)).ToArray();
+					MCranePrize[] showprizes = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").ToList().Where(p=>ids.Contains(p.UserPrizeId)).ToArray();
 					GlobalOptions.AddOption( "getPrizes", showprizes,null);
 					CustomContents.OpenGetAllPrizeDestination();
 				});

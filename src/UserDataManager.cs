@@ -26,6 +26,10 @@ public class UserDataManager : ClassExtentions.SingletonClass<UserDataManager>
 	{
 		if (status != null) {
 			user = status;
+			// The title screen shows the id saved here, also on a device the account moved to.
+			if (!string.IsNullOrEmpty (status.display_user_id)) {
+				UnityEngine.PlayerPrefs.SetString ("user_id", status.display_user_id);
+			}
 		}
 	}
 

@@ -287,12 +287,16 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
         // The dialog content reads and writes this static field, so the current address prefills
         // the form and the edited value is read back from it on "はい".
         DialogContentInputDestination.LastInputData = baseAddress;
+        GameObject inputContent = null;
 
         DialogBase tmpDialog = SingletonMonoBehaviour<DialogManager>.instance.OpenDialogTwoButton(
             "配送先変更",
             null,
             "はい", () =>
             {
+                // The closed dialog is destroyed only at the end of the frame; disabling the form
+                // now makes it write LastInputData before it is read.
+                inputContent.SetActive(false);
                 // "いいえ" does nothing, so cancelling keeps the previous address.
                 if( onFinish != null) { onFinish(DialogContentInputDestination.LastInputData); }            
             },
@@ -307,7 +311,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
 
         // The content prefab is added after the dialog is open and parented to it; a missing
         // resource leaves the dialog with buttons only.
-        GameObject inputContent = (GameObject)Instantiate(Resources.Load("UI/DialogContent/dialog_content_destination"));
+        inputContent = (GameObject)Instantiate(Resources.Load("UI/DialogContent/dialog_content_destination"));
 
         if (inputContent != null)
         {

@@ -8,6 +8,9 @@ namespace CraneGame.Tests
 	{
 		/// <summary>Title, Start, then "再開する" on the open play the user holds: the game scene loads on that crane.</summary>
 		const string Resume = "tap title_btn_start\nwait 3\ntap btn_positive\nwait 5\n";
+		/// <summary>Top, category ぬいぐるみ, sub-category ぬいぐるみ S, prize info, options, then its room list (N-01, 100 Pt, first).</summary>
+		const string ToRooms = "tap title_btn_start\nwait 3\ntap btn_game\nwait 2\ntap _other_list/BannerTemplate(Clone)/btn_banner#1\nwait 2\n" +
+			"tap btn_banner#1\nwait 2\ntap btn_next\nwait 2\ntap btn_start\nwait 3\n";
 		/// <summary>Side, forward and catch held one second each; the claw then closes, returns and drops.</summary>
 		const string Play = "press btn_ctr_side\nwait 1\nrelease btn_ctr_side\npress btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\n" +
 			"press btn_ctr_catch\nwait 1\nrelease btn_ctr_catch\n";
@@ -19,14 +22,21 @@ namespace CraneGame.Tests
 			return output.Substring(at);
 		}
 
-		/// <summary>A registered user who has logged in once and holds an open play on the crane (charged as the server charges).</summary>
+		/// <summary>A registered user past the terms whose login bonus and presents (600 Pt, two event tickets) have been shown.</summary>
+		static void Ready(Server server, string device)
+		{
+			server.Post("api/user/regist", device, ("name", "tester"));
+			server.Post("api/tutorial/finish", device, ("scene_no", "100"));
+			server.Post("api/user/get_ng_word_list", device);
+			server.Post("api/top", device);
+			server.Post("api/user/get_ng_word_list", device);
+			server.Post("api/top", device);
+		}
+
+		/// <summary>A ready user who holds an open play on the crane, charged as the server charges each start.</summary>
 		static void Holding(Server server, Device device, string crane, string prize, int starts = 1)
 		{
-			server.Post("api/user/regist", device.Id, ("name", "tester"));
-			// The first login of a day grants the login bonus; the presents (two event tickets) come with the next one.
-			server.Post("api/user/get_ng_word_list", device.Id);
-			server.Post("api/top", device.Id);
-			server.Post("api/user/get_ng_word_list", device.Id);
+			Ready(server, device.Id);
 			for (int i = 0; i < starts; i++)
 				server.Post("api/crane/play_start", device.Id, ("crane_id", crane), ("prize_id", prize));
 		}
@@ -37,15 +47,16 @@ namespace CraneGame.Tests
 			using (var server = new Server())
 			using (var device = new Device(server))
 			{
-				Holding(server, device, "2001", "4");
-				var output = device.Run(Resume + "show\ntap btn_positive\nwait 1\nshow\npress btn_ctr_side\nwait 1\nrelease btn_ctr_side\nshow\n" +
-					"press btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\nshow\npress btn_ctr_catch\nwait 1\nrelease btn_ctr_catch\nwait 9\nshow\n" +
-					"tap btn_negative\nwait 1\ntap btn_negative\nwait 3");
+				Ready(server, device.Id);
+				var output = device.Run(ToRooms + "tap btn_select#1\nwait 6\ntap btn_start\nshow\ntap btn_positive\nwait 1\nshow\n" +
+					"press btn_ctr_side\nwait 1\nrelease btn_ctr_side\nshow\npress btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\nshow\n" +
+					"press btn_ctr_catch\nwait 1\nrelease btn_ctr_catch\nwait 9\nshow\ntap btn_negative\nwait 1\ntap btn_negative\nwait 4\nshow");
 				var shows = Device.Shows(output);
 				Assert.Contains("lbl_message [Text] \"100Pt使用してプレイしますか？\"", shows[0]);
-				Assert.Contains("lbl_userpoint [Text] \"500\"", shows[0]);
-				Assert.Contains("lbl_userpoint [Text] \"400\"", shows[1]);
+				Assert.Contains("lbl_userpoint [Text] \"600\"", shows[0]);
+				Assert.Contains("lbl_userpoint [Text] \"500\"", shows[1]);
 				Assert.Contains("btn_ctr_side [Button] \"横\"\n", shows[1]);
+				Assert.Contains("lbl_time_value [Text] \"00:", shows[1]);
 				Assert.Contains("btn_ctr_foward [Button] \"奥\"\n", shows[2]);
 				Assert.Contains("btn_ctr_side [Button] \"横\" [disabled]", shows[2]);
 				Assert.Contains("btn_ctr_catch [Button] \"キャッチ\"\n", shows[3]);
@@ -53,9 +64,10 @@ namespace CraneGame.Tests
 				Assert.Contains("残り景品数:1", output);
 				Assert.Contains("lbl_title [Text] \"連続プレイ確認\"", shows[4]);
 				Assert.Contains("lbl_ticket_point_use [Text] \"100Pt消費してプレイしますか?\"", shows[4]);
-				Assert.Contains("\"prize_location\":\"A", server.Post("api/crane/get_prize_location", device.Id, ("crane_id", "2001")));
-				Assert.Contains("\"player_user_id\":\"0\"", server.Post("api/crane/get_player", device.Id, ("crane_id", "2001")));
-				Assert.Contains("\"point\":\"400\"", server.Post("api/top", device.Id));
+				Assert.Contains("content_select_room", shows[5]);
+				Assert.Contains("\"prize_location\":\"A", server.Post("api/crane/get_prize_location", device.Id, ("crane_id", "3011")));
+				Assert.Contains("\"player_user_id\":\"0\"", server.Post("api/crane/get_player", device.Id, ("crane_id", "3011")));
+				Assert.Contains("\"point\":\"500\"", server.Post("api/top", device.Id));
 			}
 		}
 
@@ -101,10 +113,14 @@ namespace CraneGame.Tests
 			{
 				using (var poor = new Device(server))
 				{
-					Holding(server, poor, "3012", "3", 3);
-					var output = poor.Run(Resume + "show");
-					Assert.Contains("lbl_title [Text] \"Pt残高不足\"", output);
-					Assert.Contains("lbl_message [Text] \"Pt購入画面に移動しますか？\"", output);
+					Ready(server, poor.Id);
+					for (int i = 0; i < 3; i++)
+						server.Post("api/crane/play_start", poor.Id, ("crane_id", "3012"), ("prize_id", "3"));
+					server.Post("api/crane/play_end", poor.Id, ("crane_id", "3012"));
+					var output = poor.Run(ToRooms + "tap btn_select#1\nwait 6\ntap btn_start\nshow\ntap btn_positive\nwait 5\nshow");
+					Assert.Contains("lbl_title [Text] \"Pt残高不足\"", Device.Shows(output)[0]);
+					Assert.Contains("lbl_message [Text] \"Pt購入画面に移動しますか？\"", Device.Shows(output)[0]);
+					Assert.Contains("content_point_shop", Device.Shows(output)[1]);
 				}
 				using (var noTicket = new Device(server))
 				{
@@ -117,6 +133,22 @@ namespace CraneGame.Tests
 					Holding(server, freeUsed, "1002", "5");
 					var output = freeUsed.Run(Resume + "show");
 					Assert.Contains("lbl_message [Text] \"無料プレイ回数上限に達しました\\n回数は4時にリセットされます\"", output);
+				}
+				using (var late = new Device(server))
+				{
+					// Another user takes the crane while this one stands before it; its start is refused and watching offered.
+					Ready(server, late.Id);
+					Ready(server, "other-player");
+					var other = System.Threading.Tasks.Task.Run(() =>
+					{
+						System.Threading.Thread.Sleep(38000);
+						server.Post("api/crane/play_start", "other-player", ("crane_id", "3011"), ("prize_id", "1"));
+					});
+					var output = late.Run(ToRooms + "tap btn_select#1\nwait 6\nshow\nwait 15\ntap btn_start\ntap btn_positive\nwait 2\nshow");
+					other.Wait();
+					Assert.Contains("lbl_peeping_info [Text] \"台番号N-01はプレイ可能です\"", Device.Shows(output)[0]);
+					Assert.Contains("lbl_message [Text] \"他のユーザーが既にプレイしています\\nのぞき見をしますか？\"", Device.Shows(output)[1]);
+					Assert.Contains("\"point\":\"600\"", server.Post("api/top", late.Id));
 				}
 			}
 		}

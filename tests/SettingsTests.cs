@@ -11,7 +11,11 @@ namespace CraneGame.Tests
 	public class SettingsTests
 	{
 		// A registered user's way from the title to the top page (terms on the first start, then the login bonus).
-		const string ToTop = "tap title_btn_start\nwait 3\ntap btn_accept_term_cond\nwait 3\ntap btn_one\n";
+		const string ToTop = "tap title_btn_start\nwait 1\ntap btn_accept_term_cond\nwait 1\ntap btn_one\n";
+		// From the top page into the first free crane; a free play moving the arm; the catch and its end.
+		const string ToGame = "tap btn_game\ntap _free_play_list/BannerTemplate(Clone)/btn_banner\ntap btn_next\ntap btn_start\ntap btn_select#1\nwait 3\n";
+		const string Play = "tap btn_start\ntap btn_positive\npress btn_ctr_side\nrelease btn_ctr_side\npress btn_ctr_foward\nrelease btn_ctr_foward\n";
+		const string Catch = "press btn_ctr_catch\nrelease btn_ctr_catch\nwait 8\n";
 
 		[Fact]
 		public void DeviceChangeMovesTheAccount()
@@ -21,15 +25,15 @@ namespace CraneGame.Tests
 			using (var young = new Device(server))
 			{
 				server.Post("api/user/regist", old.Id, ("name", "taro"));
-				var issued = old.Run(ToTop + "tap btn_menu\ntap btn_change\nwait 1\ntap _FormBtn_Reissue\nwait 1\nshow");
+				var issued = old.Run(ToTop + "tap btn_menu\ntap btn_change\ntap _FormBtn_Reissue\nshow");
 				Assert.Contains("lbl_confirm_title_name [Text] \"taro\"", issued);
 				var password = Regex.Match(issued, "lbl_confirm_title_password \\[Text\\] \"(\\w+)\"").Groups[1].Value;
 				Assert.NotEqual("-", password);
-				Assert.Contains("lbl_confirm_title_password [Text] \"" + password + "\"", old.Run(ToTop + "tap btn_menu\ntap btn_change\nwait 1\nshow"));
+				Assert.Contains("lbl_confirm_title_password [Text] \"" + password + "\"", old.Run(ToTop + "tap btn_menu\ntap btn_change\nshow"));
 
-				var moved = young.Run("tap title_btn_settings\ntap btn_password\nwait 1\ntype input_name taro\ntype input_password wrong\n"
+				var moved = young.Run("tap title_btn_settings\ntap btn_password\ntype input_name taro\ntype input_password wrong\n"
 					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\ntype input_password " + password + "\n"
-					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\nwait 4\ntap title_btn_settings\ntap btn_contact\nwait 1\ntap btn_information");
+					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\nwait 3\ntap title_btn_settings\ntap btn_contact\nwait 1\ntap btn_information");
 				Assert.Contains("lbl_title [Text] \"引継ぎ失敗\"", moved);
 				Assert.Contains("lbl_title [Text] \"引継ぎ成功\"", moved);
 				// After the restart the session is the moved account: the contact mail carries its name and id.
@@ -47,9 +51,9 @@ namespace CraneGame.Tests
 				var bundles = Path.Combine(device.Data, "cache", "bundles");
 				Directory.CreateDirectory(bundles);
 				File.WriteAllText(Path.Combine(bundles, "sound.1"), "x");
-				var output = device.Run("tap title_btn_settings\ntap btn_contact\nwait 1\nshow\ntap btn_prev\nwait 1\n"
-					+ "tap title_btn_settings\ntap btn_cache_clear\nshow\ntap btn_positive\nwait 1\nshow\n"
-					+ "tap title_btn_settings\ntap btn_password\nwait 1\nshow");
+				var output = device.Run("tap title_btn_settings\ntap btn_contact\nshow\ntap btn_prev\n"
+					+ "tap title_btn_settings\ntap btn_cache_clear\nshow\ntap btn_positive\nshow\n"
+					+ "tap title_btn_settings\ntap btn_password\nshow");
 				var contact = output.Substring(output.IndexOf("> show"));
 				Assert.Contains("lbl_page_title [Text] \"お問い合わせ\"", contact);
 				Assert.Contains("btn_information [Button]", contact);
@@ -70,14 +74,56 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				server.Post("api/user/regist", device.Id, ("name", "jiro"));
-				var first = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nwait 1\nshow\ntoggle toggle_record\ntoggle toggle_mike\ntap btn_upload_movie\nwait 1");
+				var first = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nshow\ntoggle toggle_record\ntoggle toggle_mike\ntap btn_upload_movie\nwait 1");
 				Assert.Contains("toggle_record [Toggle] on", first);
 				Assert.Contains("toggle_mike [Toggle] off", first);
 				Assert.Contains("StopBGM", first);
-				var second = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nwait 1\nshow");
+				var second = device.Run(ToTop + "tap btn_menu\ntap btn_capture\nshow");
 				Assert.Contains("IsRecordEnabled: False", second);
 				Assert.Contains("toggle_record [Toggle] off", second);
 				Assert.Contains("toggle_mike [Toggle] on", second);
+			}
+		}
+
+		[Fact]
+		public void RecordedPlayIsOfferedForPostingOnLeaving()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("api/user/regist", device.Id, ("name", "jiro"));
+				var output = device.Run(ToTop + ToGame + Play + Catch + "tap btn_negative\nwait 2\nshow\ntap btn_positive\nwait 2");
+				Assert.Contains("録画を開始しました", output);
+				var left = output.Substring(output.IndexOf("録画を停止しました"));
+				Assert.Contains("lbl_title [Text] \"確認\"", left);
+				Assert.Contains("btn_positive [Button] \"はい\"", left);
+				var posted = left.Substring(left.IndexOf("> tap btn_positive"));
+				Assert.Contains("openrec: posting video1 50%", posted);
+				Assert.Contains("openrec: posted video1", posted);
+			}
+		}
+
+		[Fact]
+		public void ScreensPlayTheirSoundsAndMuteIsKept()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("api/user/regist", device.Id, ("name", "saburo"));
+				var first = device.Run(ToTop + ToGame + "tap btn_sound");
+				Assert.Contains("sound: bgm_008", first);
+				Assert.Contains("> tap btn_game\nPlaySE 1\nPlaySE.name se_001\nsound: se_001", first.Replace("\r", ""));
+				Assert.Contains("bgmIndex=10\nsound: bgm_010", first.Replace("\r", ""));
+				// Muted, the crane's BGM is started and paused at once: not heard until unmuted.
+				var second = device.Run(ToTop + ToGame + "tap btn_sound\n" + Play + Catch + "tap btn_positive\n"
+					+ "collide prize_hole prize_c0001_kokeshi(Clone)\npress btn_ctr_side\nrelease btn_ctr_side\npress btn_ctr_foward\nrelease btn_ctr_foward\n" + Catch).Replace("\r", "");
+				var game = second.Substring(second.IndexOf("bgm =bgm_010"));
+				Assert.DoesNotContain("sound: bgm", game.Substring(0, game.IndexOf("> tap btn_sound")));
+				Assert.Contains("> tap btn_sound\nPlaySE 1\nPlaySE.name se_001\nsound: se_001\nsound: bgm_010", game);
+				Assert.Contains("sound: voice_002", game);
+				Assert.Contains("sound: voice_003\nSet all prizes IsKinematic to False\nOnResult(Failure, 0)", game);
+				Assert.Contains("> collide prize_hole prize_c0001_kokeshi(Clone)\nprizeId : 5\nGetCount : 1\nsound: voice_001", game);
+				Assert.Contains("OnResult(GotAllPrize, 1)", game);
 			}
 		}
 

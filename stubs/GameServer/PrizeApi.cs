@@ -39,6 +39,8 @@ public static class PrizeApi
             var p = Mine(c, c["user_prize_id"]);
             return p == null ? new Refusal("51") : new Dictionary<string, object> { ["t_user_prize"] = p.Out() };
         };
+        // A prize whose address is given counts as sent (send_flag "1"): the collection counts and "send all" takes only
+        // the prizes still at "0".
         api["crane/save_send_info"] = c =>
         {
             var list = c["user_prize_id"].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(id => Mine(c, id)).ToList();
@@ -50,7 +52,8 @@ public static class PrizeApi
             {
                 foreach (var k in AddressKeys)
                     p[k] = c[k];
-                p["update_date"] = State.D(c.Now);
+                p["send_flag"] = "1";
+                p["send_date"] = p["update_date"] = State.D(c.Now);
             }
             return Ok();
         };

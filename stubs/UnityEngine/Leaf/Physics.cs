@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics types: Rigidbody, colliders, joints, Collision, Physics, Ray, RaycastHit, LayerMask. Nothing moves by itself.
+// Stand-in for Unity's physics types: Rigidbody, colliders, joints, Collision, Physics, Ray, RaycastHit, LayerMask. Nothing moves by itself; rays test the colliders where they stand.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -133,23 +133,86 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // There is no collision world: rays hit nothing.
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        // Rays are tested against the enabled box and sphere colliders of active objects; the nearest hit wins.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            return false;
+            bool hit = false;
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                float t;
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !Hit(c, ray, out t) || t > maxDistance || (hit && t >= hitInfo.distance))
+                {
+                    continue;
+                }
+                hit = true;
+                hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = c };
+            }
+            return hit;
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
+        }
+
+        // Distance along the ray to where it enters the collider (0 when it starts inside).
+        static bool Hit(Collider c, Ray ray, out float t)
+        {
+            t = 0f;
+            Transform tr = c.transform;
+            var sphere = c as SphereCollider;
+            if (sphere != null)
+            {
+                Vector3 s = tr.lossyScale;
+                float r = sphere.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+                Vector3 to = tr.TransformPoint(sphere.center) - ray.origin;
+                float along = Vector3.Dot(to, ray.direction), gap = to.sqrMagnitude - along * along;
+                if (gap > r * r)
+                {
+                    return false;
+                }
+                float half = (float)System.Math.Sqrt(r * r - gap);
+                t = along - half >= 0f ? along - half : along + half;
+                return t >= 0f;
+            }
+            var box = c as BoxCollider;
+            if (box == null)
+            {
+                return false;
+            }
+            // In the box's own space the ray keeps its parameter, so t is a distance along the world ray.
+            Vector3 o = tr.InverseTransformPoint(ray.origin), d = tr.InverseTransformPoint(ray.origin + ray.direction) - o;
+            Vector3 lo = box.center - box.size * 0.5f, hi = box.center + box.size * 0.5f;
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, min = { lo.x, lo.y, lo.z }, max = { hi.x, hi.y, hi.z };
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(ds[i]) < 1e-8f)
+                {
+                    if (os[i] < min[i] || os[i] > max[i])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (min[i] - os[i]) / ds[i], t2 = (max[i] - os[i]) / ds[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            if (near > far || far < 0f)
+            {
+                return false;
+            }
+            t = Mathf.Max(near, 0f);
+            return true;
         }
     }
 
