@@ -242,6 +242,8 @@ namespace CraneGame.Tests
 
 		static void CraneStatusRuleOnEngineThread()
 		{
+			// Another in-process test may have left this process's Photon stand-in in a room, where no room list comes.
+			PhotonNetwork.Disconnect();
 			TimeEx.Init(DateTime.Now);
 			var scenes = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cranegame-rooms-" + Guid.NewGuid().ToString("N"));
 			System.IO.Directory.CreateDirectory(scenes);
