@@ -1,5 +1,6 @@
 using System;
 using Xunit;
+using static CraneGame.Tests.Steps;
 
 namespace CraneGame.Tests
 {
@@ -14,24 +15,6 @@ namespace CraneGame.Tests
 		/// <summary>Side, forward and catch held one second each; the claw then closes, returns and drops.</summary>
 		const string Play = "press btn_ctr_side\nwait 1\nrelease btn_ctr_side\npress btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\n" +
 			"press btn_ctr_catch\nwait 1\nrelease btn_ctr_catch\n";
-
-		static string After(string output, string command)
-		{
-			int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
-			Assert.True(at >= 0, "no command " + command);
-			return output.Substring(at);
-		}
-
-		/// <summary>A registered user past the terms whose login bonus and presents (600 Pt, two event tickets) have been shown.</summary>
-		static void Ready(Server server, string device)
-		{
-			server.Post("api/user/regist", device, ("name", "tester"));
-			server.Post("api/tutorial/finish", device, ("scene_no", "100"));
-			server.Post("api/user/get_ng_word_list", device);
-			server.Post("api/top", device);
-			server.Post("api/user/get_ng_word_list", device);
-			server.Post("api/top", device);
-		}
 
 		/// <summary>A ready user who holds an open play on the crane, charged as the server charges each start.</summary>
 		static void Holding(Server server, Device device, string crane, string prize, int starts = 1)

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using Xunit;
 
 namespace CraneGame.Tests
 {
@@ -137,6 +138,29 @@ namespace CraneGame.Tests
 			foreach (var step in ("\n" + output).Split("\n> "))
 				if (step.StartsWith("show\n") || step == "show") shows.Add(step);
 			return shows.ToArray();
+		}
+	}
+
+	/// <summary>Shared steps of the player tests.</summary>
+	static class Steps
+	{
+		/// <summary>What the player printed from the last time the command was typed on.</summary>
+		public static string After(string output, string command)
+		{
+			int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
+			Assert.True(at >= 0, "no command " + command);
+			return output.Substring(at);
+		}
+
+		/// <summary>A registered user past the terms whose login bonus and presents have been shown.</summary>
+		public static void Ready(Server server, string device)
+		{
+			server.Post("api/user/regist", device, ("name", "tester"));
+			server.Post("api/tutorial/finish", device, ("scene_no", "100"));
+			server.Post("api/user/get_ng_word_list", device);
+			server.Post("api/top", device);
+			server.Post("api/user/get_ng_word_list", device);
+			server.Post("api/top", device);
 		}
 	}
 }

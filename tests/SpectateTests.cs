@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
+using static CraneGame.Tests.Steps;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace CraneGame.Tests
@@ -14,13 +15,6 @@ namespace CraneGame.Tests
 		/// <summary>Top, category ぬいぐるみ, sub-category ぬいぐるみ S, prize info, options, then its room list (N-01 first).</summary>
 		const string ToRooms = "tap title_btn_start\nwait 3\ntap btn_game\nwait 2\ntap _other_list/BannerTemplate(Clone)/btn_banner#1\nwait 2\n" +
 			"tap btn_banner#1\nwait 2\ntap btn_next\nwait 2\ntap btn_start\nwait 3\n";
-
-		static string After(string output, string command)
-		{
-			int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
-			Assert.True(at >= 0, "no command " + command);
-			return output.Substring(at);
-		}
 
 		/// <summary>A registered user past the terms whose login bonus and presents have been shown; returns the user id.</summary>
 		static string Ready(Server server, string device)

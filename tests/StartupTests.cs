@@ -1,19 +1,13 @@
 using System;
 using System.Text;
 using Xunit;
+using static CraneGame.Tests.Steps;
 
 namespace CraneGame.Tests
 {
 	/// <summary>Start on the title screen, registration, the returning user and the server status dialogs.</summary>
 	public class StartupTests
 	{
-		static string After(string output, string command)
-		{
-			int at = output.LastIndexOf("> " + command, StringComparison.Ordinal);
-			Assert.True(at >= 0, "no command " + command);
-			return output.Substring(at);
-		}
-
 		[Fact]
 		public void NewUserReachesRegistrationAndGetsRandomNames()
 		{
