@@ -166,9 +166,7 @@ public static class NetworkUtill
 	/// </summary>
 	public static bool isInTerm (string startDate, string endDate)
 	{
-		// The server clock as TimeEx keeps it (request_time plus the time since), in the same wall
-		// time as the dates the server sends; NowDateTime adds nine hours on top for display.
-		DateTime now = TimeEx.UnixEpoch.AddSeconds (TimeEx.NowUnixTimeDouble ());
+		DateTime now = TimeEx.NowDateTime ();
 
 		DateTime date;
 		if (TryParseDate (startDate, out date) && now < date) {

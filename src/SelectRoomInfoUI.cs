@@ -147,11 +147,8 @@ public class SelectRoomInfoUI : UIListChild
         // Taps are ignored while the room screen is transitioning or filtering.
         if (SelectRoomUI.InTransition || SelectRoomUI.InFilter) return;
 
-        StartingGame = true;
-
         SelectRoomNetworkManager.CraneStatus _status = SelectRoomNetworkManager.instance.GetCraneStatus(_crane);
-        // Play starts only from the PlayOK or Peeping states; any other status does nothing beyond
-        // setting StartingGame.
+        // Play starts only from the PlayOK or Peeping states; any other status does nothing.
         if (_status == SelectRoomNetworkManager.CraneStatus.PlayOK || _status == SelectRoomNetworkManager.CraneStatus.Peeping)
         {
             System.Action action = () =>{
@@ -160,6 +157,7 @@ public class SelectRoomInfoUI : UIListChild
                 api.SetData(_crane.CraneId);
                 api.SetOnSuccess((ApiCraneDetailResponce result) =>
                 {
+                    StartingGame = true;
                     UnityClassExtentions.SingletonMonoBehaviour<FadeManager>.instance.SetTipsEnable(true); //Tips表示をONにする
                     FadeManager.TransitionFade(true, () =>
                     {

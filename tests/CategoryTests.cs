@@ -117,7 +117,8 @@ namespace CraneGame.Tests
 				// Another player is on the public crane N-01 (3011).
 				server.Post("api/user/regist", "other", ("name", "other"));
 				server.Post("api/crane/play_start", "other", ("crane_id", "3011"), ("prize_id", "1"));
-				var output = device.Run(ToRooms + "show\ntap content_footer_pager/btn_next\nwait 1\nshow\ntap btn_filter_play\nshow\ntap btn_filter_observe\nshow\n"
+				// A tap on the room under maintenance (the second) starts nothing and leaves paging and filters working.
+				var output = device.Run(ToRooms + "show\ntap btn_select#2\nwait 1\ntap content_footer_pager/btn_next\nwait 1\nshow\ntap btn_filter_play\nshow\ntap btn_filter_observe\nshow\n"
 					+ "tap btn_filter_all\ntap btn_select#3\nwait 6\nshow");
 				var first = Section(output, "> show", "> tap content_footer_pager/btn_next");
 				Assert.Contains("lbl_value [Text] \"12台\"", first);
@@ -147,13 +148,15 @@ namespace CraneGame.Tests
 				TopTests.Register(server, device);
 				server.Post("api/user/regist", "other", ("name", "other"));
 				// The list is loaded with N-05 (3101) free; then another player takes it before the tap.
-				var run = Task.Run(() => device.Run(ToRooms + "wait 12\ntap btn_select#3\nwait 1\nshow"));
+				var run = Task.Run(() => device.Run(ToRooms + "wait 12\ntap btn_select#3\nwait 1\nshow\ntap btn_one\nwait 1\ntap btn_filter_play\nshow"));
 				Thread.Sleep(TimeSpan.FromSeconds(25));
 				server.Post("api/crane/play_start", "other", ("crane_id", "3101"), ("prize_id", "1"));
 				var output = run.Result;
-				var after = Section(output, "> tap btn_select#3");
+				var after = Section(output, "> tap btn_select#3", "> tap btn_one");
 				Assert.Contains("既にほかのプレイヤーがプレイ中です", after);
 				Assert.DoesNotContain("content_game_header", after);
+				// The refusal leaves the filters working: of 12, one under maintenance and N-05 taken.
+				Assert.Contains("lbl_value [Text] \"10台\"", Section(output, "> tap btn_filter_play"));
 			}
 		}
 

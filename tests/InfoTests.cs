@@ -90,7 +90,7 @@ namespace CraneGame.Tests
 				Assert.Equal(1, Count(second, "lbl_rank [Text]"));
 				Assert.Contains("lbl_page [Text] \"2/2\"", second);
 
-				var now = DateTime.Now.Date;
+				var now = DateTime.UtcNow.AddHours(9).Date;
 				var monday = now.AddDays(-(((int)now.DayOfWeek + 6) % 7));
 				var weekly = Until(After(output, "tap btn_weekly"), "tap btn_monthly");
 				Assert.Contains("btn_weekly [Button] \"ウィークリー\" [disabled]", weekly);

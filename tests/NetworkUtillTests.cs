@@ -24,7 +24,8 @@ namespace CraneGame.Tests
 			TimeEx.Init(new DateTime(2026, 1, 10, 12, 0, 0));
 			Assert.True(NetworkUtill.isInTerm("2026-01-01 00:00:00", "2026-01-31 00:00:00"));
 			Assert.False(NetworkUtill.isInTerm("2026-01-11 00:00:00", "2026-01-31 00:00:00"));
-			Assert.False(NetworkUtill.isInTerm("2026-01-01 00:00:00", "2026-01-10 11:00:00"));
+			// Server dates are Japan time: the UTC instant 12:00 is 21:00 there.
+			Assert.False(NetworkUtill.isInTerm("2026-01-01 00:00:00", "2026-01-10 20:00:00"));
 		}
 
 		[Fact]

@@ -70,7 +70,7 @@ namespace CraneGame.Tests
 				Assert.Contains("lbl_count [Text] \"未発送景品数: 6\"", shows[0]);
 				Assert.Equal(5, shows[0].Split("CollectionTemplate(Clone)").Length - 1);
 				Assert.Contains("btn_menu_item [Button] \"くまのぬいぐるみ 茶\"", shows[0]);
-				Assert.Contains("lbl_get_time_p [Text] \"獲得日 " + DateTime.Now.ToString("yyyy年MM月dd日"), shows[0]);
+				Assert.Contains("lbl_get_time_p [Text] \"獲得日 " + DateTime.UtcNow.AddHours(9).ToString("yyyy年MM月dd日"), shows[0]);
 				Assert.Contains("lbl_page [Text] \"1/2\"", shows[0]);
 				Assert.Equal(1, shows[1].Split("CollectionTemplate(Clone)").Length - 1);
 				Assert.Contains("lbl_page [Text] \"2/2\"", shows[1]);

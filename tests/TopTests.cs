@@ -98,17 +98,17 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				Register(server, device);
-				var recent = DateTime.Now.AddHours(-23).ToString("yyyy-MM-dd HH:mm:ss");
+				var recent = DateTime.UtcNow.AddHours(-23).ToString("yyyy-MM-dd HH:mm:ss");
 				server.Post("_control/token_date", device.Id, ("device", device.Id), ("date", recent));
 				device.Run("tap title_btn_start\nwait 4");
 				Assert.Equal("\"" + recent + "\"", TokenDate(server, device));
 
-				var old = DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss");
+				var old = DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss");
 				server.Post("_control/token_date", device.Id, ("device", device.Id), ("date", old));
 				device.Run("tap title_btn_start\nwait 4");
 				var refreshed = TokenDate(server, device);
 				Assert.NotEqual("\"" + old + "\"", refreshed);
-				Assert.StartsWith("\"" + DateTime.Now.ToString("yyyy-MM-dd"), refreshed);
+				Assert.StartsWith("\"" + DateTime.UtcNow.AddHours(9).ToString("yyyy-MM-dd"), refreshed);
 			}
 		}
 

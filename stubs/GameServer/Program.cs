@@ -72,7 +72,7 @@ public static class Program
         {
             var f = await Form(req);
             lock (state.Lock)
-                state.UserForDevice(f.GetValueOrDefault("device") ?? "", DateTime.Now).TokenDate = f.GetValueOrDefault("date");
+                state.UserForDevice(f.GetValueOrDefault("device") ?? "", State.Now).TokenDate = f.GetValueOrDefault("date");
             return "ok";
         });
         app.MapMethods("/api/{**path}", new[] { "GET", "POST" }, async (HttpContext http, string path) =>
@@ -126,8 +126,9 @@ public static class Program
     {
         if (!apis.TryGetValue(path, out var api))
             return null;
-        var now = DateTime.Now;
-        var res = new Dictionary<string, object> { ["res_status"] = 0, ["err_cd"] = "0", ["request_time"] = State.D(now) };
+        var now = State.Now;
+        // request_time is the UTC instant; the client adds the nine hours to Japan time itself.
+        var res = new Dictionary<string, object> { ["res_status"] = 0, ["err_cd"] = "0", ["request_time"] = State.D(now.AddHours(-9)) };
         string device = req.Headers["X-Device-Id"].ToString();
         if (string.IsNullOrEmpty(device))
             device = "default";

@@ -85,6 +85,8 @@ public class State
     public int ForcedStatus, ForcedCount;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
 
+    /// <summary>The server's clock: Japan time, in which its dates, seeds and day boundaries are kept.</summary>
+    public static DateTime Now => DateTime.UtcNow.AddHours(9);
     public static string D(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
     public static int I(string s) => int.TryParse(s, out var v) ? v : 0;
     public static float Fl(string s) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0f;
@@ -102,7 +104,12 @@ public class State
     {
         var s = new State();
         s.Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true });
-        var now = DateTime.Now;
+        var now = Now;
+        // Seed windows written as "now+2h" or "now-2h" are that many hours from the server's start.
+        foreach (var r in s.Seed.categories.Concat(s.Seed.cranes))
+            foreach (var k in r.Keys.ToList())
+                if (r[k].StartsWith("now"))
+                    r[k] = D(now.AddHours(int.Parse(r[k][3..^1])));
         foreach (var r in s.Seed.users)
         {
             var u = new User

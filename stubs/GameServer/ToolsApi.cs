@@ -54,7 +54,7 @@ public static class ToolsApi
             var sb = new StringBuilder("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>debug</title></head><body>\n<h1>debug</h1>\n");
             lock (s.Lock)
             {
-                sb.Append($"<p>server time {State.D(DateTime.Now)}, {s.Users.Count} users, {s.UserPrizes.Count} prizes won</p>\n<ul>\n");
+                sb.Append($"<p>server time {State.D(State.Now)}, {s.Users.Count} users, {s.UserPrizes.Count} prizes won</p>\n<ul>\n");
                 foreach (var cr in s.Seed.cranes)
                     sb.Append($"<li>crane {cr["crane_id"]} (type {cr["crane_type"]}): player {s.Holders.GetValueOrDefault(cr["crane_id"])}, stock "
                         + string.Join(" ", s.Slots(cr["crane_id"]).Select(sl => sl["prize_id"] + ":" + sl["_stock"])) + "</li>\n");
