@@ -184,6 +184,11 @@ public class DialogContentInputDestination : UIParts
 							(MCity city) => {
 								return city.name;
 							}).ToList ());
+					// The saved city could not be looked up before the list came; it is set now.
+					MCity mCity = LastInputData == null ? null : ApiResponseDB.instance.GetCityByName(LastInputData.city);
+					if (mCity != null) {
+						_drop_city.value = mCity.CityID -1;
+					}
 				})
 				.SetOnFailed (
 					(TBaseResponse result) => {

@@ -59,8 +59,7 @@ public class InformationUI : GeneralUI.ContentBody {
 		string to = "support@crane-game.example";
 		string subject = "お問い合わせ";
 		string model = SystemInfo.deviceModel;
-		// UserDataManager.instance.user must be loaded before this runs, since its name and ID are
-		// read directly.
+		// Before the first server answer the user's fields are empty; the mail carries what is known.
 		TUserStatus user = UserDataManager.instance.user;
 		string body =string.Format(
 @"1.ユーザー名：{0}

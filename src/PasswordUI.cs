@@ -17,7 +17,7 @@ public class PasswordUI : GeneralUI.ContentBody {
 		base.StartRun();
 
 		//生成されたパスワードを表示する
-		_TextDic ["lbl_confirm_title_name"].text = UserDataManager.instance.user.name;
+		_TextDic ["lbl_confirm_title_name"].text = UserDataManager.instance.user.Name;
 
 		// The password lives only in PlayerPrefs under "save_password"; an absent or empty value
 		// shows "-".
@@ -60,7 +60,7 @@ public class PasswordUI : GeneralUI.ContentBody {
 		}
 	
 		// The messages without {0} are left unchanged by Format.
-		message = string.Format (message,UserDataManager.instance.user.name);
+		message = string.Format (message,UserDataManager.instance.user.Name);
 
 		DialogManager.instance.OpenDialogTwoButton ("機種変更 登録確認", message, "同意して\n機種変更する",()=>{
 		

@@ -17,7 +17,7 @@ public class TUserStatus {
 	public string user_id;				//ユーザーID
 	public int UserId {
 		get {
-			return int.Parse(user_id);
+			return user_id == null ? 0 : int.Parse(user_id);
 		}
 	}
 

@@ -97,6 +97,8 @@ namespace CraneGame.Tests
 				Assert.Contains("btn_submit_destination [Button] \"お届け先登録\"", shows[0]);
 				Assert.Contains("bg_name [InputField] \"山田花子\"", shows[1]);
 				Assert.Contains("bg_pon [InputField] \"09012345678\"", shows[1]);
+				// The city list arrives after the dialog opens in this run; the saved prefecture is still chosen.
+				Assert.Contains("dropdown_city [Dropdown] \"東京\"", shows[1]);
 				Assert.Contains("lbl_title [Text] \"配送先情報確認\"", shows[2]);
 				Assert.Contains("lbl_town [Text] \"渋谷区1-2-3\"", shows[2]);
 				Assert.Contains("lbl_title [Text] \"お届け先登録完了\"", shows[3]);

@@ -24,20 +24,21 @@ namespace CraneGame.Tests
 			using (var old = new Device(server))
 			using (var young = new Device(server))
 			{
-				server.Post("api/user/regist", old.Id, ("name", "taro"));
+				// Names are sent escaped, as the registration screen sends them.
+				server.Post("api/user/regist", old.Id, ("name", Uri.EscapeDataString("たろう")));
 				var issued = old.Run(ToTop + "tap btn_menu\ntap btn_change\ntap _FormBtn_Reissue\nshow");
-				Assert.Contains("lbl_confirm_title_name [Text] \"taro\"", issued);
+				Assert.Contains("lbl_confirm_title_name [Text] \"たろう\"", issued);
 				var password = Regex.Match(issued, "lbl_confirm_title_password \\[Text\\] \"(\\w+)\"").Groups[1].Value;
 				Assert.NotEqual("-", password);
 				Assert.Contains("lbl_confirm_title_password [Text] \"" + password + "\"", old.Run(ToTop + "tap btn_menu\ntap btn_change\nshow"));
 
-				var moved = young.Run("tap title_btn_settings\ntap btn_password\ntype input_name taro\ntype input_password wrong\n"
+				var moved = young.Run("tap title_btn_settings\ntap btn_password\ntype input_name たろう\ntype input_password wrong\n"
 					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\ntype input_password " + password + "\n"
 					+ "tap _FormBtn_Regist\ntap btn_positive\nwait 1\nshow\ntap btn_one\nwait 3\ntap title_btn_settings\ntap btn_contact\nwait 1\ntap btn_information");
 				Assert.Contains("lbl_title [Text] \"引継ぎ失敗\"", moved);
 				Assert.Contains("lbl_title [Text] \"引継ぎ成功\"", moved);
 				// After the restart the session is the moved account: the contact mail carries its name and id.
-				Assert.Matches("open url: mailto:.*%EF%BC%9Ataro%0A2.*%EF%BC%9A1001%0A", moved);
+				Assert.Matches("open url: mailto:.*%EF%BC%9A" + Uri.EscapeDataString("たろう") + "%0A2.*%EF%BC%9A1001%0A", moved);
 				Assert.Contains("lbl_message [Text] \"この端末は既に機種変更されています\"", old.Run("tap title_btn_start\nwait 2\nshow"));
 			}
 		}
@@ -51,12 +52,14 @@ namespace CraneGame.Tests
 				var bundles = Path.Combine(device.Data, "cache", "bundles");
 				Directory.CreateDirectory(bundles);
 				File.WriteAllText(Path.Combine(bundles, "sound.1"), "x");
-				var output = device.Run("tap title_btn_settings\ntap btn_contact\nshow\ntap btn_prev\n"
+				var output = device.Run("tap title_btn_settings\ntap btn_contact\nshow\ntap btn_information\ntap btn_prev\n"
 					+ "tap title_btn_settings\ntap btn_cache_clear\nshow\ntap btn_positive\nshow\n"
 					+ "tap title_btn_settings\ntap btn_password\nshow");
 				var contact = output.Substring(output.IndexOf("> show"));
 				Assert.Contains("lbl_page_title [Text] \"お問い合わせ\"", contact);
 				Assert.Contains("btn_information [Button]", contact);
+				// Before any server answer the mail opens with what is known.
+				Assert.Contains("open url: mailto:support@crane-game.example", contact);
 				var clear = output.Substring(output.IndexOf("> tap btn_cache_clear"));
 				Assert.Contains("lbl_message [Text] \"ダウンロードデータを初期化します。\\n本当によろしいですか？\"", clear);
 				Assert.Contains("title_btn_start [Button]", clear.Substring(clear.IndexOf("> tap btn_positive")));
