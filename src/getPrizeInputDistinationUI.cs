@@ -282,7 +282,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
         _TextDic["lbl_other"].text = (address != null && !string.IsNullOrEmpty(address.other)) ? address.Other : "未登録";
     }
 
-    void OpenInputDistinationDialog(TUserAddress baseAddress, Action<TUserAddress> onFinish)
+    public static void OpenInputDistinationDialog(TUserAddress baseAddress, Action<TUserAddress> onFinish)
     {
         // The dialog content reads and writes this static field, so the current address prefills
         // the form and the edited value is read back from it on "はい".
@@ -389,7 +389,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
                 TUserStatus user = ClassExtentions.SingletonClass<UserDataManager>.instance.user;
 
                 api02.SetData(
-                    user.name,
+                    user.Name,
                     user.age_type,
                     address,
                     user.email,

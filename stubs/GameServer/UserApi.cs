@@ -114,7 +114,7 @@ public static class UserApi
         api["user/update_setting"] = c =>
         {
             var u = c.U;
-            u.NickName = c["nick_name"];
+            u.Name = u.NickName = c["nick_name"];
             if (c["age_type"] != "")
                 u.AgeType = c["age_type"];
             foreach (var k in new[] { "name", "tel", "zipcode", "city", "town", "other" })
