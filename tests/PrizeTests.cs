@@ -9,7 +9,7 @@ namespace CraneGame.Tests
 	{
 		/// <summary>Title, Start; a user with a prize lacking an address is sent to the collection ("配送先未決定の景品があります").</summary>
 		const string ToCollection = "tap title_btn_start\nwait 3\ntap btn_one\nwait 3\n";
-		const string Address = "type bg_name 山田太郎\ntype bg_pon 0312345678\ntype bg_zip 1000001\nselect dropdown_city 12\ntype bg_town 千代田区1-1\ntype bg_other 101号\n";
+		internal const string Address = "type bg_name 山田太郎\ntype bg_pon 0312345678\ntype bg_zip 1000001\nselect dropdown_city 12\ntype bg_town 千代田区1-1\ntype bg_other 101号\n";
 
 		/// <summary>Wins prizes through the server as a play would: count of 限定フィギュア on crane 2001, then one くまのぬいぐるみ 茶 on 3011.</summary>
 		static void Won(Server server, string device, int count)

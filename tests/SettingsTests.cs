@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CraneGame.Tests
 {
-	/// <summary>Device change, the title options, the recording settings and capture, and sound.</summary>
+	/// <summary>Device change, the user settings, the title options, the recording settings and capture, and sound.</summary>
 	public class SettingsTests
 	{
 		// A registered user's way from the title to the top page (terms on the first start, then the login bonus).
@@ -82,6 +82,27 @@ namespace CraneGame.Tests
 				Assert.Contains("IsRecordEnabled: False", second);
 				Assert.Contains("toggle_record [Toggle] off", second);
 				Assert.Contains("toggle_mike [Toggle] on", second);
+			}
+		}
+
+		[Fact]
+		public void UserSettingsAreSavedAndKept()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				server.Post("api/user/regist", device.Id, ("name", "saburo"));
+				var saved = device.Run(ToTop + "tap btn_menu\ntap btn_setting\ntype input_nick bad!\ntap btn_save\nshow\ntap btn_one\n"
+					+ "type input_nick hanako\ntap swt_age_adult\ntype input_email h@example.com\ntoggle toggle_mail_maga\ntoggle toggle_push_event\n"
+					+ "tap btn_address\n" + PrizeTests.Address + "tap btn_positive\ntap btn_save\nwait 1");
+				Assert.Contains("lbl_message [Text] \"無効なユーザー名です\\n\"", saved);
+				var kept = device.Run(ToTop + "tap btn_menu\ntap btn_setting\nshow");
+				Assert.Contains("lbl_user_name [Text] \"hanako\"", kept);
+				Assert.Matches("swt_age_adult\\s+_on ", kept);
+				Assert.Contains("lbl_address [Text] \"山田太郎 0312345678 1000001", kept);
+				Assert.Contains("input_email [InputField] \"h@example.com\"", kept);
+				Assert.Contains("toggle_mail_maga [Toggle] off", kept);
+				Assert.Contains("toggle_push_event [Toggle] off", kept);
 			}
 		}
 
