@@ -86,6 +86,15 @@ public class GlobalMenuUI : GeneralUI.ContentBody {
 			CustomContents.OpenSelectCode ();
 			CustomContents.CloseGrobalMenu ();
 		});
+		_UIBtnDic ["btn_stock_probability"].SetOnClick (() => {
+			CustomContents.OpenStockProbabilityCheck ();
+			CustomContents.CloseGrobalMenu ();
+		});
+		// The debug menu takes the menu's place in the overlay, so only the header's button is put back.
+		_UIBtnDic ["btn_debug_web"].SetOnClick (() => {
+			CustomContents.OpenDebugWebMenu ();
+			GeneralUI.ContentsManager.GetContent<HeaderUI> ().ToggleMenuButton (true);
+		});
 	}
 
 	/// <summary>

@@ -38,8 +38,8 @@ public class MainGameSimulator : UnityClassExtentions.ExtendMonoBehaviour {
 
     IEnumerator Simulate(MainGameMachine machine,SimulationData data)
     {
-        // Speeds the whole game up while simulating; it is put back to 1 only after the loop ends,
-        // so stopping this coroutine early leaves the game fast.
+        // Speeds the whole game up while simulating; it is put back to 1 when the loop ends or the
+        // simulator goes away with its scene.
         Time.timeScale = 2.5f;
         isSimulating = true;
         SimulationResult result = new SimulationResult();
@@ -122,6 +122,15 @@ public class MainGameSimulator : UnityClassExtentions.ExtendMonoBehaviour {
         if(data.onFinish != null)
         {
             data.onFinish(result);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (isSimulating)
+        {
+            isSimulating = false;
+            Time.timeScale = 1;
         }
     }
 

@@ -90,7 +90,8 @@ namespace CraneGame.Tests
 			{
 				var output = device.Run("tap showSimulationMenu\ntap loadButton\nselect settingsDropdown 1\ntap startButton\nwait 3\n"
 					+ "drag sld_count -50 0\ntap _start_back/btn_start\nwait 1\nshow\ncollide prize_c0001_kokeshi(Clone) prize_hole\nwait 9\nshow\n"
-					+ "tap btn_result_end\ntap btn_change\nwait 15\ndrag sld_count -50 0\ntap _start_back/btn_start\nwait 1\n"
+					// A second run is cut short by the mode switch; mode 2 still simulates at normal speed.
+					+ "tap btn_result_end\ntap _start_back/btn_start\nwait 1\ntap btn_change\nwait 15\ndrag sld_count -50 0\ntap _start_back/btn_start\nwait 1\n"
 					+ "collide prize_can06(Clone)#10 prize_hole\nwait 9\nshow", "main_title");
 				var first = After(output, "tap _start_back/btn_start");
 				Assert.Contains("PowerOnAndReset: True", first);

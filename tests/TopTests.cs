@@ -164,12 +164,13 @@ namespace CraneGame.Tests
 			{
 				Register(server, device);
 				var output = device.Run("tap title_btn_start\nwait 3\ntap btn_one\ntap btn_menu\nshow\ntap btn_setting\nwait 1\nshow\n"
-					+ "tap btn_menu\ntap btn_top\nwait 1\nshow\ntap btn_menu\ntap content_global_menu/btn_shop\nwait 1\nshow\n"
+					+ "tap btn_menu\ntap btn_top\nwait 1\nshow\ntap btn_menu\ntap btn_stock_probability\nwait 1\nshow\n"
+					+ "tap btn_menu\ntap btn_debug_web\nwait 1\nshow\ntap btn_next\nwait 1\nshow\ntap btn_menu\ntap content_global_menu/btn_shop\nwait 1\nshow\n"
 					+ "tap btn_menu\ntap btn_cache_clear\nshow\ntap btn_negative\nshow\n"
 					+ "tap btn_menu\ntap btn_cache_clear\ntap btn_positive\nwait 2\nshow");
 				var menu = Before(After(output, "> tap btn_menu\n"), "> tap btn_setting");
 				foreach (var entry in new[] { "btn_play", "btn_top", "btn_shop", "btn_ranking", "btn_correction", "btn_news", "btn_entrycode",
-					"btn_help", "btn_contact", "btn_capture", "btn_setting", "btn_change", "btn_cache_clear" })
+					"btn_help", "btn_contact", "btn_capture", "btn_setting", "btn_change", "btn_cache_clear", "btn_stock_probability", "btn_debug_web" })
 					Assert.Contains(entry + " [Button]", menu);
 				Assert.Contains("btn_close [Button]", menu);
 				var setting = Before(After(output, "> tap btn_setting"), "> tap btn_menu");
@@ -178,6 +179,16 @@ namespace CraneGame.Tests
 				var top = Before(After(output, "> tap btn_top"), "> tap btn_menu");
 				Assert.Contains("content_top", top);
 				Assert.DoesNotContain("content_user_setting", top);
+				// The developer entries: the server's bonus rate and stock of each prize, and its debug page.
+				var stock = Before(After(output, "> tap btn_stock_probability"), "> tap btn_menu");
+				Assert.Contains("lbl_rate [Text] \"5.5%\"", stock);
+				Assert.Contains("lbl_stock [Text] \"在庫:1\"", stock);
+				var web = Before(After(output, "> tap btn_debug_web"), "> tap btn_next");
+				Assert.Contains("webview show: " + server.Url + "debug/index", web);
+				Assert.Contains("content_debug_web", web);
+				var closed = Before(After(output, "> tap btn_next"), "> tap btn_menu");
+				Assert.DoesNotContain("content_debug_web", closed);
+				Assert.Contains("btn_menu [Button]", closed);
 				Assert.Contains("content_point_shop", Before(After(output, "> tap content_global_menu/btn_shop"), "> tap btn_menu"));
 				var ask = Before(After(output, "> tap btn_cache_clear"), "> tap btn_negative");
 				Assert.Contains("ダウンロードデータを初期化します。", ask);
