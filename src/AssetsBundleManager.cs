@@ -124,14 +124,12 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 
 	//初期化時
 	private static List<string> requiredBundleNames = new List<string> ();
-	//起動の進行に伴うダウンロードサイズ
-	private static List<string> loadedBundleNames = new List<string> ();
 
 	/// <summary>
 	/// The list is built once and reused, so any change to the name lists or the hash list must set
 	/// _requiredPdCache to null. On the first download it keeps packages already cached plus those
-	/// whose name contains a registered category. Later it keeps matching packages not yet recorded
-	/// as loaded. Matching is by substring.
+	/// whose name contains a registered category. Later it keeps matching packages that this
+	/// scene's ResourceManager has not loaded. Matching is by substring.
 	/// </summary>
 	private static List<PackageData> requiredPackageData {
 		get { 
@@ -148,7 +146,7 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 					}
 						
 					if (requiredBundleNames.Count(s => pd.name.Contains(s)) > 0 &&
-						loadedBundleNames.Count(s => pd.name.Contains(s)) == 0) {
+						!ResourceManager.instance.HasBundleData(Path.GetFileNameWithoutExtension(pd.name))) {
 						_requiredPdCache.Add(pd);
 					}
 				}
@@ -294,12 +292,6 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 
 		case STEP.WAIT_DOWNLOAD_START:
 			if (!_isWaitingStartDownload) {
-				// When everything is already cached and bundles are loaded, nothing needs
-				// fetching, so the machine finishes directly.
-				if (_isAllFilesCached && ResourceManager.instance.LoadedBundleCnt > 0) {
-					_step = STEP.END;
-					break;
-				}
 				_step = STEP.DOWNLOAD_FILE;
 			}
 			break;
@@ -554,15 +546,16 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 	private IEnumerator DownloadAssetBundleFile( PackageData pd )
 	{
 		bool isRetryData = false;
-		// The status starts as NEXT, so a package that is already cached counts as done without a
+		// The status starts as NEXT, so a package that is already loaded counts as done without a
 		// request.
 		_downloadStatus = DownloadState.NEXT;
 		
 		string name = pd.GetDownloadUrl ();
+		string category = Path.GetFileNameWithoutExtension( pd.name );
 		
 		var asi = pd;
 		
-		if( !asi.isVersionCached )
+		if( !ResourceManager.instance.HasBundleData( category ) )
 		{
 			// 制限サイズ以上ダウンロードしようとしたらダウンロードしないようにする
 			{
@@ -583,8 +576,8 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 			while( true )
 			{
 				bool isTimeout = false;
-				// Version and CRC come from the hash list; Unity reports a CRC mismatch as an
-				// error.
+				// Version and CRC come from the hash list; a cached version loads without a request,
+				// and Unity reports a CRC mismatch as an error.
 				using( WWW www = WWW.LoadFromCacheOrDownload( name, asi.version, asi.crc ) )
 				{
 					yield return StartCoroutine( ResponceCheckForTimeOutWWW( www, time, () => isTimeout = true	));	//ダウンロードタイムアウト時の処理
@@ -628,8 +621,7 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 						if( www.error == null )
 						{
 							AssetBundle wwwAssetBundle = www.assetBundle;
-							// Stored under the full download URL, not the package name.
-							ResourceManager.instance.SetLoadBundleData (name, wwwAssetBundle);
+							ResourceManager.instance.SetLoadBundleData (category, wwwAssetBundle);
 							
 							_downloadStatus = DownloadState.NEXT;
 						}
@@ -716,13 +708,6 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 		}
 		else
 		{
-			// Records finished names so that later runs skip them.
-			foreach (PackageData pd in requiredPackageData) {
-				if (!loadedBundleNames.Contains(pd.name)) {
-					loadedBundleNames.Add(pd.name);
-				}
-			}
-			
 			_isFinish = true;
 			_step = STEP.TUTORIAL_CHECK;
 		}

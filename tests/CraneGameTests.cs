@@ -63,6 +63,7 @@ namespace CraneGame.Tests
 				Holding(server, device, "2001", "4");
 				var output = device.Run(Resume + "tap btn_positive\nwait 1\n" + Play + "wait 3\ncollide prize_c0001_kokeshi(Clone) prize_hole\nshow\nwait 8");
 				Assert.Contains("lbl_prizecount [Text] \"1\"", Device.Shows(output)[0]);
+				Assert.Matches("(?s)SceneInitial.*bundle crane_default\\.\\d+: from cache.*bundle prize_test_prizes\\.\\d+: downloaded", output);
 				Assert.Contains("OnResult(GotAllPrize, 1)", output);
 				Assert.Contains("残り景品数:0", output);
 				Assert.DoesNotContain("連続プレイ確認", output);

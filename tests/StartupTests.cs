@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using Xunit;
 using static CraneGame.Tests.Steps;
@@ -51,6 +52,33 @@ namespace CraneGame.Tests
 				var shown = After(device.Run("tap title_btn_start\nwait 2\nshow"), "show");
 				Assert.DoesNotContain("content_register_main_new", shown);
 				Assert.DoesNotContain("content_title_main", shown);
+			}
+		}
+
+		[Fact]
+		public void BundlesDownloadOnceThenComeFromTheCacheAndAWrongCrcAsksToRetry()
+		{
+			using (var server = new Server())
+			using (var device = new Device(server))
+			{
+				var bundles = Path.Combine(device.Data, "cache", "bundles");
+				var first = device.Run("tap title_btn_start\nwait 1\nshow");
+				Assert.Matches("bundle sound\\.\\d+: downloaded", first);
+				Assert.Matches("bundle crane_default\\.\\d+: downloaded", first);
+				Assert.Contains("reg_btn_complete [Button]", After(first, "show"));
+				Assert.Equal(2, Directory.GetFiles(bundles).Length);
+
+				var second = device.Run("tap title_btn_start\nwait 1\nshow");
+				Assert.DoesNotContain(": downloaded", second);
+				Assert.Matches("bundle sound\\.\\d+: from cache", second);
+				Assert.Contains("reg_btn_complete [Button]", After(second, "show"));
+
+				server.Post("_control/bundle_crc", device.Id, ("wrong", "1"));
+				var wrong = device.Run("tap title_btn_settings\ntap btn_cache_clear\ntap btn_positive\ntap title_btn_start\nwait 1\nshow");
+				Assert.Contains("CRC Mismatch", wrong);
+				Assert.Contains("btn_one [Button] \"リトライ\"", After(wrong, "show"));
+				Assert.DoesNotContain("reg_btn_complete", wrong);
+				Assert.False(Directory.Exists(bundles) && Directory.GetFiles(bundles).Length > 0);
 			}
 		}
 

@@ -96,13 +96,7 @@ public static class Program
             lock (state.Lock)
                 return InfoApi.Contents(state, path);
         });
-        app.MapGet("/assets/{file}", (string file) => file switch
-        {
-            "version.txt" => Results.Text("1"),
-            "asset_bundle_hash_list.txt" => Results.Text(""),
-            "resource_path_list.txt" => Results.Text("{}"),
-            _ => Results.NotFound(),
-        });
+        AssetApi.Map(app, state);
         ToolsApi.Map(app, state);
         app.Run();
     }

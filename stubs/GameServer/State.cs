@@ -83,6 +83,7 @@ public class State
     public Dictionary<string, byte[]> Files = new();
     public Random Lottery = new(12345);
     public int ForcedStatus, ForcedCount;
+    public bool WrongCrc;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
 
     public static string D(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);

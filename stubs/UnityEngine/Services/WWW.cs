@@ -1,8 +1,10 @@
-// Stand-in for UnityEngine.WWW and WWWForm: real HTTP through HttpClient on a background task.
+// Stand-in for UnityEngine.WWW, WWWForm and Caching: real HTTP through HttpClient on a background task; a bundle from
+// LoadFromCacheOrDownload is kept by name and version under the data folder and prints `bundle NAME.VERSION: ...`.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.IO.Hashing;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -20,17 +22,20 @@ namespace UnityEngine
         Texture2D tex;
         AssetBundle bundle;
         readonly string bundleCacheFile;
+        readonly uint bundleCrc;
 
-        public WWW(string url) : this(url, null, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers, null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
+        public WWW(string url) : this(url, null, null, null, 0) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, form.headers, null, 0) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null, 0) { }
 
-        WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
+        WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile, uint crc)
         {
             this.url = url;
             bundleCacheFile = cacheFile;
+            bundleCrc = crc;
             if (cacheFile != null && File.Exists(cacheFile))
             {
+                Debug.Log("bundle " + Path.GetFileName(cacheFile) + ": from cache");
                 body = File.ReadAllBytes(cacheFile);
                 done = true;
                 return;
@@ -67,11 +72,15 @@ namespace UnityEngine
                     hs["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
                     headersIn = hs;
                     body = bytes;
+                    uint crc = Crc32.HashToUInt32(bytes);
                     if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                    // As Unity: data whose CRC differs from the one asked for is neither loaded nor cached.
+                    else if (bundleCrc != 0 && crc != bundleCrc) err = "CRC Mismatch. Provided " + bundleCrc + ", calculated " + crc + " from data. Will not load AssetBundle '" + url + "'";
                     else if (bundleCacheFile != null)
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(bundleCacheFile));
                         File.WriteAllBytes(bundleCacheFile, bytes);
+                        Debug.Log("bundle " + Path.GetFileName(bundleCacheFile) + ": downloaded, " + bytes.Length + " bytes");
                     }
                 }
             }
@@ -129,9 +138,10 @@ namespace UnityEngine
 
         public void Dispose() { }
 
-        /// Downloads a bundle once per (url, version) and keeps it under DataPath/cache/bundles.
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, null, Caching.FileFor(url, version)); }
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
+        /// Downloads a bundle once per (name, version) and keeps it under DataPath/cache/bundles; a crc other than 0 is
+        /// checked against the downloaded data.
+        public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0); }
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, null, null, Caching.FileFor(url, version), crc); }
 
         /// application/x-www-form-urlencoded with upper-case hex: unreserved kept, space as '+'.
         public static string EscapeURL(string s)
@@ -187,11 +197,10 @@ namespace UnityEngine
     public static class Caching
     {
         static string Dir { get { return Path.Combine(EngineHost.DataPath, "cache", "bundles"); } }
+        /// The bundle's file name without its extension and query, then the version: sound.3 for .../sound.unity3d.
         internal static string FileFor(string url, int version)
         {
-            var name = WWW.EscapeURL(url).Replace("%", "_");
-            if (name.Length > 120) name = name.Substring(name.Length - 120);
-            return Path.Combine(Dir, name + "." + version);
+            return Path.Combine(Dir, Path.GetFileNameWithoutExtension(url.Split('?')[0]) + "." + version);
         }
 
         public static bool ready { get { return true; } }
