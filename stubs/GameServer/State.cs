@@ -83,6 +83,7 @@ public class State
     public Dictionary<string, byte[]> Files = new();
     public Random Lottery = new(12345);
     public int ForcedStatus, ForcedCount;
+    public bool WrongCrc;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
 
     /// <summary>The server's clock: Japan time, in which its dates, seeds and day boundaries are kept.</summary>
