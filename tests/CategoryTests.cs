@@ -228,14 +228,19 @@ namespace CraneGame.Tests
 		public void CraneStatusRule()
 		{
 			// The engine's own thread: the plugin stand-ins do their per-frame work only from a thread outside the pool.
+			// The other players of the crane's room are in the rooms of the server's Photon stand-in.
 			Exception failure = null;
-			var thread = new Thread(() =>
+			using (var server = new Server())
 			{
-				try { CraneStatusRuleOnEngineThread(); }
-				catch (Exception e) { failure = e; }
-			});
-			thread.Start();
-			thread.Join();
+				Environment.SetEnvironmentVariable("CRANE_SERVER_URL", server.Url);
+				var thread = new Thread(() =>
+				{
+					try { CraneStatusRuleOnEngineThread(); }
+					catch (Exception e) { failure = e; }
+				});
+				thread.Start();
+				thread.Join();
+			}
 			if (failure != null)
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
 		}
@@ -266,12 +271,11 @@ namespace CraneGame.Tests
 			bool listed = false;
 			manager.TryUpdatePhotonRoomList(() => listed = true, cause => { });
 			for (int i = 0; i < 30 && !listed; i++)
-				EngineHost.RunFrame();
+				EngineHost.RunFor(0.05f);
 			Assert.True(listed);
 			Assert.Equal(SelectRoomNetworkManager.CraneStatus.Peeping, status(watched));
 			var second = PhotonStandIn.AddRemotePlayer("crane-904", "watcher2", new ExitGames.Client.Photon.Hashtable());
-			for (int i = 0; i < 5; i++)
-				EngineHost.RunFrame();
+			EngineHost.RunFor(0.3f);
 			Assert.Equal(SelectRoomNetworkManager.CraneStatus.Full, status(watched));
 			foreach (var p in new[] { owner, watcher, second })
 				PhotonStandIn.RemoveRemotePlayer(p);

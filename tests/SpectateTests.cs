@@ -122,40 +122,42 @@ namespace CraneGame.Tests
 				Assert.Contains("\"err_cd\":\"71\"", server.Post("api/user/save_crane_push", "push-list", ("crane_id", "2001")));
 				server.Post("api/user/cancel_crane_push", "push-list", ("crane_id", "1002"));
 				Assert.Contains("\"res_status\":0", server.Post("api/user/save_crane_push", "push-list", ("crane_id", "2001")));
-			}
 
-			// The watcher count includes this player: room_user_max 2 lets two in, a third watcher is sent away. The engine
-			// runs in this process on a thread of its own, as the plugin stand-ins expect of the engine's thread.
-			MainGameManager.ExitReason? reason = null;
-			bool fitted = false;
-			Exception failure = null;
-			var engine = new System.Threading.Thread(() =>
-			{
-				try
+				// The watcher count includes this player: room_user_max 2 lets two in, a third watcher is sent away. The engine
+				// runs in this process on a thread of its own, as the plugin stand-ins expect of the engine's thread; the other
+				// players are in the rooms of the server's Photon stand-in.
+				Environment.SetEnvironmentVariable("CRANE_SERVER_URL", server.Url);
+				MainGameManager.ExitReason? reason = null, full = null;
+				bool fitted = false;
+				Exception failure = null;
+				var engine = new System.Threading.Thread(() =>
 				{
-					var net = new GameObject("network", typeof(PhotonView), typeof(MainGameNetworkManager)).GetComponent<MainGameNetworkManager>();
-					PhotonStandIn.AddRemotePlayer("crane-9001", "1", new Hashtable { { "userID", 1 }, { "isActiveOwner", true } });
-					PhotonStandIn.AddRemotePlayer("crane-9001", "2", new Hashtable { { "userID", 2 }, { "isPeepingUser", true } });
-					net.StartPeepingCoroutine(3, 1, 9001, 2, r => reason = r, () => { });
-					for (int i = 0; i < 60; i++) EngineHost.RunFrame();
-					fitted = reason == null && PhotonNetwork.inRoom;
-					PhotonStandIn.AddRemotePlayer("crane-9002", "4", new Hashtable { { "userID", 4 }, { "isPeepingUser", true } });
-					PhotonStandIn.AddRemotePlayer("crane-9002", "5", new Hashtable { { "userID", 5 }, { "isPeepingUser", true } });
-					PhotonNetwork.LeaveRoom();
-					for (int i = 0; i < 10; i++) EngineHost.RunFrame();
-					net.StartPeepingCoroutine(3, 1, 9002, 2, r => reason = r, () => { });
-					for (int i = 0; i < 60 && reason == null; i++) EngineHost.RunFrame();
-				}
-				catch (Exception e)
-				{
-					failure = e;
-				}
-			});
-			engine.Start();
-			engine.Join();
-			Assert.Null(failure);
-			Assert.True(fitted);
-			Assert.Equal(MainGameManager.ExitReason.PeepingMaxReached, reason);
+					try
+					{
+						var net = new GameObject("network", typeof(PhotonView), typeof(MainGameNetworkManager)).GetComponent<MainGameNetworkManager>();
+						PhotonStandIn.AddRemotePlayer("crane-9001", "1", new Hashtable { { "userID", 1 }, { "isActiveOwner", true } });
+						PhotonStandIn.AddRemotePlayer("crane-9001", "2", new Hashtable { { "userID", 2 }, { "isPeepingUser", true } });
+						net.StartPeepingCoroutine(3, 1, 9001, 2, r => reason = r, () => { });
+						EngineHost.RunFor(1f);
+						fitted = reason == null && PhotonNetwork.inRoom;
+						PhotonStandIn.AddRemotePlayer("crane-9002", "4", new Hashtable { { "userID", 4 }, { "isPeepingUser", true } });
+						PhotonStandIn.AddRemotePlayer("crane-9002", "5", new Hashtable { { "userID", 5 }, { "isPeepingUser", true } });
+						PhotonNetwork.LeaveRoom();
+						for (int i = 0; i < 10; i++) EngineHost.RunFrame();
+						net.StartPeepingCoroutine(3, 1, 9002, 2, r => full = r, () => { });
+						for (int i = 0; i < 60 && full == null; i++) EngineHost.RunFor(0.05f);
+					}
+					catch (Exception e)
+					{
+						failure = e;
+					}
+				});
+				engine.Start();
+				engine.Join();
+				Assert.Null(failure);
+				Assert.True(fitted);
+				Assert.Equal(MainGameManager.ExitReason.PeepingMaxReached, full);
+			}
 		}
 	}
 }

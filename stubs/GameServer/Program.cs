@@ -104,6 +104,7 @@ public static class Program
             _ => Results.NotFound(),
         });
         ToolsApi.Map(app, state);
+        PhotonApi.Map(app);
         app.Run();
     }
 

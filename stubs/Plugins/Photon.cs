@@ -1,9 +1,14 @@
-// Stand-in for Photon PUN 1.x classic: an in-process Photon server (rooms of this process only), callbacks sent by name on later frames.
+// Stand-in for Photon PUN 1.x classic: rooms, properties, the room list and RPCs live on the Photon server of the stand-in game
+// server (its /photon/ endpoints, at CRANE_SERVER_URL), shared by every player on it; callbacks sent by name on later frames.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text.Json;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using UnityEngine;
 
@@ -126,6 +131,8 @@ public class RoomOptions
 public class PhotonPlayer
 {
 	internal Room room;
+	/// <summary>The client id of a player that a test hook put on the server.</summary>
+	internal string client;
 
 	internal PhotonPlayer(bool isLocal, int id, string userId)
 	{
@@ -150,10 +157,14 @@ public class PhotonPlayer
 		{
 			return;
 		}
-		if (room != null && room == PhotonNetwork.room)
+		if ((room != null && room == PhotonNetwork.room) || (IsLocal && PhotonNetwork.connectionStateDetailed == ClientState.Joining))
 		{
 			var changed = PhotonNetwork.Copy(propertiesToSet);
-			PhotonNetwork.Send("OnPhotonPlayerPropertiesChanged", new object[] { this, changed });
+			PhotonNetwork.Call("set", null, "actor", IsLocal ? "me" : ID.ToString(), "props", PhotonNetwork.Encode(changed));
+			if (room != null)
+			{
+				PhotonNetwork.Send("OnPhotonPlayerPropertiesChanged", new object[] { this, changed });
+			}
 		}
 	}
 
@@ -180,60 +191,37 @@ public class RoomInfo
 	public bool IsVisible { get; protected set; }
 	public Hashtable CustomProperties { get; protected set; }
 
-	internal static RoomInfo ListEntry(Room room)
+	internal static RoomInfo ListEntry(JsonElement room)
 	{
-		var info = new RoomInfo { Name = room.Name, playerCount = room.PlayerCount, MaxPlayers = room.MaxPlayers, IsOpen = room.IsOpen, IsVisible = room.IsVisible };
-		foreach (var key in room.lobbyKeys)
+		return new RoomInfo
 		{
-			if (room.CustomProperties.ContainsKey(key))
-			{
-				info.CustomProperties[key] = room.CustomProperties[key];
-			}
-		}
-		return info;
+			Name = room.GetProperty("name").GetString(), playerCount = room.GetProperty("count").GetInt32(), MaxPlayers = room.GetProperty("max").GetByte(),
+			IsOpen = room.GetProperty("open").GetBoolean(), IsVisible = true, CustomProperties = PhotonNetwork.Decode(room.GetProperty("props")),
+		};
 	}
 }
 
+/// <summary>This client's copy of the room it is in, as the server's join answer and later events tell it.</summary>
 public class Room : RoomInfo
 {
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-	internal string[] lobbyKeys = new string[0];
 	internal int masterClientId;
-	internal int nextActor = 1;
 
-	internal Room(string roomName, RoomOptions options)
+	internal Room(string roomName, JsonElement joined)
 	{
-		options = options ?? new RoomOptions();
 		Name = roomName;
-		MaxPlayers = options.MaxPlayers;
-		IsOpen = options.IsOpen;
-		IsVisible = options.IsVisible;
-		lobbyKeys = options.CustomRoomPropertiesForLobby ?? new string[0];
-		PhotonNetwork.Merge(CustomProperties, options.CustomRoomProperties, null);
+		MaxPlayers = joined.GetProperty("max").GetByte();
+		IsOpen = joined.GetProperty("open").GetBoolean();
+		IsVisible = joined.GetProperty("visible").GetBoolean();
+		CustomProperties = PhotonNetwork.Decode(joined.GetProperty("props"));
+		masterClientId = joined.GetProperty("master").GetInt32();
+		foreach (var p in joined.GetProperty("players").EnumerateArray())
+		{
+			players.Add(PhotonNetwork.Remote(p, this));
+		}
 	}
 
 	public override int PlayerCount { get { return players.Count; } }
-
-	internal void Add(PhotonPlayer player)
-	{
-		player.ID = nextActor++;
-		player.room = this;
-		players.Add(player);
-		if (players.Count == 1)
-		{
-			masterClientId = player.ID;
-		}
-	}
-
-	internal void Remove(PhotonPlayer player)
-	{
-		players.Remove(player);
-		player.room = null;
-		if (player.ID == masterClientId)
-		{
-			masterClientId = players.Count > 0 ? players.Min(p => p.ID) : 0;
-		}
-	}
 
 	public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
 	{
@@ -241,9 +229,9 @@ public class Room : RoomInfo
 		{
 			return;
 		}
-		PhotonNetwork.RoomListChanged();
 		if (this == PhotonNetwork.room)
 		{
+			PhotonNetwork.Call("set", null, "actor", "0", "props", PhotonNetwork.Encode(propertiesToSet));
 			PhotonNetwork.Send("OnPhotonCustomRoomPropertiesChanged", PhotonNetwork.Copy(propertiesToSet));
 		}
 	}
@@ -251,16 +239,19 @@ public class Room : RoomInfo
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {
-	static int lastViewId;
 	int id;
 
+	/// <summary>The lowest id no live view holds, so the same scene numbers its views alike in every player, as the editor numbers scene views.</summary>
 	public int viewID
 	{
 		get
 		{
 			if (id == 0)
 			{
-				id = ++lastViewId;
+				var taken = UnityEngine.Object.FindObjectsOfType(typeof(PhotonView)).Select(v => ((PhotonView)v).id).ToList();
+				for (id = 1; taken.Contains(id); id++)
+				{
+				}
 			}
 			return id;
 		}
@@ -299,8 +290,8 @@ public static class PhotonNetwork
 {
 	static ClientState state = ClientState.PeerCreated;
 	static Room currentRoom;
-	static bool roomListDirty;
-	static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+	static RoomInfo[] roomList = new RoomInfo[0];
+	static string roomListJson;
 	static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, SystemInfo.deviceUniqueIdentifier);
 
 	/// <summary>As in PUN: after connecting (or leaving a room) the lobby is joined by itself.</summary>
@@ -353,6 +344,7 @@ public static class PhotonNetwork
 	public static PhotonPlayer[] playerList { get { return inRoom ? currentRoom.players.ToArray() : new[] { localPlayer }; } }
 	public static PhotonPlayer[] otherPlayers { get { return inRoom ? currentRoom.players.Where(p => p != localPlayer).ToArray() : new PhotonPlayer[0]; } }
 
+	/// <summary>Reaches the server on a later frame: OnConnectedToPhoton and the master server (and the lobby), or OnFailedToConnectToPhoton.</summary>
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		if (state != ClientState.PeerCreated && state != ClientState.Disconnected)
@@ -361,7 +353,7 @@ public static class PhotonNetwork
 			return false;
 		}
 		state = ClientState.ConnectingToMasterserver;
-		PluginRunner.Post(() =>
+		Call("poll", answer =>
 		{
 			if (state != ClientState.ConnectingToMasterserver)
 			{
@@ -369,6 +361,13 @@ public static class PhotonNetwork
 			}
 			Broadcast("OnConnectedToPhoton", null);
 			ToMaster();
+		}, () =>
+		{
+			if (state == ClientState.ConnectingToMasterserver)
+			{
+				state = ClientState.Disconnected;
+				Broadcast("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
+			}
 		});
 		return true;
 	}
@@ -405,24 +404,14 @@ public static class PhotonNetwork
 			Debug.LogWarning("JoinLobby() failed: not on the master server (" + state + ")");
 			return false;
 		}
-		PluginRunner.Post(() =>
-		{
-			if (state == ClientState.ConnectedToMaster)
-			{
-				EnterLobby();
-			}
-		});
+		EnterLobby();
 		return true;
 	}
 
-	/// <summary>The rooms listed in the lobby (visible ones), as they stand now; empty outside the lobby.</summary>
+	/// <summary>The rooms listed in the lobby (visible ones), as the server last told them; empty outside the lobby.</summary>
 	public static RoomInfo[] GetRoomList()
 	{
-		if (!insideLobby)
-		{
-			return new RoomInfo[0];
-		}
-		return rooms.Values.Where(r => r.IsVisible).Select(RoomInfo.ListEntry).ToArray();
+		return insideLobby ? roomList : new RoomInfo[0];
 	}
 
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -469,8 +458,9 @@ public static class PhotonNetwork
 	}
 
 	/// <summary>
-	/// Runs the [PunRPC] method on the view's GameObject for the players of this process: the one
-	/// local player receives All (and MasterClient when it is the master); Others reach nobody.
+	/// Runs the [PunRPC] method on the view's GameObject: here at once for All (and MasterClient when this
+	/// player is the master), and through the server, on the view of the same id, for the room's other players
+	/// (or the master).
 	/// </summary>
 	public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters)
 	{
@@ -483,14 +473,20 @@ public static class PhotonNetwork
 		{
 			return;
 		}
+		parameters = parameters ?? new object[0];
 		bool local = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer
 			|| target == PhotonTargets.AllBufferedViaServer || (target == PhotonTargets.MasterClient && isMasterClient);
+		if (target != PhotonTargets.MasterClient || !isMasterClient)
+		{
+			Call("rpc", null, "view", view.viewID.ToString(), "method", methodName, "to", target == PhotonTargets.MasterClient ? "master" : "others",
+				"args", JsonSerializer.Serialize(parameters.Select(Encode).ToArray()));
+		}
 		if (!local)
 		{
 			return;
 		}
 		var info = new PhotonMessageInfo { sender = localPlayer, photonView = view };
-		Action deliver = () => DeliverRpc(view, methodName, parameters ?? new object[0], info);
+		Action deliver = () => DeliverRpc(view, methodName, parameters, info);
 		if (target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer)
 		{
 			PluginRunner.Post(deliver);
@@ -526,8 +522,6 @@ public static class PhotonNetwork
 		}
 	}
 
-	// ---- the in-process server ----
-
 	static void ToMaster()
 	{
 		state = ClientState.ConnectedToMaster;
@@ -541,12 +535,19 @@ public static class PhotonNetwork
 		}
 	}
 
+	/// <summary>Joins the lobby once the server has told the room list.</summary>
 	static void EnterLobby()
 	{
-		state = ClientState.JoinedLobby;
-		roomListDirty = false;
-		Broadcast("OnJoinedLobby", null);
-		Broadcast("OnReceivedRoomListUpdate", null);
+		Call("poll", answer =>
+		{
+			if (state != ClientState.ConnectedToMaster)
+			{
+				return;
+			}
+			state = ClientState.JoinedLobby;
+			Broadcast("OnJoinedLobby", null);
+			Broadcast("OnReceivedRoomListUpdate", null);
+		});
 	}
 
 	static bool StartJoin(string what, string roomName, RoomOptions options, bool join, bool create)
@@ -558,61 +559,35 @@ public static class PhotonNetwork
 		}
 		var before = state;
 		state = ClientState.Joining;
-		PluginRunner.Post(() =>
+		options = options ?? new RoomOptions();
+		Call("join", answer =>
 		{
 			if (state != ClientState.Joining)
 			{
 				return;
 			}
-			Room target;
-			rooms.TryGetValue(roomName, out target);
-			short code = 0;
-			string message = null;
-			if (target == null && !create)
-			{
-				code = 32758;
-				message = "Game does not exist";
-			}
-			else if (target != null && !join)
-			{
-				code = 32766;
-				message = "A game with the specified id already exist.";
-			}
-			else if (target != null && !target.IsOpen)
-			{
-				code = 32764;
-				message = "Game closed";
-			}
-			else if (target != null && target.MaxPlayers > 0 && target.PlayerCount >= target.MaxPlayers)
-			{
-				code = 32765;
-				message = "Game full";
-			}
-			if (message != null)
+			JsonElement code;
+			if (answer.TryGetProperty("code", out code))
 			{
 				state = before;
-				Broadcast(join ? "OnPhotonJoinRoomFailed" : "OnPhotonCreateRoomFailed", new object[] { code, message });
+				Broadcast(join ? "OnPhotonJoinRoomFailed" : "OnPhotonCreateRoomFailed", new object[] { (short)code.GetInt32(), answer.GetProperty("message").GetString() });
 				return;
 			}
-			bool created = target == null;
-			if (created)
-			{
-				target = rooms[roomName] = new Room(roomName, options);
-			}
-			target.Add(localPlayer);
-			currentRoom = target;
+			localPlayer.ID = answer.GetProperty("actor").GetInt32();
+			currentRoom = new Room(roomName, answer);
 			state = ClientState.Joined;
-			RoomListChanged();
-			if (created)
+			if (answer.GetProperty("created").GetBoolean())
 			{
 				Broadcast("OnCreatedRoom", null);
 			}
 			Broadcast("OnJoinedRoom", null);
-		});
+		}, "room", roomName, "join", join ? "1" : "0", "create", create ? "1" : "0", "max", options.MaxPlayers.ToString(), "open", options.IsOpen ? "1" : "0",
+			"visible", options.IsVisible ? "1" : "0", "lobby", string.Join(",", options.CustomRoomPropertiesForLobby ?? new string[0]),
+			"props", Encode(options.CustomRoomProperties), "me", Encode(localPlayer.CustomProperties), "user", localPlayer.UserId);
 		return true;
 	}
 
-	/// <summary>Takes the local player out of its room; the room goes when empty.</summary>
+	/// <summary>Takes the local player out of its room, here and on the server.</summary>
 	static void LeaveCurrentRoom()
 	{
 		var r = currentRoom;
@@ -621,30 +596,9 @@ public static class PhotonNetwork
 		{
 			return;
 		}
-		r.Remove(localPlayer);
+		localPlayer.room = null;
 		localPlayer.ID = -1;
-		if (r.PlayerCount == 0)
-		{
-			rooms.Remove(r.Name);
-		}
-		RoomListChanged();
-	}
-
-	internal static void RoomListChanged()
-	{
-		if (roomListDirty)
-		{
-			return;
-		}
-		roomListDirty = true;
-		PluginRunner.Post(() =>
-		{
-			if (roomListDirty && insideLobby)
-			{
-				Broadcast("OnReceivedRoomListUpdate", null);
-			}
-			roomListDirty = false;
-		});
+		Call("leave", null);
 	}
 
 	internal static bool Merge(Hashtable target, Hashtable values, Hashtable expected)
@@ -730,43 +684,242 @@ public static class PhotonNetwork
 		}
 	}
 
+	// ---- the server: calls go out in order from one worker thread, answers come back on the engine's thread ----
+
+	static readonly string clientId = Guid.NewGuid().ToString("N");
+	static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
+	static readonly BlockingCollection<KeyValuePair<string[], Action<JsonElement>>> outbox = new BlockingCollection<KeyValuePair<string[], Action<JsonElement>>>();
+	static readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action>();
+	static System.Threading.Thread worker;
+
+	/// <summary>
+	/// Posts op with the fields (name, value, ...) to the server; on a later frame the events and room list of the answer
+	/// are applied, then onAnswer runs. A server that cannot be reached fails a connect (onFailed) or drops the connection.
+	/// </summary>
+	internal static void Call(string op, Action<JsonElement> onAnswer, params string[] fields)
+	{
+		Call(op, onAnswer, () => Drop(DisconnectCause.DisconnectByServerTimeout), fields);
+	}
+
+	static void Call(string op, Action<JsonElement> onAnswer, Action onFailed, params string[] fields)
+	{
+		PluginRunner.Ensure();
+		if (worker == null)
+		{
+			PluginRunner.Tick += () =>
+			{
+				Action received;
+				while (inbox.TryDequeue(out received))
+				{
+					received();
+				}
+			};
+			worker = new System.Threading.Thread(Work) { IsBackground = true, Name = "Photon" };
+			worker.Start();
+		}
+		outbox.Add(new KeyValuePair<string[], Action<JsonElement>>(new[] { op }.Concat(fields).ToArray(), answer =>
+		{
+			if (answer.ValueKind != JsonValueKind.Object)
+			{
+				onFailed();
+				return;
+			}
+			Receive(answer);
+			if (onAnswer != null)
+			{
+				onAnswer(answer);
+			}
+		}));
+	}
+
+	/// <summary>Sends what is queued; with nothing to send for 50 ms, asks for the events while connected.</summary>
+	static void Work()
+	{
+		while (true)
+		{
+			KeyValuePair<string[], Action<JsonElement>> call;
+			if (!outbox.TryTake(out call, 50))
+			{
+				if (!connected)
+				{
+					continue;
+				}
+				call = new KeyValuePair<string[], Action<JsonElement>>(new[] { "poll" }, answer =>
+				{
+					if (answer.ValueKind == JsonValueKind.Object)
+					{
+						Receive(answer);
+					}
+				});
+			}
+			var answered = Post(clientId, call.Key);
+			inbox.Enqueue(() => call.Value(answered));
+		}
+	}
+
+	/// <summary>The answer of /photon/op (fields: op, then name, value, ...), or an undefined element when the server cannot be reached.</summary>
+	static JsonElement Post(string client, string[] fields)
+	{
+		var url = Environment.GetEnvironmentVariable("CRANE_SERVER_URL");
+		url = (string.IsNullOrEmpty(url) ? "http://127.0.0.1:8080" : url.TrimEnd('/')) + "/photon/" + fields[0];
+		var form = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("client", client) };
+		for (int i = 1; i + 1 < fields.Length; i += 2)
+		{
+			form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
+		}
+		try
+		{
+			var response = http.PostAsync(url, new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
+			return JsonDocument.Parse(response.Content.ReadAsStringAsync().Result).RootElement;
+		}
+		catch (Exception)
+		{
+			return default(JsonElement);
+		}
+	}
+
+	/// <summary>Takes in the room list and, for the room this player is in, the other players' joins, leaves, properties and RPCs.</summary>
+	static void Receive(JsonElement answer)
+	{
+		var list = answer.GetProperty("rooms");
+		if (list.GetRawText() != roomListJson)
+		{
+			roomListJson = list.GetRawText();
+			roomList = list.EnumerateArray().Select(RoomInfo.ListEntry).ToArray();
+			if (insideLobby)
+			{
+				Broadcast("OnReceivedRoomListUpdate", null);
+			}
+		}
+		foreach (var e in answer.GetProperty("events").EnumerateArray())
+		{
+			if (!inRoom || e.GetProperty("room").GetString() != currentRoom.Name)
+			{
+				continue;
+			}
+			int actor = e.GetProperty("actor").GetInt32();
+			var who = currentRoom.players.FirstOrDefault(p => p.ID == actor);
+			switch (e.GetProperty("kind").GetString())
+			{
+				case "join":
+					who = Remote(e, currentRoom);
+					currentRoom.players.Add(who);
+					Broadcast("OnPhotonPlayerConnected", who);
+					break;
+				case "leave":
+					currentRoom.players.Remove(who);
+					currentRoom.masterClientId = e.GetProperty("master").GetInt32();
+					if (who != null)
+					{
+						who.room = null;
+						Broadcast("OnPhotonPlayerDisconnected", who);
+					}
+					break;
+				case "props":
+					var changed = Decode(e.GetProperty("props"));
+					if (actor == 0)
+					{
+						Merge(currentRoom.CustomProperties, changed, null);
+						Broadcast("OnPhotonCustomRoomPropertiesChanged", changed);
+					}
+					else if (who != null)
+					{
+						Merge(who.CustomProperties, changed, null);
+						Broadcast("OnPhotonPlayerPropertiesChanged", new object[] { who, changed });
+					}
+					break;
+				case "rpc":
+					int viewId = e.GetProperty("view").GetInt32();
+					var view = UnityEngine.Object.FindObjectsOfType(typeof(PhotonView)).Cast<PhotonView>().FirstOrDefault(v => v.viewID == viewId);
+					var args = e.GetProperty("args").EnumerateArray().Select(a => Decode(a.GetString())).ToArray();
+					DeliverRpc(view, e.GetProperty("method").GetString(), args, new PhotonMessageInfo { sender = who, photonView = view });
+					break;
+			}
+		}
+	}
+
+	/// <summary>A player of the room as the server tells it (the local player when the actor is ours).</summary>
+	internal static PhotonPlayer Remote(JsonElement p, Room r)
+	{
+		int actor = p.GetProperty("actor").GetInt32();
+		var player = actor == localPlayer.ID ? localPlayer : new PhotonPlayer(false, actor, p.GetProperty("user").GetString());
+		if (player != localPlayer)
+		{
+			Merge(player.CustomProperties, Decode(p.GetProperty("props")), null);
+		}
+		player.room = r;
+		return player;
+	}
+
+	// Values travel as a type letter and text: n(ull), b(ool), i(nt), l(ong), f(loat), d(ouble), s(tring), y (bytes, base64), v (Vector3).
+
+	internal static string Encode(Hashtable values)
+	{
+		return JsonSerializer.Serialize((values ?? new Hashtable()).ToDictionary(e => e.Key.ToString(), e => Encode(e.Value)));
+	}
+
+	static string Encode(object v)
+	{
+		var c = CultureInfo.InvariantCulture;
+		if (v is Vector3)
+		{
+			var p = (Vector3)v;
+			return "v" + string.Join(",", new[] { p.x, p.y, p.z }.Select(x => x.ToString("R", c)));
+		}
+		return v == null ? "n" : v is bool ? ((bool)v ? "b1" : "b0") : v is int ? "i" + ((int)v).ToString(c) : v is long ? "l" + ((long)v).ToString(c)
+			: v is float ? "f" + ((float)v).ToString("R", c) : v is double ? "d" + ((double)v).ToString("R", c) : v is string ? "s" + v
+			: v is byte[] ? "y" + Convert.ToBase64String((byte[])v) : Fail(v);
+	}
+
+	static string Fail(object v)
+	{
+		throw new ArgumentException("the Photon stand-in cannot send a " + v.GetType().Name);
+	}
+
+	internal static Hashtable Decode(JsonElement values)
+	{
+		var table = new Hashtable();
+		foreach (var p in values.EnumerateObject())
+		{
+			table[p.Name] = Decode(p.Value.GetString());
+		}
+		return table;
+	}
+
+	static object Decode(string s)
+	{
+		var c = CultureInfo.InvariantCulture;
+		var t = s.Substring(1);
+		switch (s[0])
+		{
+			case 'b': return t == "1";
+			case 'i': return int.Parse(t, c);
+			case 'l': return long.Parse(t, c);
+			case 'f': return float.Parse(t, c);
+			case 'd': return double.Parse(t, c);
+			case 's': return t;
+			case 'y': return Convert.FromBase64String(t);
+			case 'v':
+				var p = t.Split(',').Select(x => float.Parse(x, c)).ToArray();
+				return new Vector3(p[0], p[1], p[2]);
+		}
+		return null;
+	}
+
 	// ---- test hooks of the stand-in ----
 
 	internal static PhotonPlayer AddRemote(string roomName, string userId, Hashtable props)
 	{
-		Room r;
-		if (!rooms.TryGetValue(roomName, out r))
-		{
-			r = rooms[roomName] = new Room(roomName, null);
-		}
-		var remote = new PhotonPlayer(false, 0, userId);
+		var client = Guid.NewGuid().ToString("N");
+		var answer = Post(client, new[] { "join", "room", roomName, "join", "1", "create", "1", "open", "1", "visible", "1", "props", "{}", "me", Encode(props), "user", userId });
+		var remote = new PhotonPlayer(false, answer.GetProperty("actor").GetInt32(), userId) { client = client };
 		Merge(remote.CustomProperties, props, null);
-		r.Add(remote);
-		RoomListChanged();
-		if (r == room)
-		{
-			Send("OnPhotonPlayerConnected", remote);
-		}
 		return remote;
 	}
 
 	internal static void RemoveRemote(PhotonPlayer remote)
 	{
-		var r = remote.room;
-		if (r == null)
-		{
-			return;
-		}
-		r.Remove(remote);
-		if (r.PlayerCount == 0)
-		{
-			rooms.Remove(r.Name);
-		}
-		RoomListChanged();
-		if (r == room)
-		{
-			Send("OnPhotonPlayerDisconnected", remote);
-		}
+		Post(remote.client, new[] { "leave" });
 	}
 
 	internal static void Drop(DisconnectCause cause)
@@ -785,10 +938,10 @@ public static class PhotonNetwork
 	}
 }
 
-/// <summary>Hooks of the stand-in (not PUN API) for tests: other players of the in-process server.</summary>
+/// <summary>Hooks of the stand-in (not PUN API) for tests: other players on the server, each its own client there.</summary>
 public static class PhotonStandIn
 {
-	/// <summary>Puts a simulated remote player in the room (made if missing); the local player, if inside, gets OnPhotonPlayerConnected.</summary>
+	/// <summary>Puts another player in the room on the server (made if missing); the local player, if inside, gets OnPhotonPlayerConnected.</summary>
 	public static PhotonPlayer AddRemotePlayer(string roomName, string userId, Hashtable props)
 	{
 		return PhotonNetwork.AddRemote(roomName, userId, props);
