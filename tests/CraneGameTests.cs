@@ -13,7 +13,7 @@ namespace CraneGame.Tests
 		const string ToRooms = "tap title_btn_start\nwait 3\ntap btn_game\nwait 2\ntap _other_list/BannerTemplate(Clone)/btn_banner#1\nwait 2\n" +
 			"tap btn_banner#1\nwait 2\ntap btn_next\nwait 2\ntap btn_start\nwait 3\n";
 		/// <summary>Side, forward and catch held one second each; the claw then closes, returns and drops.</summary>
-		const string Play = "press btn_ctr_side\nwait 1\nrelease btn_ctr_side\npress btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\n" +
+		internal const string Play = "press btn_ctr_side\nwait 1\nrelease btn_ctr_side\npress btn_ctr_foward\nwait 1\nrelease btn_ctr_foward\nwait 1\n" +
 			"press btn_ctr_catch\nwait 1\nrelease btn_ctr_catch\n";
 
 		/// <summary>A ready user who holds an open play on the crane, charged as the server charges each start.</summary>

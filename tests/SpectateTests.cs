@@ -37,19 +37,21 @@ namespace CraneGame.Tests
 		{
 			using (var server = new Server())
 			using (var device = new Device(server))
+			using (var other = new Device(server))
 			{
-				Ready(server, "other-player");
-				server.Post("api/crane/play_start", "other-player", ("crane_id", "3011"), ("prize_id", "1"));
+				Ready(server, other.Id);
+				server.Post("api/crane/play_start", other.Id, ("crane_id", "3011"), ("prize_id", "1"));
 				string me = Ready(server, device.Id);
-				// The other user's play ends while this one watches; the watcher's 15 s poll of crane/get_player sees it.
-				var end = Task.Run(() =>
-				{
-					Task.Delay(55000).Wait();
-					server.Post("api/crane/play_end", "other-player", ("crane_id", "3011"));
-				});
-				var output = device.Run(ToRooms + "tap btn_filter_observe\nwait 1\nshow\ntap btn_select\nwait 6\nshow\ntap btn_positive\nwait 3\nshow\nwait 40\nshow\n" +
-					"tap btn_positive\nwait 1\nshow\ntap btn_positive\nwait 2");
-				end.Wait();
+				// The other user, in a player of its own, resumes its play once this one watches, sends a stamp, plays and
+				// ends; the watcher shows what that player sent, and is offered the crane once it has gone.
+				var owner = Task.Run(() => other.Run("wait 36\n" + Resume + "tap btn_positive\nwait 2\ndrag stump_2 0 468\nwait 10\nshow\n" + CraneGameTests.Play +
+					"wait 9\ntap btn_negative\nwait 1\ntap btn_negative\nwait 4"));
+				var output = device.Run(ToRooms + "tap btn_filter_observe\nwait 1\nshow\ntap btn_select\nwait 6\nshow\ntap btn_positive\nwait 3\nshow\n" +
+					"wait 12\ndrag stump_1 120 468\nwait 6\nshow\nwait 35\nshow\ntap btn_positive\nwait 1\nshow\ntap btn_positive\nwait 2");
+				// Each player's stamp panel holds the other's stamp, and the owner counts the watcher in its room.
+				var played = After(owner.Result, "show");
+				Assert.Contains("lbl_text [Text] \"ナイス！\"", played);
+				Assert.Contains("lbl_peeping_count [Text] \"のぞき見中 1/5\"", played);
 				var shows = Device.Shows(output);
 				// The room list's "のぞき見OK" filter keeps only the cranes in the Peeping state.
 				Assert.Contains("lbl_value [Text] \"1台\"", shows[0]);
@@ -59,8 +61,9 @@ namespace CraneGame.Tests
 				Assert.Contains("lbl_peeping_count [Text] \"のぞき見中 1/5\"", shows[1]);
 				Assert.Contains("lbl_peeping_info [Text] \"台番号N-01はプレイ中です\"", shows[1]);
 				Assert.Contains("lbl_peeping_back [Text] \"のぞき見中\"", shows[1]);
-				Assert.Contains("lbl_message [Text] \"台が空きました。プレイしますか？\"", shows[2]);
-				Assert.Contains("lbl_message [Text] \"100Pt使用してプレイしますか？\"", shows[3]);
+				Assert.Contains("lbl_text [Text] \"おしい！\"", shows[2]);
+				Assert.Contains("lbl_message [Text] \"台が空きました。プレイしますか？\"", shows[3]);
+				Assert.Contains("lbl_message [Text] \"100Pt使用してプレイしますか？\"", shows[4]);
 				Assert.Contains("\"player_user_id\":\"" + me + "\"", server.Post("api/crane/get_player", device.Id, ("crane_id", "3011")));
 			}
 		}
