@@ -37,19 +37,21 @@ namespace CraneGame.Tests
 		{
 			using (var server = new Server())
 			using (var device = new Device(server))
+			using (var other = new Device(server))
 			{
-				Ready(server, "other-player");
-				server.Post("api/crane/play_start", "other-player", ("crane_id", "3011"), ("prize_id", "1"));
+				Ready(server, other.Id);
+				server.Post("api/crane/play_start", other.Id, ("crane_id", "3011"), ("prize_id", "1"));
 				string me = Ready(server, device.Id);
-				// The other user's play ends while this one watches; the watcher's 15 s poll of crane/get_player sees it.
-				var end = Task.Run(() =>
-				{
-					Task.Delay(55000).Wait();
-					server.Post("api/crane/play_end", "other-player", ("crane_id", "3011"));
-				});
-				var output = device.Run(ToRooms + "tap btn_filter_observe\nwait 1\nshow\ntap btn_select\nwait 6\nshow\ntap btn_positive\nwait 3\nshow\nwait 40\nshow\n" +
-					"tap btn_positive\nwait 1\nshow\ntap btn_positive\nwait 2");
-				end.Wait();
+				// The other user, in a player of its own, resumes its play once this one watches, sends a stamp, plays and
+				// ends; the watcher shows what that player sent, and is offered the crane once it has gone.
+				var owner = Task.Run(() => other.Run("wait 36\n" + Resume + "tap btn_positive\nwait 2\ndrag stump_2 0 468\nwait 10\nshow\n" + CraneGameTests.Play +
+					"wait 9\ntap btn_negative\nwait 1\ntap btn_negative\nwait 4"));
+				var output = device.Run(ToRooms + "tap btn_filter_observe\nwait 1\nshow\ntap btn_select\nwait 6\nshow\ntap btn_positive\nwait 3\nshow\n" +
+					"wait 12\ndrag stump_1 120 468\nwait 6\nshow\nwait 35\nshow\ntap btn_positive\nwait 1\nshow\ntap btn_positive\nwait 2");
+				// Each player's stamp panel holds the other's stamp, and the owner counts the watcher in its room.
+				var played = After(owner.Result, "show");
+				Assert.Contains("lbl_text [Text] \"ナイス！\"", played);
+				Assert.Contains("lbl_peeping_count [Text] \"のぞき見中 1/5\"", played);
 				var shows = Device.Shows(output);
 				// The room list's "のぞき見OK" filter keeps only the cranes in the Peeping state.
 				Assert.Contains("lbl_value [Text] \"1台\"", shows[0]);
@@ -59,8 +61,9 @@ namespace CraneGame.Tests
 				Assert.Contains("lbl_peeping_count [Text] \"のぞき見中 1/5\"", shows[1]);
 				Assert.Contains("lbl_peeping_info [Text] \"台番号N-01はプレイ中です\"", shows[1]);
 				Assert.Contains("lbl_peeping_back [Text] \"のぞき見中\"", shows[1]);
-				Assert.Contains("lbl_message [Text] \"台が空きました。プレイしますか？\"", shows[2]);
-				Assert.Contains("lbl_message [Text] \"100Pt使用してプレイしますか？\"", shows[3]);
+				Assert.Contains("lbl_text [Text] \"おしい！\"", shows[2]);
+				Assert.Contains("lbl_message [Text] \"台が空きました。プレイしますか？\"", shows[3]);
+				Assert.Contains("lbl_message [Text] \"100Pt使用してプレイしますか？\"", shows[4]);
 				Assert.Contains("\"player_user_id\":\"" + me + "\"", server.Post("api/crane/get_player", device.Id, ("crane_id", "3011")));
 			}
 		}
@@ -122,40 +125,42 @@ namespace CraneGame.Tests
 				Assert.Contains("\"err_cd\":\"71\"", server.Post("api/user/save_crane_push", "push-list", ("crane_id", "2001")));
 				server.Post("api/user/cancel_crane_push", "push-list", ("crane_id", "1002"));
 				Assert.Contains("\"res_status\":0", server.Post("api/user/save_crane_push", "push-list", ("crane_id", "2001")));
-			}
 
-			// The watcher count includes this player: room_user_max 2 lets two in, a third watcher is sent away. The engine
-			// runs in this process on a thread of its own, as the plugin stand-ins expect of the engine's thread.
-			MainGameManager.ExitReason? reason = null;
-			bool fitted = false;
-			Exception failure = null;
-			var engine = new System.Threading.Thread(() =>
-			{
-				try
+				// The watcher count includes this player: room_user_max 2 lets two in, a third watcher is sent away. The engine
+				// runs in this process on a thread of its own, as the plugin stand-ins expect of the engine's thread; the other
+				// players are in the rooms of the server's Photon stand-in.
+				Environment.SetEnvironmentVariable("CRANE_SERVER_URL", server.Url);
+				MainGameManager.ExitReason? reason = null, full = null;
+				bool fitted = false;
+				Exception failure = null;
+				var engine = new System.Threading.Thread(() =>
 				{
-					var net = new GameObject("network", typeof(PhotonView), typeof(MainGameNetworkManager)).GetComponent<MainGameNetworkManager>();
-					PhotonStandIn.AddRemotePlayer("crane-9001", "1", new Hashtable { { "userID", 1 }, { "isActiveOwner", true } });
-					PhotonStandIn.AddRemotePlayer("crane-9001", "2", new Hashtable { { "userID", 2 }, { "isPeepingUser", true } });
-					net.StartPeepingCoroutine(3, 1, 9001, 2, r => reason = r, () => { });
-					for (int i = 0; i < 60; i++) EngineHost.RunFrame();
-					fitted = reason == null && PhotonNetwork.inRoom;
-					PhotonStandIn.AddRemotePlayer("crane-9002", "4", new Hashtable { { "userID", 4 }, { "isPeepingUser", true } });
-					PhotonStandIn.AddRemotePlayer("crane-9002", "5", new Hashtable { { "userID", 5 }, { "isPeepingUser", true } });
-					PhotonNetwork.LeaveRoom();
-					for (int i = 0; i < 10; i++) EngineHost.RunFrame();
-					net.StartPeepingCoroutine(3, 1, 9002, 2, r => reason = r, () => { });
-					for (int i = 0; i < 60 && reason == null; i++) EngineHost.RunFrame();
-				}
-				catch (Exception e)
-				{
-					failure = e;
-				}
-			});
-			engine.Start();
-			engine.Join();
-			Assert.Null(failure);
-			Assert.True(fitted);
-			Assert.Equal(MainGameManager.ExitReason.PeepingMaxReached, reason);
+					try
+					{
+						var net = new GameObject("network", typeof(PhotonView), typeof(MainGameNetworkManager)).GetComponent<MainGameNetworkManager>();
+						PhotonStandIn.AddRemotePlayer("crane-9001", "1", new Hashtable { { "userID", 1 }, { "isActiveOwner", true } });
+						PhotonStandIn.AddRemotePlayer("crane-9001", "2", new Hashtable { { "userID", 2 }, { "isPeepingUser", true } });
+						net.StartPeepingCoroutine(3, 1, 9001, 2, r => reason = r, () => { });
+						EngineHost.RunFor(1f);
+						fitted = reason == null && PhotonNetwork.inRoom;
+						PhotonStandIn.AddRemotePlayer("crane-9002", "4", new Hashtable { { "userID", 4 }, { "isPeepingUser", true } });
+						PhotonStandIn.AddRemotePlayer("crane-9002", "5", new Hashtable { { "userID", 5 }, { "isPeepingUser", true } });
+						PhotonNetwork.LeaveRoom();
+						for (int i = 0; i < 10; i++) EngineHost.RunFrame();
+						net.StartPeepingCoroutine(3, 1, 9002, 2, r => full = r, () => { });
+						for (int i = 0; i < 60 && full == null; i++) EngineHost.RunFor(0.05f);
+					}
+					catch (Exception e)
+					{
+						failure = e;
+					}
+				});
+				engine.Start();
+				engine.Join();
+				Assert.Null(failure);
+				Assert.True(fitted);
+				Assert.Equal(MainGameManager.ExitReason.PeepingMaxReached, full);
+			}
 		}
 	}
 }

@@ -98,6 +98,7 @@ public static class Program
         });
         AssetApi.Map(app, state);
         ToolsApi.Map(app, state);
+        PhotonApi.Map(app);
         app.Run();
     }
 
