@@ -79,7 +79,7 @@ public class DialogContentInputDestination : UIParts
 			_input_town.text = LastInputData.Town;
 			_input_other.text = LastInputData.Other;
 			
-			MCity mCity = ApiResponseDB.instance.GetCityByName(LastInputData.city);
+			MCity mCity = ApiResponseDB.instance.GetCityByName(LastInputData.City);
 			if (mCity != null)
 			{
 				_drop_city.value = mCity.CityID -1;
@@ -185,7 +185,7 @@ public class DialogContentInputDestination : UIParts
 								return city.name;
 							}).ToList ());
 					// The saved city could not be looked up before the list came; it is set now.
-					MCity mCity = LastInputData == null ? null : ApiResponseDB.instance.GetCityByName(LastInputData.city);
+					MCity mCity = LastInputData == null ? null : ApiResponseDB.instance.GetCityByName(LastInputData.City);
 					if (mCity != null) {
 						_drop_city.value = mCity.CityID -1;
 					}

@@ -63,14 +63,15 @@ public class TopUI : GeneralUI.ContentBody
 	}
 
     /// <summary>
-    /// Both strings go through DateTime.Parse, which throws on an unparsable value. A null last
+    /// The last date goes through DateTime.Parse, which throws on an unparsable value, and is compared
+    /// with the server time in Japan time (TimeEx), the clock the server keeps its dates in. A null last
     /// date always triggers a token update; otherwise it updates only when more than one day has
     /// passed, e.g. 25 hours.
     /// </summary>
     private void CheckTokenUpdate(string now, string last_update) {
         var needsTokenUpdate = false;
 
-        var nowDateTime = DateTime.Parse(now);
+        var nowDateTime = TimeEx.NowDateTime();
         if (last_update != null) {
             var lastTokenUpdate = DateTime.Parse(last_update);
             needsTokenUpdate = (nowDateTime - lastTokenUpdate) > TimeSpan.FromDays(1);

@@ -28,7 +28,7 @@ public class UserSettingUI : GeneralUI.ContentBody {
 			_TransformDic["toggle_mail_maga"].GetComponent<Toggle>().isOn = user.OptionMailMaga;
 			_TransformDic["toggle_push_event"].GetComponent<Toggle>().isOn = user.OptionPushEvent;
 			SetAgeType(user.age_type);
-			SetAddress(UserDataManager.instance.userAddress);
+			SetAddress(Plain(UserDataManager.instance.userAddress));
 
 			// The buttons work only once the stored address is known, so a save always sends one.
 			_UIBtnDic["btn_address"].SetOnClick(() => GetPrizeInputDistinationUI.OpenInputDistinationDialog(address, SetAddress));
@@ -55,6 +55,18 @@ public class UserSettingUI : GeneralUI.ContentBody {
 	{
 		address = value;
 		_TextDic["lbl_address"].text = string.Join(" ", new[] { value.Name, value.tel, value.zipcode, value.City, value.Town, value.Other });
+	}
+
+	/// <summary>
+	/// The stored address holds its free-text fields URL-escaped, as ApiUpdateSetting sends them; it is kept as plain
+	/// text, as the address dialog returns it, so a save escapes it once.
+	/// </summary>
+	static TUserAddress Plain(TUserAddress stored)
+	{
+		return new TUserAddress {
+			address_id = stored.address_id, user_id = stored.user_id, name = stored.Name, tel = stored.tel,
+			zipcode = stored.zipcode, city = stored.City, town = stored.Town, other = stored.Other
+		};
 	}
 
 	/// <summary>

@@ -40,7 +40,7 @@ public class HeaderUI : GeneralUI.ContentBody
 
         TUserStatus userData = ClassExtentions.SingletonClass<UserDataManager>.instance.user;
 
-        string name = userData.name;
+        string name = userData.Name;
         int coin = userData.user_pt;
         if (_TextDic.ContainsKey("lbl_user_name")) _TextDic["lbl_user_name"].text = name;
         if (_TextDic.ContainsKey("lbl_user_point_value")) _TextDic["lbl_user_point_value"].text = coin.ToString();

@@ -200,6 +200,7 @@ namespace CraneGame.Tests
 					+ "tap btn_code_block#1\ntype input_code OPEN200\ntap btn_ok\nshow\ntap btn_one\nshow\ntap btn_one\n"
 					+ "tap btn_code_block#3\n" + miss + miss + miss + miss + "type input_code BAD\ntap btn_ok\nshow\ntap btn_one\n"
 					+ "tap btn_prev\nwait 1\ntap btn_code_block#3\nshow");
+				// The seed's ポイントプレゼント started an hour ago and 終了したキャンペーン ended an hour ago (Japan time).
 				var list = Until(After(output, "wait 1"), "tap btn_code_block#2");
 				Assert.Equal(3, Count(list, "btn_code_block [Button]"));
 				Assert.Contains("btn_code_block [Button] \"チケットプレゼント\"", list);

@@ -86,7 +86,7 @@ namespace CraneGame.Tests
 			{
 				Ready(server, device.Id);
 				server.Post("api/user/update_setting", device.Id, ("nick_name", "tester"), ("name", "山田花子"), ("tel", "09012345678"),
-					("zipcode", "1500001"), ("city", "東京"), ("town", "渋谷区1-2-3"), ("other", "202号"), ("email", ""));
+					("zipcode", "1500001"), ("city", Uri.EscapeDataString("東京")), ("town", "渋谷区1-2-3"), ("other", "202号"), ("email", ""));
 				Won(server, device.Id, 1);
 				var output = device.Run(ToCollection + "tap btn_menu_item#1\nwait 3\nshow\ntap btn_edit\nwait 1\nshow\n" +
 					"tap btn_negative\nwait 1\ntap btn_submit_destination\nwait 1\nshow\ntap btn_positive\nwait 2\nshow\ntap btn_one\nwait 3\nshow\n" +

@@ -99,13 +99,23 @@ namespace CraneGame.Tests
 					+ "type input_nick hanako\ntap swt_age_adult\ntype input_email h@example.com\ntoggle toggle_mail_maga\ntoggle toggle_push_event\n"
 					+ "tap btn_address\n" + PrizeTests.Address + "tap btn_positive\ntap btn_save\nwait 1");
 				Assert.Contains("lbl_message [Text] \"無効なユーザー名です\\n\"", saved);
-				var kept = device.Run(ToTop + "tap btn_menu\ntap btn_setting\nshow");
-				Assert.Contains("lbl_user_name [Text] \"hanako\"", kept);
-				Assert.Matches("swt_age_adult\\s+_on ", kept);
-				Assert.Contains("lbl_address [Text] \"山田太郎 0312345678 1000001", kept);
-				Assert.Contains("input_email [InputField] \"h@example.com\"", kept);
-				Assert.Contains("toggle_mail_maga [Toggle] off", kept);
-				Assert.Contains("toggle_push_event [Toggle] off", kept);
+				// The address dialog finds the saved prefecture when the city list comes and when it is already held;
+				// saving only a new e-mail sends the address escaped once, as the first save did.
+				var kept = device.Run(ToTop + "tap btn_menu\ntap btn_setting\nshow\ntap btn_address\nshow\ntap btn_negative\n"
+					+ "tap btn_address\nshow\ntap btn_negative\ntype input_email i@example.com\ntap btn_save\nwait 1");
+				var shows = Device.Shows(kept);
+				Assert.Contains("dropdown_city [Dropdown] \"東京\" (12)", shows[1]);
+				Assert.Contains("dropdown_city [Dropdown] \"東京\" (12)", shows[2]);
+				var stored = server.Post("api/user/get_setting_info", device.Id);
+				Assert.Contains("\"email\":\"i@example.com\"", stored);
+				Assert.Contains("\"name\":\"" + Uri.EscapeDataString("山田太郎") + "\",\"tel\"", stored);
+				Assert.Contains("\"city\":\"" + Uri.EscapeDataString("東京") + "\"", stored);
+				Assert.Contains("lbl_user_name [Text] \"hanako\"", shows[0]);
+				Assert.Matches("swt_age_adult\\s+_on ", shows[0]);
+				Assert.Contains("lbl_address [Text] \"山田太郎 0312345678 1000001", shows[0]);
+				Assert.Contains("input_email [InputField] \"h@example.com\"", shows[0]);
+				Assert.Contains("toggle_mail_maga [Toggle] off", shows[0]);
+				Assert.Contains("toggle_push_event [Toggle] off", shows[0]);
 			}
 		}
 

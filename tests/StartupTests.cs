@@ -29,7 +29,7 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				var output = device.Run(
-					"tap title_btn_start\nwait 1\ntap reg_btn_complete\nshow\ntap btn_one\n" +
+					"tap title_btn_start\nwait 3\ntap reg_btn_complete\nshow\ntap btn_one\n" +
 					"type reg_input_field あほくま\ntap reg_btn_complete\nshow\ntap btn_one\n" +
 					"type reg_input_field くまきち\ntap reg_btn_complete\nshow\ntap btn_positive\nshow\ntap btn_one\nwait 2");
 				var shows = Device.Shows(output);
@@ -39,6 +39,9 @@ namespace CraneGame.Tests
 				Assert.Contains("lbl_title [Text] \"登録完了！\"", shows[3]);
 				Assert.DoesNotContain("couldn't be loaded", output);
 				Assert.Contains("%E3%81%8F%E3%81%BE%E3%81%8D%E3%81%A1", server.Post("api/top", device.Id));
+				// The name is sent escaped; the header shows it plain.
+				var top = device.Run("tap title_btn_start\nwait 3\ntap btn_accept_term_cond\nwait 1\ntap btn_one\nshow");
+				Assert.Contains("lbl_user_name [Text] \"くまきち\"", After(top, "show"));
 			}
 		}
 

@@ -98,12 +98,13 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				Register(server, device);
-				var recent = DateTime.UtcNow.AddHours(-23).ToString("yyyy-MM-dd HH:mm:ss");
+				// The server keeps the date in Japan time.
+				var recent = DateTime.UtcNow.AddHours(9 - 12).ToString("yyyy-MM-dd HH:mm:ss");
 				server.Post("_control/token_date", device.Id, ("device", device.Id), ("date", recent));
 				device.Run("tap title_btn_start\nwait 4");
 				Assert.Equal("\"" + recent + "\"", TokenDate(server, device));
 
-				var old = DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss");
+				var old = DateTime.UtcNow.AddHours(9 - 30).ToString("yyyy-MM-dd HH:mm:ss");
 				server.Post("_control/token_date", device.Id, ("device", device.Id), ("date", old));
 				device.Run("tap title_btn_start\nwait 4");
 				var refreshed = TokenDate(server, device);

@@ -26,9 +26,9 @@ namespace GeneralUI
 
 				var code_events=result.m_code_event;
 
-				// Server time is used instead of the device clock so a wrong local clock cannot
-				// show or hide events.
-				var request_time=System.DateTime.ParseExact(result.request_time,"yyyy-MM-dd HH:mm:ss",null);
+				// Server time (in Japan time, as the event dates are) is used instead of the device
+				// clock so a wrong local clock cannot show or hide events.
+				var request_time=TimeEx.NowDateTime();
 
 				foreach(var code_event in code_events){
 					var diff_start = request_time-code_event.StartDate;

@@ -107,7 +107,7 @@ public class State
         s.Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true });
         var now = Now;
         // Seed windows written as "now+2h" or "now-2h" are that many hours from the server's start.
-        foreach (var r in s.Seed.categories.Concat(s.Seed.cranes))
+        foreach (var r in s.Seed.categories.Concat(s.Seed.cranes).Concat(s.Seed.code_events))
             foreach (var k in r.Keys.ToList())
                 if (r[k].StartsWith("now"))
                     r[k] = D(now.AddHours(int.Parse(r[k][3..^1])));
