@@ -54,7 +54,7 @@ public class UserSettingUI : GeneralUI.ContentBody {
 	void SetAddress(TUserAddress value)
 	{
 		address = value;
-		_TextDic["lbl_address"].text = string.Join(" ", new[] { value.Name, value.tel, value.zipcode, value.City, value.Town, value.Other });
+		_TextDic["lbl_address"].text = string.Join(" ", new[] { value.name, value.tel, value.zipcode, value.city, value.town, value.other });
 	}
 
 	/// <summary>
