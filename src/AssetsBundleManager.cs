@@ -513,6 +513,8 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 				yield return null;
 			}
 
+			// A package that is not a .unity3d bundle is not fetched and counts as done.
+			_downloadStatus = DownloadState.NEXT;
 			// .unity3d以外の読み込みはここに処理を追加していく
 			if( pd.name.EndsWith(".unity3d") )
 			{

@@ -65,6 +65,8 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				var bundles = Path.Combine(device.Data, "cache", "bundles");
+				// The hash list starts with a sound package that is not a bundle: it is passed over.
+				server.Post("_control/bundle_extra", device.Id, ("name", "sound_notes.txt"));
 				var first = device.Run("tap title_btn_start\nwait 1\nshow");
 				Assert.Matches("bundle sound\\.\\d+: downloaded", first);
 				Assert.Matches("bundle crane_default\\.\\d+: downloaded", first);

@@ -22,11 +22,19 @@ public static class AssetApi
                 s.WrongCrc = f.GetValueOrDefault("wrong") == "1";
             return "ok";
         });
+        // With name=FILE the hash list starts with a package FILE that is not a bundle (an empty name removes it).
+        app.MapPost("/_control/bundle_extra", async (HttpRequest req) =>
+        {
+            var f = await Program.Form(req);
+            lock (s.Lock)
+                s.ExtraPackage = f.GetValueOrDefault("name");
+            return "ok";
+        });
         app.MapGet("/assets/{file}", (string file) =>
         {
             string list;
             lock (s.Lock)
-                list = string.Concat(bundles.Select(b => HashLine(b.Key, b.Value.Bytes, s.WrongCrc)));
+                list = (string.IsNullOrEmpty(s.ExtraPackage) ? "" : s.ExtraPackage + ",0,1,0\n") + string.Concat(bundles.Select(b => HashLine(b.Key, b.Value.Bytes, s.WrongCrc)));
             return file switch
             {
                 "version.txt" => Results.Text(Crc32.HashToUInt32(Encoding.UTF8.GetBytes(list)).ToString()),

@@ -84,6 +84,7 @@ public class State
     public Random Lottery = new(12345);
     public int ForcedStatus, ForcedCount;
     public bool WrongCrc;
+    public string ExtraPackage;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
 
     /// <summary>The server's clock: Japan time, in which its dates, seeds and day boundaries are kept.</summary>
