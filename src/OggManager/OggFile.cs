@@ -71,9 +71,8 @@ namespace OggManager
 
         public IEnumerator ConvardAudioClip(string clipName, System.Action<AudioClip> OnComplate, System.Action<string> OnError)
         {
-                // The clip name is part of the file name, so two conversions with the same name at
-                // once share one file.
-                string tmpFilePath = Application.temporaryCachePath + "/_tmp_" + clipName + ".ogg";
+                // Each conversion has a file of its own, so conversions that overlap do not share one.
+                string tmpFilePath = Application.temporaryCachePath + "/_tmp_" + clipName + "_" + Guid.NewGuid().ToString("N") + ".ogg";
 
                 Debug.Log("ConvardAudioClip:" + tmpFilePath);
 
@@ -87,9 +86,8 @@ namespace OggManager
                 }
                 else
                 {
-                    // OpenWrite does not truncate, so a longer older file would leave extra
-                    // trailing bytes; Create avoids this only when the file is new.
-                    str = fi.OpenWrite();
+                    // Truncated, so a longer older file leaves no trailing bytes.
+                    str = fi.Open(FileMode.Truncate, FileAccess.Write);
                 }
 
                 str.Write(fileData, 0, fileData.Length);
@@ -110,10 +108,12 @@ namespace OggManager
                     {
                         clip = www.GetAudioClipCompressed(false, AudioType.OGGVORBIS);
 
-                        // This wait has no timeout, so a clip that fails to load keeps the
-                        // coroutine running.
-                        while (clip.loadState != AudioDataLoadState.Loaded)
+                        // A clip that fails to load ends the wait and goes to the error callback.
+                        while (clip.loadState != AudioDataLoadState.Loaded && clip.loadState != AudioDataLoadState.Failed)
                             yield return true;
+
+                        if (clip.loadState == AudioDataLoadState.Failed)
+                            clip = null;
                     }
 
                     if (clip != null && OnComplate != null)
