@@ -98,8 +98,12 @@ public static class WebRequestExtensions
 						// Compares against a lowercase hex string with no dashes, so the expected
 						// hash must use that form.
 						var md5Hash = BitConverter.ToString(md5.Hash).ToLower().Replace("-", string.Empty);
+						// A digest that differs is an error, and the file it came from is removed.
 						if(md5Hash != hash)
 						{
+							outStream.Dispose();
+							File.Delete(outPath);
+							observer.OnError(new InvalidDataException("MD5 " + md5Hash + " differs from " + hash));
 							return;
 						}
 					}
