@@ -55,7 +55,7 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
             if(data.www != null) value += data.www.progress;
         }
 
-        return value / num;
+        return num > 0 ? value / num : value;
     }
 
     /// <summary>
@@ -194,14 +194,19 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
     /// </summary>
     public void clearBundle(int clearLevel = int.MaxValue)
     {
+        List<string> clearList = new List<string>();
         foreach(KeyValuePair<string, BundleData> kvp in load_bundle_data)
         {
             BundleData data = kvp.Value;
             if (clearLevel < data.level) continue;
             unloadBundle(kvp.Key, false);
+            clearList.Add(kvp.Key);
         }
 
-        load_bundle_data.Clear();
+        foreach(string key in clearList)
+        {
+            load_bundle_data.Remove(key);
+        }
     }
 
     /// <summary>
@@ -244,7 +249,7 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
         string url = "";
 
 #if UNITY_ANDROID
-        url = "jar:file://" + Application.dataPath + "/assets/" + categoryName + ".unity3d";
+        url = "jar:file://" + Application.dataPath + "!/assets/" + categoryName + ".unity3d";
 #else
         url = "file://" + Application.dataPath + "/../BundlePackage/Windows/" + categoryName + ".unity3d";
 #endif
