@@ -328,8 +328,12 @@ namespace Sound
 				// was fading out be used again for the new clip.
 				currentBGMSourceIndex ++;
 				
+				// Its volume goes back to the default too, since the same clip may keep playing on it.
 				if( _FadeOutBGM.ContainsKey(BGMSource) )
+				{
 					_FadeOutBGM.Remove(BGMSource);
+					BGMSource.volume = DEFAULT_BGM_VOLUME;
+				}
 			}
 			
 			if( clip == null )
@@ -372,7 +376,7 @@ namespace Sound
 			
 			// When stacking and this id is already playing, the cue is counted in _stackSE rather
 			// than played at the same time.
-			if( stack && _playngSE.ContainsValue( id ) == true )
+			if( stack && isPlaySE( id ) == true )
 			{
 				if( _stackSE.ContainsKey( id ) )
 				{
@@ -416,8 +420,8 @@ namespace Sound
 					source.clip = clip;
 					source.loop = loop;
 					source.Play();
-					// _playngSE stores clip.GetHashCode(), but the stack check in PlaySE(int)
-					// looks for the list id in its values.
+					// _playngSE stores clip.GetHashCode(); the stack check in PlaySE(int) matches
+					// the playing sources by clip.
 					_playngSE.Add( source, clip.GetHashCode() );
 					
 					return;
