@@ -70,6 +70,7 @@ public class FileManager : UnityClassExtentions.SingletonMonoBehaviour<FileManag
         yield return www;
 
         TextReader txtReader = new StringReader(www.text);
+        www.Dispose();
 
         // Rebuilding line by line turns any line ending into "\n" and always leaves a trailing
         // "\n", including on the last line.

@@ -222,8 +222,8 @@ namespace WavManager
 
             int returnIndex = 0;
 
-            // After a mismatch the search resets without rechecking the current byte against the
-            // first tag byte, so an overlapping start such as "ddata" is not matched.
+            // After a mismatch the search starts again one byte after the last start, so an
+            // overlapping start such as "ddata" is matched.
             for (int i = 0; i < file_data.Length; i++)
             {
                 byte bytes = file_data[i];
@@ -246,6 +246,7 @@ namespace WavManager
                 }
                 else
                 {
+                    i -= index;
                     index = 0;
                 }
             }
