@@ -307,7 +307,8 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 		List<MCranePrize> _list  = new List<MCranePrize>();
 		if (datas != null) {
 			foreach (MCranePrize m in datas) {
-				if (getHidePrize) {
+				// Without getHidePrize, only prizes of cranes whose display switch is on.
+				if (getHidePrize || (m.crane != null && m.crane.DispFlag == 1)) {
 					if (m.CraneId == crane_id) {
 						_list.Add(m);
 					}
