@@ -1,10 +1,15 @@
 using System;
+using System.IO;
+using System.Net;
 using System.Text;
+using System.Threading;
+using UniRx;
+using UnityEngine;
 using Xunit;
 
 namespace CraneGame.Tests
 {
-	/// <summary>The rules the start-up and registration rest on: name check, date window, response parsing.</summary>
+	/// <summary>The rules the start-up and registration rest on: name check, date window, response parsing, a download's digest.</summary>
 	public class NetworkUtillTests
 	{
 		[Fact]
@@ -16,6 +21,36 @@ namespace CraneGame.Tests
 			Assert.False(NetworkUtill.IsValidUserName("くまきち01234"));
 			Assert.False(NetworkUtill.IsValidUserName("くま きち"));
 			Assert.False(NetworkUtill.IsValidUserName("おおばかもの"));
+		}
+
+		[Fact]
+		public void DownloadWhoseMd5DiffersEndsInAnErrorAndLeavesNoFile()
+		{
+			// The engine's own thread: the main-thread scheduler's work runs only from a thread outside the pool.
+			Exception failure = null, error = null;
+			bool completed = false;
+			var file = Path.Combine(Path.GetTempPath(), "cranegame-md5-" + Guid.NewGuid().ToString("N"));
+			using (var server = new Server())
+			{
+				var thread = new Thread(() =>
+				{
+					try
+					{
+						var request = (HttpWebRequest)WebRequest.Create(server.Url + "assets/version.txt");
+						request.GetResponseAsObservable().SelectMany(r => r.DownloadDataAsync(file, new byte[1024], "00000000000000000000000000000000"))
+							.Subscribe(_ => { }, e => error = e, () => completed = true);
+						for (int i = 0; i < 100 && error == null && !completed; i++)
+							EngineHost.RunFor(0.05f);
+					}
+					catch (Exception e) { failure = e; }
+				});
+				thread.Start();
+				thread.Join();
+			}
+			Assert.Null(failure);
+			Assert.False(completed);
+			Assert.IsType<InvalidDataException>(error);
+			Assert.False(File.Exists(file));
 		}
 
 		[Fact]

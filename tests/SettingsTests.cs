@@ -202,7 +202,7 @@ namespace CraneGame.Tests
 		}
 
 		[Fact]
-		public void WavGivenToPreloadBecomesAClip()
+		public void WavGivenToPreloadBecomesAClipAndARepeatedSEWaits()
 		{
 			var scenes = Path.Combine(Path.GetTempPath(), "cranegame-wav-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(scenes);
@@ -218,6 +218,17 @@ namespace CraneGame.Tests
 				Assert.Equal("jingle", clip.name);
 				Assert.Equal(2, clip.channels);
 				Assert.Equal(1.5f, clip.length, 3);
+				// Ogg data that fails to decode ends its conversion: no clip, and its temp file is gone.
+				var sm = Sound.SoundManager.instance;
+				sm.PreloadSoundFileOgg("broken", Encoding.ASCII.GetBytes("not ogg"));
+				EngineHost.RunFor(0.5f);
+				Assert.Null(sm._preloader.GetPreloadClip("broken"));
+				Assert.Empty(Directory.GetFiles(Application.temporaryCachePath, "_tmp_broken*"));
+				// The same SE again while it plays is counted to play later, not dropped.
+				sm.PlaySE(1);
+				sm.PlaySE(1);
+				Assert.Single(sm._playngSE);
+				Assert.Equal(1, sm._stackSE[1]);
 			}
 			finally
 			{

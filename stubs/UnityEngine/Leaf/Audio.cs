@@ -76,6 +76,14 @@ namespace UnityEngine
             return clip;
         }
 
+        /// A clip whose data could not be decoded.
+        internal static AudioClip Failed(string name)
+        {
+            AudioClip clip = Create(name, 0, 1, 44100, false);
+            clip.loadState = AudioDataLoadState.Failed;
+            return clip;
+        }
+
         public bool LoadAudioData()
         {
             loadState = AudioDataLoadState.Loaded;

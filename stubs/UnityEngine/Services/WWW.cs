@@ -122,8 +122,11 @@ namespace UnityEngine
             }
         }
 
+        /// Ogg data that does not start with an Ogg page fails to load, as Unity's decoder does.
         public AudioClip GetAudioClipCompressed(bool threeD, AudioType audioType)
         {
+            if (audioType == AudioType.OGGVORBIS && Encoding.ASCII.GetString(bytes, 0, Math.Min(4, bytes.Length)) != "OggS")
+                return AudioClip.Failed(url.Substring(url.LastIndexOf('/') + 1));
             return (AudioClip)Resources.Placeholder(url.Substring(url.LastIndexOf('/') + 1), typeof(AudioClip));
         }
 
