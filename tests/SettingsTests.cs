@@ -223,7 +223,7 @@ namespace CraneGame.Tests
 				sm.PreloadSoundFileOgg("broken", Encoding.ASCII.GetBytes("not ogg"));
 				EngineHost.RunFor(0.5f);
 				Assert.Null(sm._preloader.GetPreloadClip("broken"));
-				Assert.Empty(Directory.GetFiles(Application.temporaryCachePath, "_tmp_broken*"));
+				Assert.Empty(Directory.GetFiles(Application.temporaryCachePath, "_tmp_broken_*"));
 				// The same SE again while it plays is counted to play later, not dropped.
 				sm.PlaySE(1);
 				sm.PlaySE(1);
