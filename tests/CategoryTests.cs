@@ -306,6 +306,10 @@ namespace CraneGame.Tests
 			// Without hidden prizes only the shown crane's; with them, all of the category's.
 			Assert.Equal(new[] { "1", "2" }, Array.ConvertAll(db.GetPrizeCraneDatasAtCategory(80, false), p => p.prize_id));
 			Assert.Equal(3, db.GetPrizeCraneDatasAtCategory(80, true).Length);
+			// The crane lookup keeps to the same rule.
+			Assert.Equal(2, db.GetPrizeCraneDatasAtCrane(801).Length);
+			Assert.Empty(db.GetPrizeCraneDatasAtCrane(802));
+			Assert.Single(db.GetPrizeCraneDatasAtCrane(802, true));
 		}
 
 		[Fact]

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
 using System.Text;
+using UnityEngine;
 using Xunit;
 using static CraneGame.Tests.Steps;
 
 namespace CraneGame.Tests
 {
-	/// <summary>Start on the title screen, registration, the returning user and the server status dialogs.</summary>
+	/// <summary>Start on the title screen, registration, the returning user, the asset bundles and the server status dialogs.</summary>
 	public class StartupTests
 	{
 		[Fact]
@@ -85,6 +86,18 @@ namespace CraneGame.Tests
 				Assert.DoesNotContain("reg_btn_complete", wrong);
 				Assert.False(Directory.Exists(bundles) && Directory.GetFiles(bundles).Length > 0);
 			}
+		}
+
+		[Fact]
+		public void ClearingBundlesUpToALevelKeepsTheHigherOnes()
+		{
+			var manager = new GameObject("resources").AddComponent<ResourceManager>();
+			manager.SetLoadBundleData("low", null);
+			manager.SetLoadBundleData("high", null);
+			manager.getLoadBundleData("high").level = 5;
+			manager.clearBundle(1);
+			Assert.False(manager.HasBundleData("low"));
+			Assert.True(manager.HasBundleData("high"));
 		}
 
 		[Fact]
