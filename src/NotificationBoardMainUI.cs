@@ -165,6 +165,9 @@ public class NotificationBoardMainUI : ContentBody {
 		if (datas == null) {
 			return;
 		}
+		// Pages run over the notices of the chosen category, so the index, the next button and
+		// the label all count the same list.
+		datas = datas.Where(data => filterType == 0 || filterType == int.Parse(data.category_id)).ToArray();
 
 		for (; index < lastIndex; index++)
 		{

@@ -158,6 +158,21 @@ namespace CraneGame.Tests
 				var top = After(output, "tap btn_top");
 				Assert.Contains("btn_news [Button]", top);
 				Assert.DoesNotContain("lbl_badge", top);
+				// The second user has seven more notices of the first category, so the personal one is the eleventh: pages
+				// count only the chosen category.
+				using (var many = new Device(server))
+				{
+					Register(server, many.Id, "many");
+					var paged = many.Run(Start + "tap btn_news\nwait 1\nselect notification_category_dropdown 4\nshow\n"
+						+ "select notification_category_dropdown 1\nshow");
+					var mine = Until(After(paged, "select notification_category_dropdown 4"), "select notification_category_dropdown 1");
+					Assert.Equal(1, Count(mine, "btn_detail [Button]"));
+					Assert.Contains("lbl_title [Text] \"あなたへのお知らせ\"", mine);
+					var notices = After(paged, "select notification_category_dropdown 1");
+					Assert.Equal(8, Count(notices, "btn_detail [Button]"));
+					Assert.Contains("lbl_page [Text] \"1/1\"", notices);
+					Assert.DoesNotContain("btn_next [Button]", notices);
+				}
 			}
 		}
 
