@@ -190,7 +190,7 @@ public class NotificationBoardMainUI : ContentBody {
 				notificationData.Contents = data.content;
 				notificationData.ShowButton = true;
 				notificationData.Url = "file:///android_asset/notification_html/index.html";
-				notificationData.Url = notificationData.Url + "?c=" + data.content;
+				notificationData.Url = notificationData.Url + "?c=" + System.Uri.EscapeDataString(data.content);
 				Debug.Log("notificationData.Url = " + notificationData.Url);
 
 				// Add the notification to the list
