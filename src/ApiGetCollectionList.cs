@@ -109,12 +109,15 @@ public class ApiGetCollectionList : ApiRequestBase<ApiGetCollectionListResponce>
 	/// <summary>
 	/// Each prize takes the first remaining entry with the same prize id, and that entry is then
 	/// dropped. Example: prizes A, A with entries (10,A) and (11,A) get 10 and 11, not 10 twice.
+	/// A prize with no remaining entry is left without a user prize id.
 	/// </summary>
 	private MCranePrize addUserPrizeId(MCranePrize mp, TUserPrizeList[] userPrizeList)
 	{
-		mp.UserPrizeId = userPrizeList
+		TUserPrizeList userPrize = userPrizeList
 			.Where(pl => pl.PrizeId == mp.PrizeId)
-				.FirstOrDefault().UserPrizeId;
+				.FirstOrDefault();
+		if(userPrize == null){return mp;}
+		mp.UserPrizeId = userPrize.UserPrizeId;
 		//1度使用したキャッシュは,リストから削除しておく
 		last_t_user_prize_list = userPrizeList
 			.Where(upl => upl.UserPrizeId != mp.UserPrizeId)

@@ -272,7 +272,8 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			// same PrizeId are skipped here as well as unknown prizes.
 			if(PrizeAtPrizeId == null){continue;}
 
-			MCranePrize tmp = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").Where( p => p.UserPrizeId == get_prize.UserPrizeId).SingleOrDefault();
+			// A won prize paired with several master rows takes the first; with none, the prize's own row.
+			MCranePrize tmp = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").Where( p => p.UserPrizeId == get_prize.UserPrizeId).FirstOrDefault() ?? PrizeAtPrizeId;
 			// A later entry with the same prize_model replaces an earlier one, so the last one in
 			// input order is kept.
 			ModelList[tmp.prize_model] = get_prize;
