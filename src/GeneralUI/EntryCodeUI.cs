@@ -100,7 +100,7 @@ namespace GeneralUI
 				
 				// Each returned reward opens its own dialog; types other than category, ticket and
 				// item are ignored.
-				foreach(var reward in result.m_code_event_reward){
+				foreach(var reward in result.m_code_event_reward ?? new MCodeEventReward[0]){
 
 					switch (reward.resource_type) {
 					
@@ -132,7 +132,7 @@ namespace GeneralUI
 				}
 
 				//フラグを立てて入力したことを覚えておく
-				if (result.m_code_event_reward != null) {
+				if (result.m_code_event_reward != null && result.m_code_event_reward.Length > 0) {
 
 					var code_event_id = result.m_code_event_reward [0].code_event_id;
 
