@@ -22,12 +22,12 @@ public class Blinker : MonoBehaviour {
             if (alpha == 1)
             {
                 GetComponent<CanvasRenderer>().SetAlpha(0);
-                nextTime = nextTime + onInterval;
+                nextTime = nextTime + offInterval;
             }
             else
             {
                 GetComponent<CanvasRenderer>().SetAlpha(1);
-                nextTime = nextTime + offInterval;
+                nextTime = nextTime + onInterval;
             }
         }
 
