@@ -67,7 +67,7 @@ public class FigureController : UITouchEventListener
     /// <param name="diff"></param>
     public override void OnTouchDrag(Vector2 diff)
     {
-        if (isZooming == false)
+        if (isZooming == false && figure != null)
         {
             figure.transform.RotateAround(figure.transform.position, Vector3.up, -diff.x);
             figure.transform.RotateAround(figure.transform.position, Vector3.left, -diff.y);

@@ -14,7 +14,7 @@ public class ToggleImage : MonoBehaviour
 	{
 		var toggle = GetComponent<Toggle>();
 		toggle.onValueChanged.AddListener(value => OnValueChanged(value) );
-		offGraphic.enabled = !toggle.isOn;
+		OnValueChanged(toggle.isOn);
 	}
 	
 	private void OnValueChanged(bool value)
