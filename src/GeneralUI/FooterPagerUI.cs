@@ -45,16 +45,16 @@ namespace GeneralUI
 			_nextBtn = _UIBtnDic ["btn_next"];
 			_backBtn = _UIBtnDic ["btn_back"];
 			_page_text = _TextDic ["lbl_page"];
+
+			// Both buttons stay hidden until the owner enables the directions that make sense for
+			// the current page; hidden here, so an owner's setting made before StartRun stands.
+			SetBackBtnEnable (false);
+			SetNextBtnEnable (false);
 		}
 
 		public override void StartRun ()
 		{
 			base.StartRun ();
-
-			// Both buttons stay hidden until the owner enables the directions that make sense for
-			// the current page.
-			SetBackBtnEnable (false);
-			SetNextBtnEnable (false);
 
 			nextBtn.SetOnClick(OnNext);
 
