@@ -322,12 +322,13 @@ public class TopBannerSwitcher : UISwipeEventListener
                 });
                 break;
             case "2":   //infoページ OK
-                // With no matching notice, no new handler is set and the button keeps its earlier
-                // one.
+                // With no matching notice, the earlier banner's handler is cleared, so a tap does
+                // nothing.
                 var data = infoData == null ? null : infoData.ToList().Where(x => x.id == link).FirstOrDefault();
                 if (data == null)
                 {
                     Debug.LogError($"飛び先がない link:{link}, type: {type}");
+                    button.SetOnClick(null);
                     return;
                 }
                 button.SetOnClick(() =>
@@ -445,14 +446,14 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(primaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img1 = primaryBanner.Image.sprite;
+						var img1 = primaryBanner.Image;
 						primaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							// Width is fixed at 550; height comes from the sprite that was on the
-							// Image before the load began.
-							if (img1 != null)
+							// Width is fixed at 550; height comes from the sprite the load put on
+							// the Image.
+							if (img1.sprite != null)
 							{
-								float height = img1.textureRect.height;
+								float height = img1.sprite.textureRect.height;
 								primaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -483,12 +484,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(secondaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img2 = secondaryBanner.Image.sprite;
+						var img2 = secondaryBanner.Image;
 						secondaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img2 != null)
+							if (img2.sprite != null)
 							{
-								float height = img2.textureRect.height;
+								float height = img2.sprite.textureRect.height;
 								secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -515,12 +516,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 							SetBannerTransition(secondaryBanner.Btn);
 
 							// 画像とサイズの再取得
-							var img3 = secondaryBanner.Image.sprite;
+							var img3 = secondaryBanner.Image;
 							secondaryBanner.ImgDownloader.LoadStart( () =>
 							{
-								if (img3 != null)
+								if (img3.sprite != null)
 								{
-									float height = img3.textureRect.height;
+									float height = img3.sprite.textureRect.height;
 									secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 								}
 							});
@@ -591,12 +592,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(primaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img1 = primaryBanner.Image.sprite;
+						var img1 = primaryBanner.Image;
 						primaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img1 != null)
+							if (img1.sprite != null)
 							{
-								float height = img1.textureRect.height;
+								float height = img1.sprite.textureRect.height;
 								primaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -628,12 +629,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(secondaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img2 = secondaryBanner.Image.sprite;
+						var img2 = secondaryBanner.Image;
 						secondaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img2 != null)
+							if (img2.sprite != null)
 							{
-								float height = img2.textureRect.height;
+								float height = img2.sprite.textureRect.height;
 								secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -662,12 +663,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 							SetBannerTransition(secondaryBanner.Btn);
 
 							// 画像とサイズの再取得
-							var img3 = secondaryBanner.Image.sprite;
+							var img3 = secondaryBanner.Image;
 							secondaryBanner.ImgDownloader.LoadStart( () =>
 							{
-								if (img3 != null)
+								if (img3.sprite != null)
 								{
-									float height = img3.textureRect.height;
+									float height = img3.sprite.textureRect.height;
 									secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 								}
 							});
