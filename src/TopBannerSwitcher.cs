@@ -90,8 +90,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 
 	private string GetPreviousUrls()
 	{
-		// From the initial -1, or from 0, it wraps to the last index, so the first INITIAL step
-		// loads the last banner.
+		// From the initial -1, or from 0, it wraps to the last index.
 		if (currentIndex - 1 >= 0 && currentIndex - 1 <= imageUrls.Count - 1)
 		{
 			--currentIndex;
@@ -586,7 +585,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 
 
 						// 画像の読み込み
-						primaryBanner.ImgDownloader.SetImagePath(GetPreviousUrls());
+						primaryBanner.ImgDownloader.SetImagePath(GetNextUrl());
 
 						// クラウン標準機能への誘導
 						SetBannerTransition(primaryBanner.Btn);

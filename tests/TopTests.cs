@@ -123,8 +123,8 @@ namespace CraneGame.Tests
 				var output = device.Run("tap title_btn_start\nwait 3\ntap btn_one\nshow\nwait 5\nshow\ndrag banners -300 0\nshow");
 				var dots = Regex.Matches(output, "indicator(\\d)\\n\\s+_on ");
 				var lit = string.Join(",", Array.ConvertAll(ToArray(dots), m => m.Groups[1].Value));
-				// Three banners in their window: the last one first, then the first on its own, then the second on a swipe.
-				Assert.Equal("3,1,2", lit);
+				// Three banners in their window: the first one first, then the second on its own, then the third on a swipe.
+				Assert.Equal("1,2,3", lit);
 				Assert.DoesNotContain("indicator4", output);
 			}
 		}
@@ -143,17 +143,17 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				Register(server, device);
-				// The centred banner: first the last of three (type 3, category 300); after a swipe and another the second (type 2, news 2).
-				var output = device.Run("tap title_btn_start\nwait 3\ntap btn_one\ntap banner_primary\nwait 1\nshow");
+				// The centred banner: first the first of three (type 1); five seconds on the second (type 2, news 2); after a
+				// swipe the third (type 3, category 300).
+				var output = device.Run("tap title_btn_start\nwait 3\ntap btn_one\ntap banner_primary");
+				Assert.Contains("open url: http://game.example/", After(output, "> tap banner_primary"));
+
+				output = device.Run("tap title_btn_start\nwait 3\nwait 5\ntap banner_secondary");
+				Assert.Contains("id=2", After(output, "> tap banner_secondary"));
+
+				output = device.Run("tap title_btn_start\nwait 3\nwait 5\ndrag banners -300 0\nwait 1\ntap banner_primary\nwait 1\nshow");
 				Assert.Contains("content_select_sub_category", After(output, "> tap banner_primary"));
 				Assert.Contains("lbl_page_title [Text] \"ぬいぐるみ\"", After(output, "> tap banner_primary"));
-
-				output = device.Run("tap title_btn_start\nwait 3\ndrag banners -300 0\ndrag banners -300 0\ntap banner_primary");
-				Assert.Contains("id=2", After(output, "> tap banner_primary"));
-
-				// Five seconds on, the first banner (type 1) is centred.
-				output = device.Run("tap title_btn_start\nwait 3\nwait 5\ntap banner_secondary");
-				Assert.Contains("open url: http://game.example/", After(output, "> tap banner_secondary"));
 			}
 		}
 
