@@ -165,6 +165,9 @@ public class NotificationBoardMainUI : ContentBody {
 		if (datas == null) {
 			return;
 		}
+		// Pages run over the notices of the chosen category, so the index, the next button and
+		// the label all count the same list.
+		datas = datas.Where(data => filterType == 0 || filterType == int.Parse(data.category_id)).ToArray();
 
 		for (; index < lastIndex; index++)
 		{
@@ -187,7 +190,7 @@ public class NotificationBoardMainUI : ContentBody {
 				notificationData.Contents = data.content;
 				notificationData.ShowButton = true;
 				notificationData.Url = "file:///android_asset/notification_html/index.html";
-				notificationData.Url = notificationData.Url + "?c=" + data.content;
+				notificationData.Url = notificationData.Url + "?c=" + System.Uri.EscapeDataString(data.content);
 				Debug.Log("notificationData.Url = " + notificationData.Url);
 
 				// Add the notification to the list

@@ -90,8 +90,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 
 	private string GetPreviousUrls()
 	{
-		// From the initial -1, or from 0, it wraps to the last index, so the first INITIAL step
-		// loads the last banner.
+		// From the initial -1, or from 0, it wraps to the last index.
 		if (currentIndex - 1 >= 0 && currentIndex - 1 <= imageUrls.Count - 1)
 		{
 			--currentIndex;
@@ -322,12 +321,13 @@ public class TopBannerSwitcher : UISwipeEventListener
                 });
                 break;
             case "2":   //infoページ OK
-                // With no matching notice, no new handler is set and the button keeps its earlier
-                // one.
+                // With no matching notice, the earlier banner's handler is cleared, so a tap does
+                // nothing.
                 var data = infoData == null ? null : infoData.ToList().Where(x => x.id == link).FirstOrDefault();
                 if (data == null)
                 {
                     Debug.LogError($"飛び先がない link:{link}, type: {type}");
+                    button.SetOnClick(null);
                     return;
                 }
                 button.SetOnClick(() =>
@@ -445,14 +445,14 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(primaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img1 = primaryBanner.Image.sprite;
+						var img1 = primaryBanner.Image;
 						primaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							// Width is fixed at 550; height comes from the sprite that was on the
-							// Image before the load began.
-							if (img1 != null)
+							// Width is fixed at 550; height comes from the sprite the load put on
+							// the Image.
+							if (img1.sprite != null)
 							{
-								float height = img1.textureRect.height;
+								float height = img1.sprite.textureRect.height;
 								primaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -483,12 +483,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(secondaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img2 = secondaryBanner.Image.sprite;
+						var img2 = secondaryBanner.Image;
 						secondaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img2 != null)
+							if (img2.sprite != null)
 							{
-								float height = img2.textureRect.height;
+								float height = img2.sprite.textureRect.height;
 								secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -515,12 +515,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 							SetBannerTransition(secondaryBanner.Btn);
 
 							// 画像とサイズの再取得
-							var img3 = secondaryBanner.Image.sprite;
+							var img3 = secondaryBanner.Image;
 							secondaryBanner.ImgDownloader.LoadStart( () =>
 							{
-								if (img3 != null)
+								if (img3.sprite != null)
 								{
-									float height = img3.textureRect.height;
+									float height = img3.sprite.textureRect.height;
 									secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 								}
 							});
@@ -585,18 +585,18 @@ public class TopBannerSwitcher : UISwipeEventListener
 
 
 						// 画像の読み込み
-						primaryBanner.ImgDownloader.SetImagePath(GetPreviousUrls());
+						primaryBanner.ImgDownloader.SetImagePath(GetNextUrl());
 
 						// クラウン標準機能への誘導
 						SetBannerTransition(primaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img1 = primaryBanner.Image.sprite;
+						var img1 = primaryBanner.Image;
 						primaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img1 != null)
+							if (img1.sprite != null)
 							{
-								float height = img1.textureRect.height;
+								float height = img1.sprite.textureRect.height;
 								primaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -628,12 +628,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 						SetBannerTransition(secondaryBanner.Btn);
 
 						// 画像とサイズの再取得
-						var img2 = secondaryBanner.Image.sprite;
+						var img2 = secondaryBanner.Image;
 						secondaryBanner.ImgDownloader.LoadStart( () =>
 						{
-							if (img2 != null)
+							if (img2.sprite != null)
 							{
-								float height = img2.textureRect.height;
+								float height = img2.sprite.textureRect.height;
 								secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 							}
 						});
@@ -662,12 +662,12 @@ public class TopBannerSwitcher : UISwipeEventListener
 							SetBannerTransition(secondaryBanner.Btn);
 
 							// 画像とサイズの再取得
-							var img3 = secondaryBanner.Image.sprite;
+							var img3 = secondaryBanner.Image;
 							secondaryBanner.ImgDownloader.LoadStart( () =>
 							{
-								if (img3 != null)
+								if (img3.sprite != null)
 								{
-									float height = img3.textureRect.height;
+									float height = img3.sprite.textureRect.height;
 									secondaryBanner.Xform.sizeDelta = new Vector2(550, height);
 								}
 							});
