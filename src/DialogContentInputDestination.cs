@@ -206,8 +206,8 @@ public class DialogContentInputDestination : UIParts
 	}
 
 	public void OpenPersonalInfomation(){
-		// Blocks a second open while the guideline dialog is showing; the flag clears only when
-		// that dialog closes.
+		// Blocks a second open while the guideline dialog (or the error dialog of its help request)
+		// is showing; the flag clears only when that dialog closes.
 		if (_enable_guidelize)
 			return;
 
@@ -234,7 +234,10 @@ public class DialogContentInputDestination : UIParts
 			} );
 			api.SetOnFailed( (TBaseResponse error) => {
 				DialogManager.instance.OpenDialogOneButton("通信エラー", "通信に失敗しました\n通信環境をお確かめください",
-					"はい");
+					"はい", () => {
+					_enable_guidelize = false;
+					Destroy( blocker );
+				});
 				return;
 			} );
 			api.SendRequest();

@@ -35,8 +35,8 @@ public class PrizeInfoUI : ContentBody
 		base.StartRun ();
 		var content = GeneralUI.ContentsManager.GetContent<HeaderUI> ();
 		var btn = content._UIBtnDic ["btn_menu"];
-		// The header menu button stays disabled until the page has loaded, then ToggleMenuButton
-		// enables it again one second later.
+		// The header menu button stays disabled until the page has loaded or failed to, then
+		// ToggleMenuButton enables it again one second later.
 		btn.Button.interactable = false;
 
 		Action onBtn = GetContextData<Action> ("onButton");
@@ -87,10 +87,12 @@ public class PrizeInfoUI : ContentBody
 		webView.OnLoadComplete += OnLoadComplete;
 			
 		// The URL is first fetched through ApiManager as a reachability check. The web view loads
-		// the page only on success, so a failed fetch shows the dialog and leaves the view empty.
+		// the page only on success, so a failed fetch shows the dialog and leaves the view empty,
+		// with the menu button enabled again.
 		ApiManager.Request (webView.url,(result)=>{
 			webView.Load();
 		},(error)=>{
+			StartCoroutine (ToggleMenuButton ());
 			UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton(
 				"通信エラー",
 				"通信に失敗しました\n"+"通信環境をお確かめください",
@@ -208,6 +210,7 @@ public class PrizeInfoUI : ContentBody
 		} else {
 			Debug.LogError (errorMessage);
 			webView.Hide (false, UniWebViewTransitionEdge.None, 0.4f);
+			StartCoroutine (ToggleMenuButton ());
 		}
 	}
 

@@ -104,6 +104,13 @@ namespace CraneGame.Tests
 				info = Section(output, "> tap _category_list");
 				Assert.Contains("btn_noitem [Button] \"在庫がありません\"", info);
 				Assert.DoesNotContain("btn_next", info);
+
+				// A prize page that cannot be fetched says so and gives the menu button back.
+				server.Post("_control/status", device.Id, ("res_status", "500"), ("count", "1"), ("path", "prize_detail/500.html"));
+				output = device.Run(ToCategories + "tap _other_list/BannerTemplate(Clone)/btn_banner#3\nwait 2\nshow\ntap btn_one\nwait 2\nshow");
+				Assert.Contains("lbl_title [Text] \"通信エラー\"", Section(output, "> show", "> tap btn_one"));
+				info = output.Substring(output.LastIndexOf("> tap btn_one"));
+				Assert.Contains("btn_menu [Button] \"メニュー\"\n", info);
 			}
 		}
 

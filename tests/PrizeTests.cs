@@ -150,24 +150,29 @@ namespace CraneGame.Tests
 			{
 				Ready(server, device.Id);
 				Won(server, device.Id, 1);
-				var output = device.Run(ToCollection + "show\ntap btn_menu_item#2\nwait 3\ntap btn_submit_destination\nwait 2\nshow\n" + Address +
+				// The first help request for the personal-info page is refused; closing its error lets the button open the page.
+				server.Post("_control/status", device.Id, ("res_status", "1"), ("count", "1"), ("path", "help/list"));
+				var output = device.Run(ToCollection + "show\ntap btn_menu_item#2\nwait 3\ntap btn_submit_destination\nwait 2\nshow\n" +
+					"tap btn_personal_info\nwait 1\nshow\ntap btn_one\ntap btn_personal_info\nwait 1\nshow\ntap btn_one\n" + Address +
 					"type bg_pon 031234567\nshow\ntype bg_pon 031234567890\nshow\ntype bg_zip 100000\nshow\ntype bg_zip 10000012\nshow\n" +
 					"type bg_town \"\"\nshow\ntype bg_town 千代田区1-1\ntap btn_positive\nwait 1\ntap btn_submit_destination\nwait 1\ntap btn_positive\nwait 2\n" +
 					"tap btn_one\nwait 3\nshow");
 				var shows = Device.Shows(output);
 				Assert.Contains("lbl_count [Text] \"未発送景品数: 2\"", shows[0]);
 				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", shows[1]);
+				Assert.Contains("lbl_title [Text] \"通信エラー\"", shows[2]);
+				Assert.Contains("lbl_title [Text] \"個人情報の取り扱い\"", shows[3]);
 				// A phone number of 9 digits is refused; one of 12 is cut to 11.
-				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", shows[2]);
-				Assert.Contains("bg_pon [InputField] \"03123456789\"", shows[3]);
-				Assert.Contains("btn_positive [Button] \"はい\"\n", shows[3]);
-				// A postcode of 6 digits is refused; one of 8 is cut to 7.
 				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", shows[4]);
-				Assert.Contains("bg_zip [InputField] \"1000001\"", shows[5]);
+				Assert.Contains("bg_pon [InputField] \"03123456789\"", shows[5]);
 				Assert.Contains("btn_positive [Button] \"はい\"\n", shows[5]);
+				// A postcode of 6 digits is refused; one of 8 is cut to 7.
 				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", shows[6]);
-				Assert.Contains("lbl_count [Text] \"未発送景品数: 1\"", shows[7]);
-				Assert.Equal(1, shows[7].Split("lbl_delivery [Text] \"未発送\"").Length - 1);
+				Assert.Contains("bg_zip [InputField] \"1000001\"", shows[7]);
+				Assert.Contains("btn_positive [Button] \"はい\"\n", shows[7]);
+				Assert.Contains("btn_positive [Button] \"はい\" [disabled]", shows[8]);
+				Assert.Contains("lbl_count [Text] \"未発送景品数: 1\"", shows[9]);
+				Assert.Equal(1, shows[9].Split("lbl_delivery [Text] \"未発送\"").Length - 1);
 			}
 		}
 	}

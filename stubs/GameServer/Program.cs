@@ -64,6 +64,8 @@ public static class Program
                 state.ForcedStatus = State.I(f.GetValueOrDefault("res_status"));
                 // With count=N the status is answered N times, then the server answers normally again.
                 state.ForcedCount = State.I(f.GetValueOrDefault("count"));
+                // With path=P (an api path such as help/list, or a contents path) only requests for P get it.
+                state.ForcedPath = f.GetValueOrDefault("path");
             }
             return "ok";
         });
@@ -81,9 +83,7 @@ public static class Program
             string json;
             lock (state.Lock)
             {
-                int forced = state.ForcedStatus;
-                if (forced != 0 && state.ForcedCount > 0 && --state.ForcedCount == 0)
-                    state.ForcedStatus = 0;
+                int forced = state.Forced(path);
                 // A forced status of 100 or more is an HTTP error: the client sees a network failure.
                 if (forced >= 100)
                     return Results.StatusCode(forced);
@@ -94,7 +94,10 @@ public static class Program
         app.MapGet("/contents/{**path}", (HttpRequest req, string path) =>
         {
             lock (state.Lock)
-                return InfoApi.Contents(state, path);
+            {
+                int forced = state.ForcedPath == null ? 0 : state.Forced(path);
+                return forced >= 100 ? Results.StatusCode(forced) : InfoApi.Contents(state, path);
+            }
         });
         AssetApi.Map(app, state);
         ToolsApi.Map(app, state);

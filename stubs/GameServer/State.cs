@@ -83,8 +83,18 @@ public class State
     public Dictionary<string, byte[]> Files = new();
     public Random Lottery = new(12345);
     public int ForcedStatus, ForcedCount;
+    public string ForcedPath;
     public bool WrongCrc;
     int nextUserId = 1001, nextPrizeId = 1, nextReceipt = 1;
+
+    /// <summary>The status forced on a request for this path (0 for none; with a forced path, only that path gets it), counted down when a count was given.</summary>
+    public int Forced(string path)
+    {
+        int forced = ForcedPath == null || ForcedPath == path ? ForcedStatus : 0;
+        if (forced != 0 && ForcedCount > 0 && --ForcedCount == 0)
+            ForcedStatus = 0;
+        return forced;
+    }
 
     /// <summary>The server's clock: Japan time, in which its dates, seeds and day boundaries are kept.</summary>
     public static DateTime Now => DateTime.UtcNow.AddHours(9);
