@@ -110,9 +110,8 @@ public class DialogBase : UIParts {
 
     public void SetBlackBg(bool value)
     {
-        // Uses a global scene search by name, so it finds the first active "_touch" anywhere and
-        // throws if none is active.
-        GameObject.Find("_touch").SetActive(value);
+        // This dialog's own "_touch", found through the dictionary even while it is hidden.
+        _ImageDic["_touch"].gameObject.SetActive(value);
     }
 
     public void SetOneButtonEnable(bool value)

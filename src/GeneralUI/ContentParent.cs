@@ -317,7 +317,7 @@ public class ContentParent : ExtendMonoBehaviour
 	{
 		if(currentSubContent != null)
 		{
-			currentContent.gameObject.SetActive(visible);
+			currentSubContent.gameObject.SetActive(visible);
 		}
 	}
 	
