@@ -50,7 +50,7 @@ public class SelectOption : GeneralUI.ContentBody {
 				OptionValues n = new OptionValues();
 				n.title = cc.option_title1 ;
 				// Only options with a title are added, so their position in optionValues can
-				// differ from their label number when a title is empty.
+				// differ from their label number when a title is empty; OnStartBtn counts them.
 				if( !string.IsNullOrEmpty(n.title) ) {
                    // Distinct keeps the first-seen order, and that order becomes the order of the
                    // dropdown items.
@@ -117,25 +117,26 @@ public class SelectOption : GeneralUI.ContentBody {
 	{
 		List<MCrane> CraneList = new List<MCrane>();
 		foreach( MCranePrize prize in _prizes ) {
-			// The Count guards skip option checks beyond the number of titled options; prizes with
-			// an empty label for a checked option never match.
-			if ( optionValues.Count >= 1 && ( string.IsNullOrEmpty( prize.option_label1 ) || !prize.option_label1.Equals( optionValues[0].linkedOptionChild.GetSelectValue() ) ) ) {
+			// Only titled options have a dropdown, so each titled option's dropdown is the next one
+			// in optionValues (at); prizes with an empty label for a checked option never match.
+			int at = 0;
+			if ( !string.IsNullOrEmpty( _category.option_title1 ) && optionValues.Count > at && ( string.IsNullOrEmpty( prize.option_label1 ) || !prize.option_label1.Equals( optionValues[at++].linkedOptionChild.GetSelectValue() ) ) ) {
 				continue;
 			}
 
-			if ( optionValues.Count >= 2 && ( string.IsNullOrEmpty( prize.option_label2 ) || !prize.option_label2.Equals( optionValues[1].linkedOptionChild.GetSelectValue() ) ) ) {
+			if ( !string.IsNullOrEmpty( _category.option_title2 ) && optionValues.Count > at && ( string.IsNullOrEmpty( prize.option_label2 ) || !prize.option_label2.Equals( optionValues[at++].linkedOptionChild.GetSelectValue() ) ) ) {
 				continue;
 			}
 
-			if ( optionValues.Count >= 3 && ( string.IsNullOrEmpty( prize.option_label3 ) || !prize.option_label3.Equals( optionValues[2].linkedOptionChild.GetSelectValue() ) ) ) {
+			if ( !string.IsNullOrEmpty( _category.option_title3 ) && optionValues.Count > at && ( string.IsNullOrEmpty( prize.option_label3 ) || !prize.option_label3.Equals( optionValues[at++].linkedOptionChild.GetSelectValue() ) ) ) {
 				continue;
 			}
 
-			if ( optionValues.Count >= 4 && ( string.IsNullOrEmpty( prize.option_label4 ) || !prize.option_label4.Equals( optionValues[3].linkedOptionChild.GetSelectValue() ) ) ) {
+			if ( !string.IsNullOrEmpty( _category.option_title4 ) && optionValues.Count > at && ( string.IsNullOrEmpty( prize.option_label4 ) || !prize.option_label4.Equals( optionValues[at++].linkedOptionChild.GetSelectValue() ) ) ) {
 				continue;
 			}
 
-			if ( optionValues.Count >= 5 && ( string.IsNullOrEmpty( prize.option_label5 ) || !prize.option_label5.Equals( optionValues[4].linkedOptionChild.GetSelectValue() ) ) ) {
+			if ( !string.IsNullOrEmpty( _category.option_title5 ) && optionValues.Count > at && ( string.IsNullOrEmpty( prize.option_label5 ) || !prize.option_label5.Equals( optionValues[at++].linkedOptionChild.GetSelectValue() ) ) ) {
 				continue;
 			}
 
