@@ -64,8 +64,8 @@ public class DialogContentCategoryPassword : DialogContentBase
 	}
 
 	/// <summary>
-	/// Input that fails IsValidString is ignored and the dialog stays open; on a server failure it
-	/// also stays open with no message.
+	/// Input that fails IsValidString is ignored and the dialog stays open; on a server failure
+	/// SendCategoryOpenWord shows the error and the dialog stays open for another code.
 	/// </summary>
 	public void OnValid()
 	{

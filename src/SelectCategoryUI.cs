@@ -137,6 +137,7 @@ public class SelectCategoryUI : GeneralUI.ContentBody
                 });
                 api.SetOnFailed((TBaseResponse result) =>
                 {
+                    UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("入力エラー", "景品情報の取得に失敗しました\n時間置いてもう一度お試しいただいて\n改善しない場合はサポートへお問い合わせください", "はい", null);
                 });
                 api.SendRequest();
             }

@@ -144,8 +144,8 @@ public class SelectRoomInfoUI : UIListChild
 
     public void OnStartGameButton()
     {
-        // Taps are ignored while the room screen is transitioning or filtering.
-        if (SelectRoomUI.InTransition || SelectRoomUI.InFilter) return;
+        // Taps are ignored while the room screen is transitioning or filtering, or a game is starting.
+        if (SelectRoomUI.InTransition || SelectRoomUI.InFilter || StartingGame) return;
 
         SelectRoomNetworkManager.CraneStatus _status = SelectRoomNetworkManager.instance.GetCraneStatus(_crane);
         // Play starts only from the PlayOK or Peeping states; any other status does nothing.

@@ -375,6 +375,13 @@ public class SelectRoomUI : ContentBody
 
 		_TextDic["lbl_empty"].text = string.Format("{0}台はありません", filter.GetStringRepresentation());
 
+		// Before the crane list has come there is nothing to filter; it is built with this filter
+		// when it comes.
+		if(allDataList == null)
+		{
+			return;
+		}
+
 		List<MCrane> newArray = new List<MCrane>();
 		
 		foreach(var crane in allDataList)
