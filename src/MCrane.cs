@@ -139,7 +139,7 @@ public class MCrane {
 	/// </summary>
 	public bool IsExpired {
 		get {
-			return NetworkUtill.isInTerm (disp_start_date, disp_end_date);
+			return !NetworkUtill.isInTerm (disp_start_date, disp_end_date);
 
 		}
 	}

@@ -386,9 +386,8 @@ public class SelectRoomUI : ContentBody
 		
 		foreach(var crane in allDataList)
 		{
-			// Only cranes whose IsExpired is true are kept; all others are dropped before the
-			// filter runs.
-			if(!crane.IsExpired)
+			// Cranes outside their display period are dropped before the filter runs.
+			if(crane.IsExpired)
 			{
 				continue;
 			}
