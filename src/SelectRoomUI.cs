@@ -375,13 +375,19 @@ public class SelectRoomUI : ContentBody
 
 		_TextDic["lbl_empty"].text = string.Format("{0}台はありません", filter.GetStringRepresentation());
 
+		// Before the crane list has come there is nothing to filter; it is built with this filter
+		// when it comes.
+		if(allDataList == null)
+		{
+			return;
+		}
+
 		List<MCrane> newArray = new List<MCrane>();
 		
 		foreach(var crane in allDataList)
 		{
-			// Only cranes whose IsExpired is true are kept; all others are dropped before the
-			// filter runs.
-			if(!crane.IsExpired)
+			// Cranes outside their display period are dropped before the filter runs.
+			if(crane.IsExpired)
 			{
 				continue;
 			}
