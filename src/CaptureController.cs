@@ -220,6 +220,8 @@ public class CaptureController : MonoBehaviour
     {
         if (controller != null)
         {
+            controller.OnRecxUIShown -= StopBGM;
+            controller.OnRecxUIHidden -= StartBGM;
             controller.OnRecxFaceCameraSettingHidden -= OnRecxFaceCameraSettingHidden;
         }
         instance = null;

@@ -17,7 +17,7 @@ public class OpenRecCaptureController : MonoBehaviour
     public const int WHITE_LIST_DEVICE = 1;
     public const int BOTH_NO = 2;
     /// <summary>
-    /// Set by the first instance to reach Awake and cleared in OnDestroy; GetInstance returns null
+    /// Set by the first instance to reach Awake and cleared in its OnDestroy; GetInstance returns null
     /// before Awake and after OnDestroy.
     /// </summary>
     private static OpenRecCaptureController _instance;
@@ -324,15 +324,16 @@ public class OpenRecCaptureController : MonoBehaviour
 
     /// <summary>
     /// Clears the static state so the next controller starts fresh, and releases the native
-    /// interface.
+    /// interface. A duplicate that destroyed itself in Awake leaves the surviving controller alone.
     /// </summary>
     void OnDestroy()
     {
-        if (_instance != null)
+        if (_instance != this)
         {
-            _instance.OnStartedEvent -= OnStarted;
-            _instance = null;
+            return;
         }
+        _instance.OnStartedEvent -= OnStarted;
+        _instance = null;
 
         IsHaveUsed = false;
         levelSwitched = false;

@@ -126,8 +126,11 @@ namespace CraneGame.Tests
 			using (var device = new Device(server))
 			{
 				server.Post("api/user/regist", device.Id, ("name", "jiro"));
-				var output = device.Run(ToTop + ToGame + Play + Catch + "tap btn_negative\nwait 2\nshow\ntap btn_positive\nwait 2");
+				var output = device.Run(ToTop + ToGame + Play + Catch + "tap btn_negative\nwait 2\nshow\ntap btn_positive\nwait 2\n"
+					+ "tap btn_menu\ntap btn_capture\ntap btn_upload_movie\nwait 1");
 				Assert.Contains("録画を開始しました", output);
+				// Back from the game, the capture controller that stayed still answers the top page's capture screen, once.
+				Assert.Single(Regex.Matches(Steps.After(output, "tap btn_upload_movie"), "StopBGM"));
 				var left = output.Substring(output.IndexOf("録画を停止しました"));
 				Assert.Contains("lbl_title [Text] \"確認\"", left);
 				Assert.Contains("btn_positive [Button] \"はい\"", left);
