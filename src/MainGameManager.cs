@@ -112,6 +112,11 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
     /// </summary>
     private bool openPointShop = false;
     /// <summary>
+    /// Set by the first Exit, so a second call (a denial that already exits, then the shop choice)
+    /// does not fade, upload or load the scene again.
+    /// </summary>
+    private bool m_isExit = false;
+    /// <summary>
     /// This only becomes true when a crane is set and it is not private. StartPeeping throws while
     /// it is false, and StartOwner and UpdateRun use it to decide whether Photon room work is done.
     /// </summary>
@@ -761,6 +766,10 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
     /// </summary>
     public void Exit()
     {
+        if (m_isExit) {
+            return;
+        }
+        m_isExit = true;
         //　終了時に次回リロード時の情報を保持する
         if (0 < m_getPrizes.Count) {
             GlobalOptions.AddOption("getPrizes", m_getPrizes.ToArray());
@@ -1119,11 +1128,10 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                     () =>
                     {
                         m_btnLock = false;
-                        OnDenial();
-
                         // The shop flag has to be set before Exit, because Exit reads it when it
-                        // loads the next scene.
+                        // loads the next scene, and a denial that exits calls Exit itself.
                         openPointShop = true;
+                        OnDenial();
                         Exit();
                     },
                     "いいえ",
