@@ -27,15 +27,15 @@ public class ObjectPosRotCSV : MonoBehaviour
 
             string name = cols[0];
 
-            // Parsing uses the current culture and throws on bad numbers, leaving rows already
-            // built in place.
-            float px = float.Parse(cols[1]);
-            float py = float.Parse(cols[2]);
-            float pz = float.Parse(cols[3]);
+            // Numbers are read with a dot decimal point whatever the device's culture; a bad number
+            // throws, leaving rows already built in place.
+            float px = float.Parse(cols[1], System.Globalization.CultureInfo.InvariantCulture);
+            float py = float.Parse(cols[2], System.Globalization.CultureInfo.InvariantCulture);
+            float pz = float.Parse(cols[3], System.Globalization.CultureInfo.InvariantCulture);
 
-            float rx = float.Parse(cols[4]);
-            float ry = float.Parse(cols[5]);
-            float rz = float.Parse(cols[6]);
+            float rx = float.Parse(cols[4], System.Globalization.CultureInfo.InvariantCulture);
+            float ry = float.Parse(cols[5], System.Globalization.CultureInfo.InvariantCulture);
+            float rz = float.Parse(cols[6], System.Globalization.CultureInfo.InvariantCulture);
 
             Vector3 p = new Vector3(px, py, pz);
             Vector3 r = new Vector3(rx, ry, rz);

@@ -994,8 +994,8 @@ public class OpenRecCaptureController : MonoBehaviour
     }
 
     /// <summary>
-    /// The payload is "videoID;videoType;progress". float.Parse uses the current culture, so a
-    /// device whose locale uses a decimal comma can misread or reject a value such as "0.5".
+    /// The payload is "videoID;videoType;progress", the progress with a dot decimal point such as
+    /// "0.5", read the same whatever the device's culture.
     /// </summary>
     public void videoUploadProgressed(string videoIDAndVideoTypeAndProgress) 
     {
@@ -1007,7 +1007,7 @@ public class OpenRecCaptureController : MonoBehaviour
 
         string videoID = strValues[0];
         int videoType = Convert.ToInt32(strValues[1]);
-        float progress = float.Parse(strValues[2]);
+        float progress = float.Parse(strValues[2], System.Globalization.CultureInfo.InvariantCulture);
 
         VideoUploadProgressEventArgs e = new VideoUploadProgressEventArgs();
         e.videoID = videoID;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using Sound;
 
 
@@ -64,9 +65,9 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 		string returnText = string.Empty;
 		foreach (var eachObj in _prizeObjects) {
 			returnText += eachObj.unique_key.ToString() + ",";
-			returnText += eachObj.transform.position.x.ToString() + "," + eachObj.transform.position.y.ToString() + "," + eachObj.transform.position.z.ToString() + ",";
+			returnText += eachObj.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + eachObj.transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + eachObj.transform.position.z.ToString(CultureInfo.InvariantCulture) + ",";
 			var euler = eachObj.transform.eulerAngles;
-			returnText += euler.x.ToString() + "," + euler.y.ToString() + "," + euler.z.ToString() + ",";
+			returnText += euler.x.ToString(CultureInfo.InvariantCulture) + "," + euler.y.ToString(CultureInfo.InvariantCulture) + "," + euler.z.ToString(CultureInfo.InvariantCulture) + ",";
 		}
 		return returnText + ";";
 	}
@@ -81,12 +82,12 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 			var angle = new Vector3();
 			int uniqueKey = -1;
 			int.TryParse(datas[current_ide], out uniqueKey);
-			float.TryParse(datas[current_ide+1], out pos.x);
-			float.TryParse(datas[current_ide+2], out pos.y);
-			float.TryParse(datas[current_ide+3], out pos.z);
-			float.TryParse(datas[current_ide+4], out angle.x);
-			float.TryParse(datas[current_ide+5], out angle.y);
-			float.TryParse(datas[current_ide+6], out angle.z);
+			float.TryParse(datas[current_ide+1], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
+			float.TryParse(datas[current_ide+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
+			float.TryParse(datas[current_ide+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
+			float.TryParse(datas[current_ide+4], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
+			float.TryParse(datas[current_ide+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
+			float.TryParse(datas[current_ide+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
 			current_ide += 7;
 			
 			foreach(var _prize in _prizeObjects) {
@@ -106,9 +107,9 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 		foreach (var eachObj in _prizeObjects) {
 			returnText += eachObj.unique_key.ToString() + ",";
 			returnText += eachObj.prize_id.ToString() + ",";
-			returnText += eachObj.transform.position.x.ToString() + "," + eachObj.transform.position.y.ToString() + "," + eachObj.transform.position.z.ToString() + ",";
+			returnText += eachObj.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + eachObj.transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + eachObj.transform.position.z.ToString(CultureInfo.InvariantCulture) + ",";
 			var euler = eachObj.transform.eulerAngles;
-			returnText += euler.x.ToString() + "," + euler.y.ToString() + "," + euler.z.ToString() + ",";
+			returnText += euler.x.ToString(CultureInfo.InvariantCulture) + "," + euler.y.ToString(CultureInfo.InvariantCulture) + "," + euler.z.ToString(CultureInfo.InvariantCulture) + ",";
 		}
 		return returnText + ";";
 	}
@@ -128,12 +129,12 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 			int prizeId = -1;
 			int.TryParse(datas[current_ide+1], out prizeId);
 			
-			float.TryParse(datas[current_ide+2], out pos.x);
-			float.TryParse(datas[current_ide+3], out pos.y);
-			float.TryParse(datas[current_ide+4], out pos.z);
-			float.TryParse(datas[current_ide+5], out angle.x);
-			float.TryParse(datas[current_ide+6], out angle.y);
-			float.TryParse(datas[current_ide+7], out angle.z);
+			float.TryParse(datas[current_ide+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
+			float.TryParse(datas[current_ide+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
+			float.TryParse(datas[current_ide+4], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
+			float.TryParse(datas[current_ide+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
+			float.TryParse(datas[current_ide+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
+			float.TryParse(datas[current_ide+7], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
 			current_ide += 8;
 			
 			
