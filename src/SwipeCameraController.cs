@@ -41,7 +41,7 @@ public class SwipeCameraController : MonoBehaviour
     {
         if (_dragLockTransform != null && _listner.isPressed)
         {
-            _dragLockTime += Time.fixedDeltaTime;
+            _dragLockTime += Time.deltaTime;
 
             if(isDragLockPrize == false)
             {
@@ -119,7 +119,7 @@ public class SwipeCameraController : MonoBehaviour
                     return;
                 }
 
-                Vector3 beforeAngle = Quaternion.LookRotation(Camera.main.transform.position, rotateCenter).eulerAngles;
+                Vector3 beforeAngle = Quaternion.LookRotation(Camera.main.transform.position - rotateCenter).eulerAngles;
                 beforeAngle.y -= 180;
                 if (beforeAngle.x > 180) beforeAngle.x -= 360;
                 Vector3 afterAngle = beforeAngle;
