@@ -64,7 +64,7 @@ public class GlobalOptions : SingletonClass<GlobalOptions> {
                             {
                                 AddOption<int>(keyvalue[0], valueInt);
                             }
-                            else if (float.TryParse(valueString, out valueFloat))
+                            else if (float.TryParse(valueString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out valueFloat))
                             {
                                 AddOption<float>(keyvalue[0], valueFloat);
                             }

@@ -146,7 +146,7 @@ namespace AssemblyCSharp
 			foreach (var item in SliderOptions)
 			{
 				var name = item.gameObject.name;
-				var value = item.value.ToString ();
+				var value = item.value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 				// Slider GameObject names are dictionary keys, so two sliders with the same name
 				// make Add throw.
 				sliderNamesValues.Add (name, value);
