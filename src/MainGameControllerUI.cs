@@ -69,8 +69,9 @@ public class MainGameControllerUI : ContentBody
 
 	void ToggleSound()
 	{
-		// The mute state follows whether BGM is playing right now, not the stored preference.
-		if (SoundManager.instance.BGMSource.isPlaying)
+		// The mute state follows the stored preference, not whether BGM is playing right now: a
+		// muted track may still play, unheard at listener volume zero.
+		if (PlayerPrefs.GetInt ("MusicIsMuted") == 0)
 		{
 			SoundManager.instance.BGMSource.Pause();
 			PlayerPrefs.SetInt ("MusicIsMuted", 1);
@@ -146,9 +147,8 @@ public class MainGameControllerUI : ContentBody
 		if (_isSidePressed_cacheTime > 0)
 		{
 			_isSidePressed_cacheTime -= Time.deltaTime;
-			// Strictly below zero. A countdown that lands on exactly 0 ends the window without
-			// copying the cache, and the flag stays stale until the raw state changes again.
-			if (_isSidePressed_cacheTime < 0)
+			// A countdown that lands on exactly 0 also ends the window, so it copies the cache too.
+			if (_isSidePressed_cacheTime <= 0)
 			{
 				isSidePressed = isSidePressed_cache;
 			}
@@ -166,7 +166,7 @@ public class MainGameControllerUI : ContentBody
 		if (_isFowordPressed_cacheTime > 0)
 		{
 			_isFowordPressed_cacheTime -= Time.deltaTime;
-			if (_isFowordPressed_cacheTime < 0)
+			if (_isFowordPressed_cacheTime <= 0)
 			{
 				isFowordPressed = isFowordPressed_cache;
 			}
@@ -180,7 +180,7 @@ public class MainGameControllerUI : ContentBody
 		if (_isCatchPressed_cacheTime > 0)
 		{
 			_isCatchPressed_cacheTime -= Time.deltaTime;
-			if (_isCatchPressed_cacheTime < 0)
+			if (_isCatchPressed_cacheTime <= 0)
 			{
 				isCatchPressed = isCatchPressed_cache;
 			}
