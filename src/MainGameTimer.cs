@@ -10,6 +10,7 @@ public class MainGameTimer : UIParts {
 
     protected long _startTime;
     protected long _limitTimeLeft;
+    protected long _lastTimeLeft;
 
 
     public long limitTime
@@ -61,18 +62,18 @@ public class MainGameTimer : UIParts {
         base.UpdateRun();
         if (_startTime > 0)
         {
-            long timeLeft = currentTimeLeft;
-            // Once past the end the count goes negative and the text shows negative minutes and
-            // seconds.
+            // Once past the end the count stops at zero.
+            long timeLeft = Math.Max(0, currentTimeLeft);
             long min = timeLeft / 60;
             long sec = timeLeft % 60;
             _TextDic["lbl_time_value"].text = min.ToString("D2") + ":" + sec.ToString("D2");
-            // Exact match on 8 seconds; since UpdateRun runs every frame while that second lasts,
-            // the tween may be started several times.
-            if(timeLeft == 8)
+            // Exact match on 8 seconds, on the first frame of that second only, so the tween is
+            // started once.
+            if(timeLeft == 8 && _lastTimeLeft != 8)
             {
                 LeanTween.moveLocalZ(GameObject.Find("_text_anim_camera"), -7, 8).setEase(LeanTweenType.easeInBack);
             }
+            _lastTimeLeft = timeLeft;
         }
         else
         {

@@ -220,7 +220,7 @@ namespace AssemblyCSharp
 
         public void AddRandomPrize()
         {
-            if (prizePrefabs == null)
+            if (prizePrefabs == null || prizePrefabs.Length == 0)
             {
                 throw new Exception("Prize prefabs cannot be empty...");
             }
