@@ -321,9 +321,11 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 mainGameMachine._prizeManager.ResetPrizePosition();
                 PrizeloadFinised = true;
             });
-            // Yielding a bool only waits one frame. It does not wait for the callback, so the code
-            // below can run before the positions arrive.
-            yield return PrizeloadFinised;
+            // Waits frame by frame for either callback, so the code below runs after the positions
+            // are applied.
+            while (!PrizeloadFinised) {
+                yield return null;
+            }
         } else {
             yield return true;
         }
@@ -378,9 +380,8 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 }
             }
         } else {
-            // String concatenation binds before !=, so these log lines always print only "True".
-            Debug.Log("crane_push_list :" + crane_push_list != null);
-            Debug.Log("m_currentCrane :" + m_currentCrane != null);
+            Debug.Log("crane_push_list :" + (crane_push_list != null));
+            Debug.Log("m_currentCrane :" + (m_currentCrane != null));
         }
         ContentsManager.GetContent<MainGameControllerUI>().SetOnPushChange(OnPushChange);
 
@@ -430,8 +431,8 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 }
             }
         } else {
-            Debug.Log("mAsset != null ?" + mAsset != null);
-            Debug.Log("bgm=" + (mAsset != null ? mAsset.bgm : null) != null);
+            Debug.Log("mAsset != null ?" + (mAsset != null));
+            Debug.Log("bgm=" + ((mAsset != null ? mAsset.bgm : null) != null));
         }
 
         // When music is muted the track is still started and then paused, so that unmuting later
@@ -1433,20 +1434,17 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 // ポイントの足りない時
                 if (usePoint > UserDataManager.instance.user.Point)
                 {
-                    // With points short but prizes won, no dialog is shown here and the continue
-                    // countdown opens.
-                    if (m_getPrizes.Count == 0)
-                    {
-                        SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("通信エラー",
-                        "Ptがたりないため、\n" +
-                        "獲得景品の確認に移ります。",
-                        "はい",
-                         () =>
-                         {
-                             onExit();
-                         });
-                        return;
-                    }
+                    // Points short ends the play whether or not prizes were won; no paid continue is
+                    // offered.
+                    SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("通信エラー",
+                    "Ptがたりないため、\n" +
+                    "獲得景品の確認に移ります。",
+                    "はい",
+                     () =>
+                     {
+                         onExit();
+                     });
+                    return;
                 }
             }
 

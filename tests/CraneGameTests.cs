@@ -157,8 +157,10 @@ namespace CraneGame.Tests
 				}
 				using (var multi = new Device(server))
 				{
-					// A type 3 crane counts the prizes still in stock on the server after a win and offers to go on.
+					// A type 3 crane counts the prizes still in stock on the server after a win and offers to go on
+					// to a user with the points for it.
 					Holding(server, multi, "3021", "6");
+					server.Post("api/code/send_reward", multi.Id, ("code_event_id", "3"), ("code", "PT500A"));
 					var output = multi.Run(Resume + "show\ntap btn_positive\nwait 1\n" + Play + "wait 3\ncollide prize_can04(Clone)#2 prize_hole\nwait 6\nshow");
 					Assert.Contains("lbl_message [Text] \"300Pt使用してプレイしますか？\"", output);
 					Assert.Contains("OnResult(GotPrize, 1)", output);
