@@ -107,8 +107,8 @@ namespace AssemblyCSharp
 			// The date has a two-digit year, so "24-05-01__13-30-00" becomes "2024/05/01
 			// 13:30:00".
 			DateTime dt = Convert.ToDateTime($"20{date}" + " " + time);
-			// "U" formats the time as universal full date/time.
-			string fin = $"設定: {parts[2]}  日付: {dt.ToString("U")}";
+			// "F" formats the file's own time as full date/time, with no time zone conversion.
+			string fin = $"設定: {parts[2]}  日付: {dt.ToString("F")}";
 
 			return fin;
 

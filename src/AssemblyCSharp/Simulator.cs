@@ -71,7 +71,6 @@ namespace AssemblyCSharp
 
 			StartCoroutine(TitleUI.DownloadFile(url, null, (result) =>
 			{
-				// Download errors are dropped, so onFinish is never called on failure.
 				Encoding encode = Encoding.GetEncoding("UTF-8");
 				string content = encode.GetString(result);
 
@@ -83,6 +82,8 @@ namespace AssemblyCSharp
 
 			}, (error) =>
 			{
+				// A failed download is reported; onFinish is not called.
+				Debug.LogError(url + ": " + error);
 			}));
 		}
 
@@ -102,6 +103,7 @@ namespace AssemblyCSharp
 
 			}, (error) =>
 			{
+				Debug.LogError(url + ": " + error);
 			}));
 		}
 
