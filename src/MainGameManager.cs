@@ -112,6 +112,11 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
     /// </summary>
     private bool openPointShop = false;
     /// <summary>
+    /// Set by the first Exit, so a second call (a denial that already exits, then the shop choice)
+    /// does not fade, upload or load the scene again.
+    /// </summary>
+    private bool m_isExit = false;
+    /// <summary>
     /// This only becomes true when a crane is set and it is not private. StartPeeping throws while
     /// it is false, and StartOwner and UpdateRun use it to decide whether Photon room work is done.
     /// </summary>
@@ -316,9 +321,11 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 mainGameMachine._prizeManager.ResetPrizePosition();
                 PrizeloadFinised = true;
             });
-            // Yielding a bool only waits one frame. It does not wait for the callback, so the code
-            // below can run before the positions arrive.
-            yield return PrizeloadFinised;
+            // Waits frame by frame for either callback, so the code below runs after the positions
+            // are applied.
+            while (!PrizeloadFinised) {
+                yield return null;
+            }
         } else {
             yield return true;
         }
@@ -373,9 +380,8 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 }
             }
         } else {
-            // String concatenation binds before !=, so these log lines always print only "True".
-            Debug.Log("crane_push_list :" + crane_push_list != null);
-            Debug.Log("m_currentCrane :" + m_currentCrane != null);
+            Debug.Log("crane_push_list :" + (crane_push_list != null));
+            Debug.Log("m_currentCrane :" + (m_currentCrane != null));
         }
         ContentsManager.GetContent<MainGameControllerUI>().SetOnPushChange(OnPushChange);
 
@@ -425,8 +431,8 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 }
             }
         } else {
-            Debug.Log("mAsset != null ?" + mAsset != null);
-            Debug.Log("bgm=" + (mAsset != null ? mAsset.bgm : null) != null);
+            Debug.Log("mAsset != null ?" + (mAsset != null));
+            Debug.Log("bgm=" + ((mAsset != null ? mAsset.bgm : null) != null));
         }
 
         // When music is muted the track is still started and then paused, so that unmuting later
@@ -761,6 +767,10 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
     /// </summary>
     public void Exit()
     {
+        if (m_isExit) {
+            return;
+        }
+        m_isExit = true;
         //　終了時に次回リロード時の情報を保持する
         if (0 < m_getPrizes.Count) {
             GlobalOptions.AddOption("getPrizes", m_getPrizes.ToArray());
@@ -1119,11 +1129,10 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                     () =>
                     {
                         m_btnLock = false;
-                        OnDenial();
-
                         // The shop flag has to be set before Exit, because Exit reads it when it
-                        // loads the next scene.
+                        // loads the next scene, and a denial that exits calls Exit itself.
                         openPointShop = true;
+                        OnDenial();
                         Exit();
                     },
                     "いいえ",
@@ -1425,20 +1434,17 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
                 // ポイントの足りない時
                 if (usePoint > UserDataManager.instance.user.Point)
                 {
-                    // With points short but prizes won, no dialog is shown here and the continue
-                    // countdown opens.
-                    if (m_getPrizes.Count == 0)
-                    {
-                        SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("通信エラー",
-                        "Ptがたりないため、\n" +
-                        "獲得景品の確認に移ります。",
-                        "はい",
-                         () =>
-                         {
-                             onExit();
-                         });
-                        return;
-                    }
+                    // Points short ends the play whether or not prizes were won; no paid continue is
+                    // offered.
+                    SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("通信エラー",
+                    "Ptがたりないため、\n" +
+                    "獲得景品の確認に移ります。",
+                    "はい",
+                     () =>
+                     {
+                         onExit();
+                     });
+                    return;
                 }
             }
 
