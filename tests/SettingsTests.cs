@@ -149,7 +149,8 @@ namespace CraneGame.Tests
 				server.Post("api/user/regist", device.Id, ("name", "saburo"));
 				var first = device.Run(ToTop + ToGame + "tap btn_sound");
 				Assert.Contains("sound: bgm_008", first);
-				Assert.Contains("> tap btn_game\nPlaySE 1\nPlaySE.name se_001\nsound: se_001", first.Replace("\r", ""));
+				// Tapped while the last tap's se_001 still plays, the SE is played once that one ends.
+				Assert.Matches("> tap btn_game\nPlaySE 1\n([^>][^\n]*\n)*?PlaySE.name se_001\nsound: se_001", first.Replace("\r", ""));
 				Assert.Contains("bgmIndex=10\nsound: bgm_010", first.Replace("\r", ""));
 				// Muted, the crane's BGM is started and paused at once: not heard until unmuted.
 				var second = device.Run(ToTop + ToGame + "tap btn_sound\n" + Play + Catch + "tap btn_positive\n"
