@@ -459,8 +459,8 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 		{
 			_packageData.Clear();
 			//asset_bundle_hash_list.txtのダウンロード
-			string[] tmp = www.text.Replace( "\r", string.Empty ).Split('\n');	//改行コードを切って配列に投げる
-			foreach (string line in tmp) {
+			string[] lines = www.text.Replace( "\r", string.Empty ).Split('\n');	//改行コードを切って配列に投げる
+			foreach (string line in lines) {
 				if (string.IsNullOrEmpty(line))		//空行はスキップ（改行コードで配列化するため）
 					continue;
 				string[] items = line.Split(',');	//カンマで区切った
@@ -552,16 +552,14 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 		// request.
 		_downloadStatus = DownloadState.NEXT;
 		
-		string name = pd.GetDownloadUrl ();
+		string url = pd.GetDownloadUrl ();
 		string category = Path.GetFileNameWithoutExtension( pd.name );
-		
-		var asi = pd;
 		
 		if( !ResourceManager.instance.HasBundleData( category ) )
 		{
 			// 制限サイズ以上ダウンロードしようとしたらダウンロードしないようにする
 			{
-				long requireSize	= asi.fileSize;		// 残りサイズ
+				long requireSize	= pd.fileSize;		// 残りサイズ
 				// If there is too little free space for this file, the status is RETRY and the
 				// same package is tried again.
 				if (CheckFreeDiskSpace(requireSize)) {
@@ -580,7 +578,7 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 				bool isTimeout = false;
 				// Version and CRC come from the hash list; a cached version loads without a request,
 				// and Unity reports a CRC mismatch as an error.
-				using( WWW www = WWW.LoadFromCacheOrDownload( name, asi.version, asi.crc ) )
+				using( WWW www = WWW.LoadFromCacheOrDownload( url, pd.version, pd.crc ) )
 				{
 					yield return StartCoroutine( ResponceCheckForTimeOutWWW( www, time, () => isTimeout = true	));	//ダウンロードタイムアウト時の処理
 					
