@@ -183,14 +183,13 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 	public int GetPrizeCountByCategoryId(long category_id) {
 		var stocks = GetCache<CraneStockCount[]>("stock_cnt_list");
 		if (stocks == null) {
-			var m_crane = GetCache<long[]>("crane_2_display_list");
-			if(m_crane == null)
+			var displayList = GetCache<long[]>("crane_2_display_list");
+			if(displayList == null)
 				return 0;
-			return m_crane.Count();
+			return displayList.Count();
 		}
 
-		var value = stocks.Where(scl => scl.CategoryId == category_id).Select(pcl => pcl.StockCount).Sum();
-		return value;
+		return stocks.Where(scl => scl.CategoryId == category_id).Select(pcl => pcl.StockCount).Sum();
 	}
 
 	/// <summary>
@@ -250,12 +249,12 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 	public MCranePrizeCategory GetPrizeCategoryAtCategory(long category_id) {
 		MCranePrizeCategory[] datas = GetCache<MCranePrizeCategory[]>("m_crane_prize_category");//全件数
 
-		var craneId = GetPrizeCraneDataAtCategory (category_id);
-		if (craneId == null)
+		var prize = GetPrizeCraneDataAtCategory (category_id);
+		if (prize == null)
 			return null;
 		
 		foreach (MCranePrizeCategory d in datas) {
-			if (craneId.CraneId == d.CraneId) {
+			if (prize.CraneId == d.CraneId) {
 				return d;
 			}
 		}
