@@ -233,7 +233,6 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 	public MCranePrizeCategory GetPrizeCategoryAtCrane(long crane_id) {
 		MCranePrizeCategory[] datas = GetCache<MCranePrizeCategory[]>("m_crane_prize_category");//全件数
 
-		List<MCranePrizeCategory> _list  = new List<MCranePrizeCategory>();
 		foreach (MCranePrizeCategory d in datas) {
 			if (d.CraneId == crane_id) {
 				return d;
@@ -349,7 +348,6 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
     /// </summary>
     public MInfomation[] GetInfomation(int category_id = -1) {
 		MInfomation[] m_datas = GetCache<MInfomation[]>("info_list");//マスターデータ
-        MInfomation[] m_data = GetCache<MInfomation[]>("my_info_list");//マスターデータ
 		List<MInfomation> _list  = new List<MInfomation>();
 
         foreach (MInfomation m_info in m_datas)
