@@ -390,13 +390,13 @@ public class ApiResponseDB : ClassExtentions.SingletonClass<ApiResponseDB> {
 		MHelpCategory[] category_datas = GetCache<MHelpCategory[]>("m_help_category_list");//全件数
 		Dictionary<MHelpCategory,MHelp[]> _dic  = new Dictionary<MHelpCategory,MHelp[]>();
 		foreach(MHelpCategory category in category_datas){
-			List<MHelp> _tmp  = new List<MHelp>();
+			List<MHelp> helps  = new List<MHelp>();
 			foreach(MHelp help in datas){
 				if(help.CategoryId == category.CategoryId){
-					_tmp.Add(help);
+					helps.Add(help);
 				}
 			}
-			_dic.Add(category,_tmp.ToArray());
+			_dic.Add(category,helps.ToArray());
 		}
 		return _dic;
 	}
