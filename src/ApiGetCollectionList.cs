@@ -95,11 +95,11 @@ public class ApiGetCollectionList : ApiRequestBase<ApiGetCollectionListResponce>
 	{
 		//ResponseDBに格納
 		last_t_user_prize_list = result.t_user_prize_list;
-		MCranePrize[] tmp = result.m_crane_1_prize.Concat(result.m_crane_2_prize).ToArray();
-		tmp = tmp.Concat(result.m_crane_3_prize).ToArray();
+		MCranePrize[] wonPrizes = result.m_crane_1_prize.Concat(result.m_crane_2_prize).ToArray();
+		wonPrizes = wonPrizes.Concat(result.m_crane_3_prize).ToArray();
 		// The lambda reads the field on each call, so it sees the list as shrunk by the previous
 		// prize. ToArray runs the matching in prize order.
-		MCranePrize[] prizes = tmp.Select(p => addUserPrizeId( p, last_t_user_prize_list)).ToArray();
+		MCranePrize[] prizes = wonPrizes.Select(p => addUserPrizeId( p, last_t_user_prize_list)).ToArray();
 		ApiResponseDB.instance.UpdateCache( "m_crane_prize", prizes );
 		ApiResponseDB.instance.UpdateCache( "t_user_prize_list", result.t_user_prize_list );
 	}
