@@ -50,7 +50,7 @@ public class ApiCraneDetail : ApiRequestBase<ApiCraneDetailResponce>
 		
 		if(result.m_crane_1!=null)
 		{
-			result.m_crane_1.CraneType = 1;
+			result.m_crane_1.CraneType = (int)MCrane.CraneTypeId.Normal;
 			MCranePrize[] prize = {result.m_crane_1};
 			// Must be read before "m_crane_prize" is overwritten below. Otherwise the fallback
 			// would read this response's own prize.
@@ -92,7 +92,7 @@ public class ApiCraneDetail : ApiRequestBase<ApiCraneDetailResponce>
 		}
 		else if(result.m_crane_2!=null)
 		{
-			result.m_crane_2.CraneType = 2;
+			result.m_crane_2.CraneType = (int)MCrane.CraneTypeId.Unused;
 			MCranePrize[] prize = {result.m_crane_2};
 			ApiResponseDB.instance.UpdateCache( "m_crane_prize", prize );
 			GlobalOptions.AddOption ("activePrize", prize[0]);
@@ -112,7 +112,7 @@ public class ApiCraneDetail : ApiRequestBase<ApiCraneDetailResponce>
 	//m_crane_3用クレーンタイプを付与する
 	private MCranePrize addType(MCranePrize mcp)
 	{
-		mcp.CraneType = 3;
+		mcp.CraneType = (int)MCrane.CraneTypeId.Progressive;
 		return mcp;
 	}	
 }
