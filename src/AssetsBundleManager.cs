@@ -348,8 +348,7 @@ public class AssetsBundleManager : UnityClassExtentions.SingletonMonoBehaviour<A
 		
 		if( maxSize == 0 ) return 1.0f;
 		
-		float rate = (float)downloadedSize / (float)maxSize;
-		return rate;
+		return (float)downloadedSize / (float)maxSize;
 	}
 	
 	/// <summary>
