@@ -21,7 +21,7 @@ public class GameCoreInstantiate : MonoBehaviour {
         {
             // The instance getter falls back to FindObjectOfType, so an existing GameCore prevents
             // a duplicate.
-            GameObject go = (GameObject)Instantiate(gameCorePrefab);
+            Instantiate(gameCorePrefab);
         }
 
         Destroy(this.gameObject);
