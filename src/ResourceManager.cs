@@ -39,7 +39,7 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
     public float LoadBundleValue()
     {
         float value = -1;
-        int num = 0;
+        int loadingCount = 0;
         
         if (load_bundle_data.Count < 1) return -1;
             
@@ -48,14 +48,14 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
             BundleData data = kvp.Value;
             if (data.isDownloadComplete || data.isDownloadFailed) continue;
 
-            ++num;
+            ++loadingCount;
 
             if (value < 0) value = 0;
 
             if(data.www != null) value += data.www.progress;
         }
 
-        return num > 0 ? value / num : value;
+        return loadingCount > 0 ? value / loadingCount : value;
     }
 
     /// <summary>
