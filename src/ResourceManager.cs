@@ -129,17 +129,17 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
         else
         {
             if (load_bundle_data.ContainsKey(category) && load_bundle_data[category].bundle != null) {
-                string p = path;
-                if (!p.Contains("/"))
+                string assetPath = path;
+                if (!assetPath.Contains("/"))
                 {
                     Dictionary<string, object> pathList = resourcePathList[category] as Dictionary<string, object>;
                     if (pathList.ContainsKey(path))
                     {
-                        p = pathList[path] as string;
+                        assetPath = pathList[path] as string;
                     }
                 }
                 
-                return load_bundle_data[category].bundle.LoadAsset(p);
+                return load_bundle_data[category].bundle.LoadAsset(assetPath);
             }
             return getResource(category, path, true, type);
         }
@@ -284,9 +284,9 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
     }
     public static string getLocalAssetsBundlePath(string categoryName)
     {
-        string url = System.IO.Path.Combine(Application.persistentDataPath, "assetCache/" + categoryName + ".unity3d");
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "assetCache/" + categoryName + ".unity3d");
 
-        return url;
+        return path;
     }
 
     /// <summary>
