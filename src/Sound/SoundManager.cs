@@ -561,7 +561,7 @@ namespace Sound
 		{
 			if( seData != null )
 			{
-				SoundList list = (SoundList)seData.GetComponent<SoundList>();
+				SoundList list = seData.GetComponent<SoundList>();
 				
 				_seList = list;
 			}
@@ -572,7 +572,7 @@ namespace Sound
 		{
 			if( voiceData != null )
 			{
-				SoundList list = (SoundList)voiceData.GetComponent<SoundList>();
+				SoundList list = voiceData.GetComponent<SoundList>();
 				
 				_voiceList = list;
 			}
