@@ -219,15 +219,15 @@ namespace Sound
 			_destSE.Clear();
 			
 			// Voice再生終了チェック
-			List<int> dest2 = new List<int>();
+			List<int> destVoice = new List<int>();
 			foreach( KeyValuePair<int,AudioSource> elem in _activeVoiceSource )
 				if( !elem.Value.isPlaying|| elem.Value.clip==null )
-					dest2.Add(elem.Key);
+					destVoice.Add(elem.Key);
 			
-			foreach( int num in dest2 )
-				_activeVoiceSource.Remove(num);
+			foreach( int actorId in destVoice )
+				_activeVoiceSource.Remove(actorId);
 			
-			dest2.Clear();
+			destVoice.Clear();
 			
 			//-----------------------------------------------
 			// StackSE
