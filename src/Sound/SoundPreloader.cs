@@ -25,12 +25,12 @@ namespace Sound
 				_clip = wavfile.ToAudioClip( _fileName, false, null, null );
 			}
 
-			public PreLoadSoundFileInfo( string fileName, OggManager.OggFile mp3file )
+			public PreLoadSoundFileInfo( string fileName, OggManager.OggFile oggfile )
 			{
 				_fileName = fileName;
 				// An Ogg clip can arrive later through the callback; until it does, clip may be
 				// null and isAllFileReady stays false.
-				_clip = mp3file.ToAudioClip( _fileName, delegate(AudioClip result){_clip = result;} );
+				_clip = oggfile.ToAudioClip( _fileName, delegate(AudioClip result){_clip = result;} );
 			}
 
 			public AudioClip clip {
@@ -74,9 +74,9 @@ namespace Sound
 			_preloadSound.Add( new PreLoadSoundFileInfo( fileName, wavfile ) );
 		}
 
-		public void Preload( string fileName, OggManager.OggFile mp3file )
+		public void Preload( string fileName, OggManager.OggFile oggfile )
 		{
-			_preloadSound.Add( new PreLoadSoundFileInfo( fileName, mp3file ) );
+			_preloadSound.Add( new PreLoadSoundFileInfo( fileName, oggfile ) );
 		}
 
 
