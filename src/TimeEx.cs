@@ -41,8 +41,7 @@ public static class TimeEx
 
     public static int NowUnixTime()
     {
-        double d = NowUnixTimeDouble();
-        return (int)d;
+        return (int)NowUnixTimeDouble();
     }
 
     public static double NowUnixTimeDouble()
