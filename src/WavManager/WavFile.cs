@@ -140,8 +140,7 @@ namespace WavManager
 			// 空の clip を作る
 			AudioClip clip = AudioClip.Create(clipName, sampleDataSize / channel, channel, samplingRate, false, isStream, reader, newPosition);
 			// データセット
-			float[] sampleDatas = sampleData;
-			clip.SetData(sampleDatas, 0);
+			clip.SetData(sampleData, 0);
 
 			return clip;
 		}
@@ -191,7 +190,7 @@ namespace WavManager
 			// end is exclusive, so the result holds end - start bytes.
 			byte[] result = new byte[end - start];
 
-			long ri = 0; ;
+			long ri = 0;
 			for (long i = start; i < end; i++)
 			{
 				result[ri] = data[i];
@@ -217,8 +216,6 @@ namespace WavManager
             }
 
             int index = 0;
-
-            int value = 0;
 
             int returnIndex = 0;
 
