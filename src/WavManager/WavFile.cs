@@ -223,11 +223,11 @@ namespace WavManager
             // overlapping start such as "ddata" is matched.
             for (int i = 0; i < file_data.Length; i++)
             {
-                byte bytes = file_data[i];
+                byte fileByte = file_data[i];
 
                 byte bytesCompare = chengeHitBytes[index];
 
-                if (bytes == bytesCompare)
+                if (fileByte == bytesCompare)
                 {
                     index++;
 
