@@ -120,11 +120,11 @@ public class FileManager : UnityClassExtentions.SingletonMonoBehaviour<FileManag
         if (data == null) { return null; }
 
         // The 1x1 size is only a placeholder; LoadImage resizes the texture to the decoded image.
-        Texture2D col = new Texture2D(1, 1);
+        Texture2D texture = new Texture2D(1, 1);
 
-        if (col.LoadImage(data))
+        if (texture.LoadImage(data))
         {
-            return col;
+            return texture;
         }
         return null;
     }
