@@ -39,7 +39,7 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
     public float LoadBundleValue()
     {
         float value = -1;
-        int num = 0;
+        int loadingCount = 0;
         
         if (load_bundle_data.Count < 1) return -1;
             
@@ -48,14 +48,14 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
             BundleData data = kvp.Value;
             if (data.isDownloadComplete || data.isDownloadFailed) continue;
 
-            ++num;
+            ++loadingCount;
 
             if (value < 0) value = 0;
 
             if(data.www != null) value += data.www.progress;
         }
 
-        return num > 0 ? value / num : value;
+        return loadingCount > 0 ? value / loadingCount : value;
     }
 
     /// <summary>
@@ -129,17 +129,17 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
         else
         {
             if (load_bundle_data.ContainsKey(category) && load_bundle_data[category].bundle != null) {
-                string p = path;
-                if (!p.Contains("/"))
+                string assetPath = path;
+                if (!assetPath.Contains("/"))
                 {
                     Dictionary<string, object> pathList = resourcePathList[category] as Dictionary<string, object>;
                     if (pathList.ContainsKey(path))
                     {
-                        p = pathList[path] as string;
+                        assetPath = pathList[path] as string;
                     }
                 }
                 
-                return load_bundle_data[category].bundle.LoadAsset(p);
+                return load_bundle_data[category].bundle.LoadAsset(assetPath);
             }
             return getResource(category, path, true, type);
         }
@@ -284,9 +284,9 @@ public class ResourceManager : UnityClassExtentions.SingletonMonoBehaviour<Resou
     }
     public static string getLocalAssetsBundlePath(string categoryName)
     {
-        string url = System.IO.Path.Combine(Application.persistentDataPath, "assetCache/" + categoryName + ".unity3d");
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "assetCache/" + categoryName + ".unity3d");
 
-        return url;
+        return path;
     }
 
     /// <summary>
