@@ -66,9 +66,7 @@ public class CustomContents
 		// page opens instead.
 		if (_openPageActionHistory != null && _openPageActionHistory.Count > 1)
 		{
-			System.Action action = null;
-
-			action = _openPageActionHistory[_openPageActionHistory.Count - 2];
+			System.Action action = _openPageActionHistory[_openPageActionHistory.Count - 2];
 			
 			if (action != null)
 			{
