@@ -50,9 +50,8 @@ public class ContentParent : ExtendMonoBehaviour
 		// 新しいコンテンツを生成
 		var content = Instantiate(Resources.Load("UI/Content/" + contentName)) as GameObject;
 		
-		ContentBody contentBody = null;
 		// ContentBodyが存在したら
-		contentBody = content.GetComponent<ContentBody>();
+		ContentBody contentBody = content.GetComponent<ContentBody>();
 		if(contentBody != null)
 		{
 			contentBody.Open(context);
@@ -179,7 +178,7 @@ public class ContentParent : ExtendMonoBehaviour
 		  case ContentTransitionType.RightToLeft:
 			// Entering left to right and leaving right to left both use the right side; for
 			// example isIn with LeftToRight slides from 750 to 0.
-			var rightSide = isIn == (type == ContentTransitionType.RightToLeft) ? false : true;
+			var rightSide = isIn != (type == ContentTransitionType.RightToLeft);
 			if(rightSide)
 			{
 				// Cancels any running tween on the object so two transitions do not fight over its
@@ -295,9 +294,8 @@ public class ContentParent : ExtendMonoBehaviour
 		// 新しいコンテンツを生成
 		var content = Instantiate(Resources.Load("UI/Content/" + contentName)) as GameObject;
 		
-		ContentBody contentBody = null;
 		// ContentBodyが存在したら
-		contentBody = content.GetComponent<ContentBody>();
+		ContentBody contentBody = content.GetComponent<ContentBody>();
 		if(contentBody != null)
 		{
 			contentBody.Open(context);
