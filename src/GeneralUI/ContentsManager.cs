@@ -78,8 +78,7 @@ public class ContentsManager : SingletonMonoBehaviour<ContentsManager>
 		if(_contentParents.ContainsKey(parent))
 		{
 			ContentParent targetParent = _contentParents[parent];
-			var content = targetParent.ReplaceContent(contentName, context);
-			return content;
+			return targetParent.ReplaceContent(contentName, context);
 		}
 		else
 		{
