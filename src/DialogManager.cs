@@ -84,9 +84,9 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
             SetBlocker(true);
 
 
-            DialogBase dial = go.GetComponent<DialogBase>();
+            DialogBase dialog = go.GetComponent<DialogBase>();
 
-            dial.SetOneButton(title, message, button_text,
+            dialog.SetOneButton(title, message, button_text,
                 () =>
                 {
                     // The one-button dialog closes itself before calling the caller's action, so
@@ -100,7 +100,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
                 }
             );
 
-            return dial;
+            return dialog;
         }
 
         return null;
@@ -134,9 +134,9 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
             SetBlocker(true);
 
-            DialogBase d = go.GetComponent<DialogBase>();
+            DialogBase dialog = go.GetComponent<DialogBase>();
 
-            d.SetTwoButton(
+            dialog.SetTwoButton(
                 title,
                 message,
                 positive_text,
@@ -157,7 +157,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
                 }
             );
 
-            return d;
+            return dialog;
         }
 
         return null;
