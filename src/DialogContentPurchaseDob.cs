@@ -72,8 +72,7 @@ public class DialogContentPurchaseDob : UIParts
 		if(selected != null  &&  selected.Count == 1)
 		{
 			// Index follows GetComponentsInChildren order, which is hierarchy order.
-			int i = checkBoxes.ToList().IndexOf(selected[0]);
-			return i;
+			return checkBoxes.ToList().IndexOf(selected[0]);
 		}
 		return -1;
 	}
