@@ -80,7 +80,7 @@ public class DialogContentContinueCountdown : DialogContentBase
     {
         // Only type 3 shows the counter widgets and starts the timer; other values hide them and
         // start nothing.
-        bool isShow = type == 3;
+        bool isShow = type == (int)MCrane.CraneTypeId.Progressive;
 
         if (isShow)
         {
