@@ -12,7 +12,7 @@ public class DialogContentInputDestination : UIParts
 	protected Dropdown _drop_city;
 	protected InputField _input_town;
 	protected InputField _input_other;
-	private bool _enable_guidelize;
+	private bool _showing_guideline;
 
 	/// <summary>
 	/// Kept static so that reopening the form refills the last entries; OnDisable writes it.
@@ -31,7 +31,7 @@ public class DialogContentInputDestination : UIParts
 		base.StartRun();
 
 		_dialogBase = GetDialogBase();
-		_enable_guidelize = false;
+		_showing_guideline = false;
 		
 		TUserStatus user  = UserDataManager.instance.user;
 
@@ -172,8 +172,8 @@ public class DialogContentInputDestination : UIParts
 		// Without cached cities the options arrive when the request succeeds; on failure the
 		// dropdown stays empty.
 		if(m_city_list == null){
-			var apiGetWorld = new ApiGetCityList ();
-			apiGetWorld.SetOnSuccess (
+			var apiGetCityList = new ApiGetCityList ();
+			apiGetCityList.SetOnSuccess (
 				(ApiGetCityListResponce result) => {
 					if (ClassExtentions.SingletonClass<ApiResponseDB>.instance != null) {
 						m_city_list = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCityList ();
@@ -193,7 +193,7 @@ public class DialogContentInputDestination : UIParts
 				.SetOnFailed (
 					(TBaseResponse result) => {
 					});
-			apiGetWorld.SendRequest ();
+			apiGetCityList.SendRequest ();
 		}else{
 			_drop_city.AddOptions (
 				m_city_list.ToList ().Select (
@@ -208,14 +208,14 @@ public class DialogContentInputDestination : UIParts
 	public void OpenPersonalInfomation(){
 		// Blocks a second open while the guideline dialog (or the error dialog of its help request)
 		// is showing; the flag clears only when that dialog closes.
-		if (_enable_guidelize)
+		if (_showing_guideline)
 			return;
 
 		GameObject blocker = DialogManager.instance.OpenPrivateBlocker ();
 		if (blocker == null)
 			return;
 		    
-		_enable_guidelize = true;
+		_showing_guideline = true;
 		this.OnViewInfoGuideLine(blocker);
 	}
 
@@ -235,7 +235,7 @@ public class DialogContentInputDestination : UIParts
 			api.SetOnFailed( (TBaseResponse error) => {
 				DialogManager.instance.OpenDialogOneButton("通信エラー", "通信に失敗しました\n通信環境をお確かめください",
 					"はい", () => {
-					_enable_guidelize = false;
+					_showing_guideline = false;
 					Destroy( blocker );
 				});
 				return;
@@ -252,7 +252,7 @@ public class DialogContentInputDestination : UIParts
 
 			
 			DialogManager.instance.OpenDialogOneButton(help.title, help.description.Replace("<br />", string.Empty), "はい", () => {
-				_enable_guidelize = false;
+				_showing_guideline = false;
 				Destroy( blocker );
 			});
 		}
