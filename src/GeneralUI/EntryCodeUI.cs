@@ -155,12 +155,10 @@ namespace GeneralUI
 			api_request.SetOnFailed(
 				(TBaseResponse error)=>
 				{
-					TBaseResponse response=(TBaseResponse) error;
+					if (error.res_status == OpenRecProtocol.ResponseStatus.ERROR) {
+						Debug.Log ("err_cd:" + error.err_cd);
 
-					if (response.res_status == OpenRecProtocol.ResponseStatus.ERROR) {
-						Debug.Log ("err_cd:" + response.err_cd);
-
-						switch (response.err_cd) {
+						switch (error.err_cd) {
 							// Error 31 means the lockout after repeated wrong codes; 33 and 34
 							// both mean the code was already used; every other error shows the
 							// typo hint.
@@ -207,10 +205,8 @@ namespace GeneralUI
 
 				DialogManager.instance.OpenDialogOneButton ("カテゴリ開放確認", "新しい台が開放されました", "はい");
 			}, (TBaseResponse result) => {
-				TBaseResponse response = result as TBaseResponse;
-
 				// Only the lockout error changes this screen; other failures leave the form as is.
-				if (response.res_status == OpenRecProtocol.ResponseStatus.ERROR && response.err_cd.Equals ("31")) {
+				if (result.res_status == OpenRecProtocol.ResponseStatus.ERROR && result.err_cd.Equals ("31")) {
 
 					SetLockForm ("連続で5回以上間違った\nコードを入力したため、\n一定時間ロックされています。\n1時間後にリトライしてください。");
 				}
