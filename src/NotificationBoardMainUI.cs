@@ -45,7 +45,7 @@ public class NotificationBoardMainUI : ContentBody {
 		// Obtain the transition list object to add notifications
 		notificationList = GetComponentInChildren<UIList>();
 
-		// Issue #1: setup filter dropdown
+		// Set up the filter dropdown
 		dropDown = _DropdownDic["notification_category_dropdown"];
 		dropDown.AddOptions(notificationCategories.ToList());
 		dropDown.value = 0;
@@ -145,7 +145,7 @@ public class NotificationBoardMainUI : ContentBody {
 	 * Handle changes in the filtering dropdown
 	 */
 	void FilterNotifications(int categoryIndex) {
-		// Issue #1: Update list (filter)
+		// Update the list (filter)
 		filterType = categoryIndex; // the first entry (ALL) maps to 0
 		_currentindex = 0;
 		SetDataAtDataIndex(currentData, _currentindex, PAGE_LENGTH);
