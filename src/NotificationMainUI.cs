@@ -64,9 +64,9 @@ public class NotificationMainUI : ContentBody {
 		}
 
 		var id = _context["id"];
-		var test = new ApiInfomationRead();
-		test.SetData(1, id.ToString());
-		test.SendRequest();
+		var readRequest = new ApiInfomationRead();
+		readRequest.SetData(1, id.ToString());
+		readRequest.SendRequest();
 	}
 
 	float GetTopOffset()
@@ -154,7 +154,7 @@ public class NotificationMainUI : ContentBody {
 		webView.OnLoadComplete += OnLoadComplete;
 
 		// Get the base template from the server
-		ApiManager.GetRequest(NetworkUtill.GetContentsURL($"information/template.html"),
+		ApiManager.GetRequest(NetworkUtill.GetContentsURL("information/template.html"),
 			(result) =>
 			{
 				var body = Encoding.UTF8.GetString(result);
