@@ -21,9 +21,9 @@ public class PasswordUI : GeneralUI.ContentBody {
 
 		// The password lives only in PlayerPrefs under "save_password"; an absent or empty value
 		// shows "-".
-		string pas = PlayerPrefs.GetString ("save_password", null);
-		if (!string.IsNullOrEmpty (pas)) {
-			_TextDic ["lbl_confirm_title_password"].text = pas;
+		string password = PlayerPrefs.GetString ("save_password", null);
+		if (!string.IsNullOrEmpty (password)) {
+			_TextDic ["lbl_confirm_title_password"].text = password;
 		} else {
 			_TextDic ["lbl_confirm_title_password"].text = "-";
 		}
