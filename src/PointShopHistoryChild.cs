@@ -27,13 +27,13 @@ public class PointShopHistoryChild : UIListChild {
     /// <param name="data">HUserBilling</param>
     public void SetHUserBilling(HUserBilling data)
     {
-		DateTime d = data.CreateDate;
+		DateTime createDate = data.CreateDate;
 
       // Shows amount then price, e.g. amount 500 and price 480 give "500pt 480円".
       _TextDic["lbl_info_text"].text = string.Format("{0}pt {1}円", data.amount, data.price);
 
       // Date and 24-hour time of the purchase.
-      _TextDic["lbl_day"].text = d.ToString("獲得日:yyyy年MM月dd日 HH:mm");
+      _TextDic["lbl_day"].text = createDate.ToString("獲得日:yyyy年MM月dd日 HH:mm");
 
     }
 
