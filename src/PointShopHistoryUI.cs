@@ -88,11 +88,11 @@ public class PointShopHistoryUI : GeneralUI.ContentBody
             {
                 // Ceiling division with a minimum of one page: 0 items gives "1/1", 10 gives 1
                 // page, 11 gives 2 pages.
-                int sum = Math.Max(1, (_currentHistoryData.Length + PAGE_LENGTH - 1) / PAGE_LENGTH);
+                int pageCount = Math.Max(1, (_currentHistoryData.Length + PAGE_LENGTH - 1) / PAGE_LENGTH);
                 // Current page is 1-based; index 20 shows as page 3.
-                int current = _currentindex / PAGE_LENGTH + 1;
+                int currentPage = _currentindex / PAGE_LENGTH + 1;
 
-                string text = string.Format("{0}/{1}", current, sum);
+                string text = string.Format("{0}/{1}", currentPage, pageCount);
                 pager.SetPageLabel(text);
             }
         }
