@@ -102,11 +102,11 @@ public class GlobalMenuUI : GeneralUI.ContentBody {
 	/// _menuItemGrid must be set before this is called.
 	/// </summary>
 	public GlobalMenuItem AddMenuItem(string text ,Action onClick){
-		GlobalMenuItem comp = UIListChild.Create<GlobalMenuItem>(_menuItemPrefab,text,onClick);
-		comp.transform.SetParent(_menuItemGrid);
+		GlobalMenuItem item = UIListChild.Create<GlobalMenuItem>(_menuItemPrefab,text,onClick);
+		item.transform.SetParent(_menuItemGrid);
 		// Reparenting can leave an inherited scale on the item, so the scale is reset to 1.
-		comp.transform.localScale = Vector3.one;
-		comp.gameObject.SetActive(true);
-		return comp;
+		item.transform.localScale = Vector3.one;
+		item.gameObject.SetActive(true);
+		return item;
 	}
 }
