@@ -25,8 +25,8 @@ public class TopUI : GeneralUI.ContentBody
         _UIBtnDic["btn_news"].gameObject.transform.GetChild(0).gameObject.SetActive(false);
 
         CustomContents.HideSubHeader();
-        var x = new ApiTop();
-        x.SetOnSuccess((ApiTopResponse result) =>
+        var api = new ApiTop();
+        api.SetOnSuccess((ApiTopResponse result) =>
         {
             CheckTokenUpdate(result.request_time, result.t_user_status.token_id_update_last_date);
 
@@ -57,7 +57,7 @@ public class TopUI : GeneralUI.ContentBody
                 CustomContents.UpdateHeaderStatus();
             }
         });
-        x.SendRequest();
+        api.SendRequest();
 		Sound.SoundManager.instance.PlayBGM((int) E_BGM.bgm_008);
 		Sound.SoundManager.instance.BGMSource.volume = 0.6f;
 	}
