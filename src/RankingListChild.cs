@@ -40,8 +40,8 @@ public class RankingListChild : UIListChild{
 	public void SetRankBg(int rank){
 		rank--;
 		if (_rankBgList.Count > 0) {
-			foreach (GameObject i in _rankBgList) {
-				i.SetActive (false);
+			foreach (GameObject bg in _rankBgList) {
+				bg.SetActive (false);
 			}
 			if (rank >= _rankBgList.Count) {
 				_rankBgList [_rankBgList.Count-1].SetActive (true);

@@ -364,19 +364,19 @@ public class RankingUI : ContentBody {
 
 
 	void GetCityList(Action action){
-		MCity[] temp = null;
+		MCity[] cityList = null;
 		if (ClassExtentions.SingletonClass<ApiResponseDB>.instance != null) {
-			temp = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCityList ();
+			cityList = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCityList ();
 		}
 
-		if (temp == null) {
-			var init = new ApiGetCityList ();
-			init.SetOnSuccess ((result) => {
+		if (cityList == null) {
+			var api = new ApiGetCityList ();
+			api.SetOnSuccess ((result) => {
 				// After a successful fetch this calls itself to re-read the cache. If the cache is
 				// still empty, it requests again with no limit.
 				GetCityList (action);
 			});
-			init.SetOnFailed ((result) => {
+			api.SetOnFailed ((result) => {
 				UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton(
 					"通信エラー",
 					"環境設定の取得に失敗しました\n通信環境をお確かめの上\nもう一度お試しください",
@@ -385,7 +385,7 @@ public class RankingUI : ContentBody {
 					}
 				);
 			});
-			init.SendRequest ();
+			api.SendRequest ();
 		} else {
 			if(action != null)
 				action();
