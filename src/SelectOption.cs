@@ -40,50 +40,50 @@ public class SelectOption : GeneralUI.ContentBody {
 		base.StartRun();
 		_category = GetContextData<MCraneCategory>("category");
 		if(_category != null) {
-			MCraneCategory cc = null;
+			MCraneCategory craneCategory = null;
 			_prizes				  = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCache<MCranePrize[]>(@"m_crane_prize");
             if ( _prizes.Length > 0 ){
-				cc				  = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCraneCategory( _category.CraneCategoryId );
+				craneCategory				  = ClassExtentions.SingletonClass<ApiResponseDB>.instance.GetCraneCategory( _category.CraneCategoryId );
 			}
 			// Options are built only when the category is found and the prize cache is not empty.
-			if ( cc != null && _prizes.Length >= 1 ){
-				OptionValues n = new OptionValues();
-				n.title = cc.option_title1 ;
+			if ( craneCategory != null && _prizes.Length >= 1 ){
+				OptionValues option1 = new OptionValues();
+				option1.title = craneCategory.option_title1 ;
 				// Only options with a title are added, so their position in optionValues can
 				// differ from their label number when a title is empty; OnStartBtn counts them.
-				if( !string.IsNullOrEmpty(n.title) ) {
+				if( !string.IsNullOrEmpty(option1.title) ) {
                    // Distinct keeps the first-seen order, and that order becomes the order of the
                    // dropdown items.
-                   n.optionValues  = _prizes.Select(p => p.option_label1).Distinct().ToList();
-					optionValues.Add(n);
+                   option1.optionValues  = _prizes.Select(p => p.option_label1).Distinct().ToList();
+					optionValues.Add(option1);
 				}
 
-				OptionValues n2 = new OptionValues();
-				n2.title = cc.option_title2 ;
-				if( !string.IsNullOrEmpty(n2.title) ) {
-					n2.optionValues = _prizes.Select(p => p.option_label2).Distinct().ToList();
-				   	optionValues.Add(n2);
+				OptionValues option2 = new OptionValues();
+				option2.title = craneCategory.option_title2 ;
+				if( !string.IsNullOrEmpty(option2.title) ) {
+					option2.optionValues = _prizes.Select(p => p.option_label2).Distinct().ToList();
+				   	optionValues.Add(option2);
 				}
 
-				OptionValues n3 = new OptionValues();
-				n3.title = cc.option_title3 ;
-				if( !string.IsNullOrEmpty(n3.title) ) {
-					n3.optionValues = _prizes.Select(p => p.option_label3).Distinct().ToList();
-					optionValues.Add(n3);
+				OptionValues option3 = new OptionValues();
+				option3.title = craneCategory.option_title3 ;
+				if( !string.IsNullOrEmpty(option3.title) ) {
+					option3.optionValues = _prizes.Select(p => p.option_label3).Distinct().ToList();
+					optionValues.Add(option3);
 				}
 
-				OptionValues n4 = new OptionValues();
-				n4.title = cc.option_title4 ;
-				if( !string.IsNullOrEmpty(n4.title) ) {
-					n4.optionValues = _prizes.Select(p => p.option_label4).Distinct().ToList();
-				    optionValues.Add(n4);
+				OptionValues option4 = new OptionValues();
+				option4.title = craneCategory.option_title4 ;
+				if( !string.IsNullOrEmpty(option4.title) ) {
+					option4.optionValues = _prizes.Select(p => p.option_label4).Distinct().ToList();
+				    optionValues.Add(option4);
 				}
 
-				OptionValues n5 = new OptionValues();
-				n5.title = cc.option_title5 ;
-				if( !string.IsNullOrEmpty(n5.title) ) {
-					n5.optionValues = _prizes.Select(p => p.option_label5).Distinct().ToList();
-					optionValues.Add(n5);
+				OptionValues option5 = new OptionValues();
+				option5.title = craneCategory.option_title5 ;
+				if( !string.IsNullOrEmpty(option5.title) ) {
+					option5.optionValues = _prizes.Select(p => p.option_label5).Distinct().ToList();
+					optionValues.Add(option5);
 				}
 
 				foreach(OptionValues o in optionValues ) {
@@ -159,7 +159,7 @@ public class SelectOption : GeneralUI.ContentBody {
 
 	public void AddOptionField(OptionValues optionValue)
 	{
-		var item = this._optionList.AddItem<SelectOptionChild>(this._optionPrefab,optionValue);
+		this._optionList.AddItem<SelectOptionChild>(this._optionPrefab,optionValue);
 	}
 
     public void ChangeButton(){
