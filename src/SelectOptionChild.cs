@@ -26,7 +26,7 @@ public class SelectOptionChild : UIListChild
 			}
 
 			this._DropdownDic["dropdown_option"].AddOptions( optionDataes );
-			((UnityEvent<int>)this._DropdownDic["dropdown_option"].onValueChanged ).AddListener( new UnityAction<int>( ChangeOption ) );
+			this._DropdownDic["dropdown_option"].onValueChanged.AddListener( ChangeOption );
 		}
 	}
 
