@@ -203,9 +203,9 @@ public class SelectCategoryUI : GeneralUI.ContentBody
                         // The action runs only after the retire succeeds, so the caller's list
                         // never appears while the old play is still active.
                         if (action != null) action();
-                        ApiSendPush api2 = new ApiSendPush();
-                        api2.SetData(craneID);
-                        api2.SendRequest();
+                        ApiSendPush pushApi = new ApiSendPush();
+                        pushApi.SetData(craneID);
+                        pushApi.SendRequest();
                     });
                     api.SetOnFailed((res) =>
                     {

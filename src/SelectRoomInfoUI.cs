@@ -147,9 +147,9 @@ public class SelectRoomInfoUI : UIListChild
         // Taps are ignored while the room screen is transitioning or filtering, or a game is starting.
         if (SelectRoomUI.InTransition || SelectRoomUI.InFilter || StartingGame) return;
 
-        SelectRoomNetworkManager.CraneStatus _status = SelectRoomNetworkManager.instance.GetCraneStatus(_crane);
+        SelectRoomNetworkManager.CraneStatus status = SelectRoomNetworkManager.instance.GetCraneStatus(_crane);
         // Play starts only from the PlayOK or Peeping states; any other status does nothing.
-        if (_status == SelectRoomNetworkManager.CraneStatus.PlayOK || _status == SelectRoomNetworkManager.CraneStatus.Peeping)
+        if (status == SelectRoomNetworkManager.CraneStatus.PlayOK || status == SelectRoomNetworkManager.CraneStatus.Peeping)
         {
             System.Action action = () =>{
                 GlobalOptions.AddOption("activeCrane", _crane);

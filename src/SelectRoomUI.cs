@@ -382,7 +382,7 @@ public class SelectRoomUI : ContentBody
 			return;
 		}
 
-		List<MCrane> newArray = new List<MCrane>();
+		List<MCrane> filteredList = new List<MCrane>();
 		
 		foreach(var crane in allDataList)
 		{
@@ -396,12 +396,11 @@ public class SelectRoomUI : ContentBody
 			if(filter == FilterType.All || (filter == FilterType.PlayOk && status == SelectRoomNetworkManager.CraneStatus.PlayOK) || 
 				(filter == FilterType.Peeping && status == SelectRoomNetworkManager.CraneStatus.Peeping))
 			{
-				newArray.Add(crane);
+				filteredList.Add(crane);
 			}
 		}
 		
-		var array = newArray.ToArray();
-		this.currentDataList = array;
+		this.currentDataList = filteredList.ToArray();
 		
 		if(this.currentDataList != null)
 		{

@@ -40,18 +40,18 @@ public class SelectSubCategoryUI : GeneralUI.ContentBody {
 		}
 
 		// #27980 一度親カテゴリのビューIDから親カテゴリを探して保持しておく
-		foreach( var ad in AllCategory ) {
+		foreach( var category in AllCategory ) {
 			// Has no break, so when ids repeat the last match is kept.
-			if(ad.CraneCategoryId == parent_id) {
-				parentViewData = ad;
+			if(category.CraneCategoryId == parent_id) {
+				parentViewData = category;
 			}
 		}
 
 		//次に親の親を探す
 		if( parentViewData != null ) {
-			foreach( var ad in AllCategory ) {
-				if(ad.CraneCategoryId == parentViewData.ParentCategoryId) {
-					parentCategory = ad;
+			foreach( var category in AllCategory ) {
+				if(category.CraneCategoryId == parentViewData.ParentCategoryId) {
+					parentCategory = category;
 					break;
 				}
 			}
