@@ -69,10 +69,7 @@ public class PrizeCollectionMainUI : GeneralUI.ContentBody
         var prizeAssetLoaded = (ResourceManager.instance.getLoadBundleData(prizeAssetCategory) != null);
         if (!prizeAssetLoaded)
         {
-            if (!prizeAssetLoaded)
-            {
-                AssetsBundleManager.RegisterBundleDownload(prizeAssetCategory);
-            }
+            AssetsBundleManager.RegisterBundleDownload(prizeAssetCategory);
             bool loadEnd = false;
             AssetsBundleManager.instance.StartDownloadPhase(() =>
             {

@@ -219,13 +219,10 @@ public class SelectCategoryUI : GeneralUI.ContentBody
             // the action is not run.
             if (checkPlaying == true && result.empty_address_flag == true)
             {
-                if (result.empty_address_flag == true)
+                UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("注意", "配送先未決定の景品があります", "はい", () =>
                 {
-                    UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("注意", "配送先未決定の景品があります", "はい", () =>
-                    {
-                        CustomContents.OpenSelectCollection();
-                    });
-                }
+                    CustomContents.OpenSelectCollection();
+                });
                 return;
             }
             if (action != null) action();
