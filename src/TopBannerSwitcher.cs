@@ -88,7 +88,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 		return imageUrls[currentIndex];
 	}
 
-	private string GetPreviousUrls()
+	private string GetPreviousUrl()
 	{
 		// From the initial -1, or from 0, it wraps to the last index.
 		if (currentIndex - 1 >= 0 && currentIndex - 1 <= imageUrls.Count - 1)
@@ -364,8 +364,8 @@ public class TopBannerSwitcher : UISwipeEventListener
 	private void DisplayStandaloneInfo(MInfomation data)
 	{
 		// start_date must match this exact format, or ParseExact throws.
-		var Date = DateTime.ParseExact(data.start_date, "yyyy-MM-dd HH:mm:ss", null);
-		string date = string.Format("{0}年{1}月{2}日", Date.ToString("yyyy"), Date.ToString("MM"), Date.ToString("dd"));
+		var startDate = DateTime.ParseExact(data.start_date, "yyyy-MM-dd HH:mm:ss", null);
+		string date = string.Format("{0}年{1}月{2}日", startDate.ToString("yyyy"), startDate.ToString("MM"), startDate.ToString("dd"));
 		NotificationCategory category = (NotificationCategory)Int32.Parse(data.category_id);
 		Sprite picture = Resources.Load<Sprite>(category.GetStringRepresentation());
 
@@ -439,7 +439,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 					case State.INITIAL:
 
 						// 画像の読み込み
-						primaryBanner.ImgDownloader.SetImagePath(GetPreviousUrls());
+						primaryBanner.ImgDownloader.SetImagePath(GetPreviousUrl());
 
 						// クラウン標準機能への誘導
 						SetBannerTransition(primaryBanner.Btn);
@@ -477,7 +477,7 @@ public class TopBannerSwitcher : UISwipeEventListener
 					case State.DISPLAY:
 
 						// 画像の読み込み
-						secondaryBanner.ImgDownloader.SetImagePath(GetPreviousUrls());
+						secondaryBanner.ImgDownloader.SetImagePath(GetPreviousUrl());
 
 						// クラウン標準機能への誘導
 						SetBannerTransition(secondaryBanner.Btn);
@@ -506,10 +506,10 @@ public class TopBannerSwitcher : UISwipeEventListener
 						{
 							// Steps back once before the load below, so the loaded image is two
 							// steps back; with 4 banners at index 1 it loads index 3.
-							GetPreviousUrls();
+							GetPreviousUrl();
 
 							// 画像の読み込み
-							secondaryBanner.ImgDownloader.SetImagePath(GetPreviousUrls());
+							secondaryBanner.ImgDownloader.SetImagePath(GetPreviousUrl());
 
 							// クラウン標準機能への誘導
 							SetBannerTransition(secondaryBanner.Btn);
