@@ -21,14 +21,13 @@ public class UILinkTransform : MonoBehaviour
 	{
 		if (_transform != null)
 		{
-			Vector3 add = _Add;
 			if (_uiCamera != null)
 			{
                 Vector3 screenPos = Camera.main.WorldToScreenPoint(_transform.position + _Add);
 
-				Vector3 dis = _uiCamera.ScreenToWorldPoint(screenPos);
-                dis.z = transform.parent.transform.position.z;
-				transform.position = dis;
+				Vector3 uiPos = _uiCamera.ScreenToWorldPoint(screenPos);
+                uiPos.z = transform.parent.transform.position.z;
+				transform.position = uiPos;
 			}
 		}
 	}
