@@ -191,7 +191,7 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			this._TextDic[@"lbl_count"].text = string.Format("未発送景品数: {0}",count);
 			// With nothing to ship, the send button is disabled and gets no click handler.
 			if(count == 0){
-				((UnityEngine.UI.Button)this._UIBtnDic[@"btn_send"]._Button).interactable = false;
+				this._UIBtnDic[@"btn_send"]._Button.interactable = false;
 			} else {
 				// The ids are captured at response time, so a click sends this snapshot even if
 				// the list changes later.
@@ -273,10 +273,10 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			if(PrizeAtPrizeId == null){continue;}
 
 			// A won prize paired with several master rows takes the first; with none, the prize's own row.
-			MCranePrize tmp = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").Where( p => p.UserPrizeId == get_prize.UserPrizeId).FirstOrDefault() ?? PrizeAtPrizeId;
+			MCranePrize modelPrize = ApiResponseDB.instance.GetCache<MCranePrize[]>(@"m_crane_prize").Where( p => p.UserPrizeId == get_prize.UserPrizeId).FirstOrDefault() ?? PrizeAtPrizeId;
 			// A later entry with the same prize_model replaces an earlier one, so the last one in
 			// input order is kept.
-			ModelList[tmp.prize_model] = get_prize;
+			ModelList[modelPrize.prize_model] = get_prize;
 		}
 
 		this._currentModelDatalist = new List<TUserPrizeList>(ModelList.Values).ToArray();
@@ -351,9 +351,9 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			}
 			object data = datas[index];
 			if(data is TUserPrizeList ){
-				var scc = this.AddSelectCollectionChild((TUserPrizeList)data);
-				scc.SetCollectionType(_currentCollectionType);
-				scc.SetUnsettingIcon( isShowUnsettingIcon((TUserPrizeList)data) );
+				var child = this.AddSelectCollectionChild((TUserPrizeList)data);
+				child.SetCollectionType(_currentCollectionType);
+				child.SetUnsettingIcon( isShowUnsettingIcon((TUserPrizeList)data) );
 			}
 		}
 
@@ -456,8 +456,8 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 			FooterPagerUI pager = GeneralUI.ContentsManager.GetContent<FooterPagerUI>();
 			if(pager != null){ 
 				// Ceiling division; 11 items gives (11-1)/5+1 = 3 pages, and 0 items gives 1 page.
-				int totalPages = ( (int)this._currentDatalist.Length -1) / PAGE_LENGTH + 1;
-				int nowPage = (int)this._currentindex / PAGE_LENGTH +1;
+				int totalPages = ( this._currentDatalist.Length -1) / PAGE_LENGTH + 1;
+				int nowPage = this._currentindex / PAGE_LENGTH +1;
 				string label = string.Format("{0}/{1}", nowPage , totalPages);
 				pager.SetPageLabel(label);
 			}
@@ -470,13 +470,12 @@ public class SelectCollectionUI : GeneralUI.ContentBody {
 	/// 未発送アイコン
 	/// </summary>
 	/// <returns><c>true</c>, if show unsetting icon was ised, <c>false</c> otherwise.</returns>
-	/// <param name="tupl">Tupl.</param>
-	private bool isShowUnsettingIcon(TUserPrizeList tupl)
+	/// <param name="userPrize">User prize.</param>
+	private bool isShowUnsettingIcon(TUserPrizeList userPrize)
 	{
 		// Any missing name, phone, postal code or address marks the prize as still lacking
 		// delivery details.
-		bool BeforeFlag = string.IsNullOrEmpty(tupl.name) || string.IsNullOrEmpty(tupl.tel) || string.IsNullOrEmpty(tupl.zipcode) || string.IsNullOrEmpty(tupl.address);
-		return BeforeFlag;
+		return string.IsNullOrEmpty(userPrize.name) || string.IsNullOrEmpty(userPrize.tel) || string.IsNullOrEmpty(userPrize.zipcode) || string.IsNullOrEmpty(userPrize.address);
 	}
 
 
