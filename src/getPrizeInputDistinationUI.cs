@@ -119,9 +119,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
 
             api.SetOnSuccess(r =>
             {
-                TUserPrize tmp = r.t_user_prize;
-
-                observer.OnNext(tmp);
+                observer.OnNext(r.t_user_prize);
                 observer.OnCompleted();
             });
 
@@ -289,7 +287,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
         DialogContentInputDestination.LastInputData = baseAddress;
         GameObject inputContent = null;
 
-        DialogBase tmpDialog = SingletonMonoBehaviour<DialogManager>.instance.OpenDialogTwoButton(
+        DialogBase dialog = SingletonMonoBehaviour<DialogManager>.instance.OpenDialogTwoButton(
             "配送先変更",
             null,
             "はい", () =>
@@ -306,8 +304,8 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
             },
             true);
 
-        tmpDialog.SetDialogSize(new Vector2(600, 995));
-        tmpDialog.SetBlackBg(false);
+        dialog.SetDialogSize(new Vector2(600, 995));
+        dialog.SetBlackBg(false);
 
         // The content prefab is added after the dialog is open and parented to it; a missing
         // resource leaves the dialog with buttons only.
@@ -315,7 +313,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
 
         if (inputContent != null)
         {
-            inputContent.transform.SetParent(tmpDialog.gameObject.transform);
+            inputContent.transform.SetParent(dialog.gameObject.transform);
             inputContent.transform.localPosition = new Vector3(0, 50, 0);
             inputContent.transform.localScale = Vector3.one;
             inputContent.SetLayerAllChild(LayerMask.NameToLayer("TransparentFX"));
@@ -324,7 +322,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
 
     void OpenConfirmDistinationDialog(TUserAddress address, Action onFinish)
     {
-        DialogBase tmpDialog = SingletonMonoBehaviour<DialogManager>.instance.OpenDialogTwoButton(
+        DialogBase dialog = SingletonMonoBehaviour<DialogManager>.instance.OpenDialogTwoButton(
             "配送先情報確認",
             null,
             "はい", () =>
@@ -339,14 +337,14 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
             },
             false);
 
-        tmpDialog.SetDialogSize(new Vector2(600, 700));
-        tmpDialog.SetBlackBg(true);
+        dialog.SetDialogSize(new Vector2(600, 700));
+        dialog.SetBlackBg(true);
 
         GameObject confirmContent =
             (GameObject)Instantiate(Resources.Load("UI/DialogContent/dialog_content_destination_confirm"));
         if (confirmContent != null)
         {
-            confirmContent.transform.SetParent(tmpDialog.gameObject.transform);
+            confirmContent.transform.SetParent(dialog.gameObject.transform);
             confirmContent.transform.localPosition = Vector3.zero;
             confirmContent.transform.localScale = Vector3.one;
             confirmContent.SetLayerAllChild(LayerMask.NameToLayer("TransparentFX"));
@@ -385,10 +383,10 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
             // completion dialog.
             if(withSaveToSettings)
             {
-                ApiUpdateSetting api02 = new ApiUpdateSetting();
+                ApiUpdateSetting settingApi = new ApiUpdateSetting();
                 TUserStatus user = ClassExtentions.SingletonClass<UserDataManager>.instance.user;
 
-                api02.SetData(
+                settingApi.SetData(
                     user.Name,
                     user.age_type,
                     address,
@@ -396,7 +394,7 @@ public class GetPrizeInputDistinationUI : GeneralUI.ContentBody
                     user.OptionMailMaga,
                     user.OptionPushEvent);
 
-                api02.SendRequest();
+                settingApi.SendRequest();
             }
         });
 
