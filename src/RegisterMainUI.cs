@@ -147,7 +147,7 @@ public class RegisterMainUI : ContentBody {
     /// </summary>
     private void UpdateDayCounter(int month)
     {
-        List<int> oddMonths = new List<int>() { 1, 3, 5, 7, 8, 10, 12 };
+        List<int> longMonths = new List<int>() { 1, 3, 5, 7, 8, 10, 12 };
 
         dayDropdown.ClearOptions();
 
@@ -166,7 +166,7 @@ public class RegisterMainUI : ContentBody {
                 dayDropdown.AddOptions(Enumerable.Range(1, 28).ToList<int>().Select(day => day.ToString()).ToList<string>());
             }
         }
-        else if (oddMonths.Contains(month))
+        else if (longMonths.Contains(month))
         {
             dayDropdown.AddOptions(Enumerable.Range(1, 31).ToList<int>().Select(day => day.ToString()).ToList<string>());
         }
