@@ -136,12 +136,12 @@ public class TitleUI : MonoBehaviour {
             (byte[] result) =>
             {
                 _progress_panel.SetActive(false);
-                var jsonString = DecordStringUTF8(result);
+                var listText = DecordStringUTF8(result);
                 _settingFileDropDown.options.Clear();
                 // The display list and the path list are cleared and filled together, so a
                 // dropdown index always indexes _option_file_paths.
                 _option_file_paths.Clear();
-                var lines = jsonString.Split('\n');
+                var lines = listText.Split('\n');
                 foreach (var line in lines)
                 {
                     if (line.Contains("setting/"))
