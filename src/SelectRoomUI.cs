@@ -61,11 +61,11 @@ public class SelectRoomUI : ContentBody
             return;
         }
 
-        GameObject prefab_tbanner = GameObject.Instantiate(BannerListChild.Template) as GameObject;
-        prefab_tbanner.transform.SetParent(_TransformDic["_banner_anchor"].transform, false);
-        prefab_tbanner.transform.localScale = Vector3.one;
-        prefab_tbanner.gameObject.SetActive(true);
-		var banner = prefab_tbanner.GetComponent<BannerListChild>();
+        GameObject bannerObject = GameObject.Instantiate(BannerListChild.Template) as GameObject;
+        bannerObject.transform.SetParent(_TransformDic["_banner_anchor"].transform, false);
+        bannerObject.transform.localScale = Vector3.one;
+        bannerObject.gameObject.SetActive(true);
+		var banner = bannerObject.GetComponent<BannerListChild>();
 		banner.SetBannerType(BannerListChild.BannerType.Fix);
 
 		_UIBtnDic["btn_filter_all"].SetOnClick(() => SetFilterType(FilterType.All));
