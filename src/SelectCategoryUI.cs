@@ -203,9 +203,9 @@ public class SelectCategoryUI : GeneralUI.ContentBody
                         // The action runs only after the retire succeeds, so the caller's list
                         // never appears while the old play is still active.
                         if (action != null) action();
-                        ApiSendPush api2 = new ApiSendPush();
-                        api2.SetData(craneID);
-                        api2.SendRequest();
+                        ApiSendPush pushApi = new ApiSendPush();
+                        pushApi.SetData(craneID);
+                        pushApi.SendRequest();
                     });
                     api.SetOnFailed((res) =>
                     {
@@ -219,13 +219,10 @@ public class SelectCategoryUI : GeneralUI.ContentBody
             // the action is not run.
             if (checkPlaying == true && result.empty_address_flag == true)
             {
-                if (result.empty_address_flag == true)
+                UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("注意", "配送先未決定の景品があります", "はい", () =>
                 {
-                    UnityClassExtentions.SingletonMonoBehaviour<DialogManager>.instance.OpenDialogOneButton("注意", "配送先未決定の景品があります", "はい", () =>
-                    {
-                        CustomContents.OpenSelectCollection();
-                    });
-                }
+                    CustomContents.OpenSelectCollection();
+                });
                 return;
             }
             if (action != null) action();

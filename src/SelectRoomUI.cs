@@ -61,11 +61,11 @@ public class SelectRoomUI : ContentBody
             return;
         }
 
-        GameObject prefab_tbanner = GameObject.Instantiate(BannerListChild.Template) as GameObject;
-        prefab_tbanner.transform.SetParent(_TransformDic["_banner_anchor"].transform, false);
-        prefab_tbanner.transform.localScale = Vector3.one;
-        prefab_tbanner.gameObject.SetActive(true);
-		var banner = prefab_tbanner.GetComponent<BannerListChild>();
+        GameObject bannerObject = GameObject.Instantiate(BannerListChild.Template) as GameObject;
+        bannerObject.transform.SetParent(_TransformDic["_banner_anchor"].transform, false);
+        bannerObject.transform.localScale = Vector3.one;
+        bannerObject.gameObject.SetActive(true);
+		var banner = bannerObject.GetComponent<BannerListChild>();
 		banner.SetBannerType(BannerListChild.BannerType.Fix);
 
 		_UIBtnDic["btn_filter_all"].SetOnClick(() => SetFilterType(FilterType.All));
@@ -382,7 +382,7 @@ public class SelectRoomUI : ContentBody
 			return;
 		}
 
-		List<MCrane> newArray = new List<MCrane>();
+		List<MCrane> filteredList = new List<MCrane>();
 		
 		foreach(var crane in allDataList)
 		{
@@ -396,12 +396,11 @@ public class SelectRoomUI : ContentBody
 			if(filter == FilterType.All || (filter == FilterType.PlayOk && status == SelectRoomNetworkManager.CraneStatus.PlayOK) || 
 				(filter == FilterType.Peeping && status == SelectRoomNetworkManager.CraneStatus.Peeping))
 			{
-				newArray.Add(crane);
+				filteredList.Add(crane);
 			}
 		}
 		
-		var array = newArray.ToArray();
-		this.currentDataList = array;
+		this.currentDataList = filteredList.ToArray();
 		
 		if(this.currentDataList != null)
 		{
