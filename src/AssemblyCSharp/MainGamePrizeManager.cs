@@ -108,9 +108,7 @@ namespace AssemblyCSharp
 
         public string SerializePrizePosition()
         {
-            string a = Convert.ToBase64String(GetPrizePoitions());
-
-            return a;
+            return Convert.ToBase64String(GetPrizePoitions());
         }
 
         public void DeserializePrizePosition(string a_prize_location)
@@ -124,7 +122,7 @@ namespace AssemblyCSharp
         /// </summary>
         public byte[] GetPrizePoitions()
         {
-            var binary_array = new List<PrizePosition>();
+            var position_array = new List<PrizePosition>();
             foreach(var prize in m_PrizeObjects)
             {
                 PrizePosition l_positions = new PrizePosition();
@@ -135,13 +133,13 @@ namespace AssemblyCSharp
                 l_positions.m_rot_x = prize.gameObject.transform.localEulerAngles.x;
                 l_positions.m_rot_y = prize.gameObject.transform.localEulerAngles.y;
                 l_positions.m_rot_z = prize.gameObject.transform.localEulerAngles.z;
-                binary_array.Add(l_positions);
+                position_array.Add(l_positions);
             }
 
             MemoryStream stream = new MemoryStream();
-            var binaryRead = new System.IO.BinaryWriter(stream);
+            var binaryWriter = new System.IO.BinaryWriter(stream);
 
-            PrizePosition.Write(binaryRead, binary_array);
+            PrizePosition.Write(binaryWriter, position_array);
             stream.Close();
 
             // ToArray still works on a closed MemoryStream, which is why the close can come first.
@@ -211,9 +209,9 @@ namespace AssemblyCSharp
                 throw new Exception("Prize prefabs cannot be empty...");
             }
 
-            SoundManager.instance.PlaySE(3, true);
+            SoundManager.instance.PlaySE((int)SoundManager.SeIndex.CommonGetItem, true);
 
-            GameObject l_prize = GameObject.Instantiate(prizePrefabs[index]) as GameObject;
+            GameObject l_prize = GameObject.Instantiate(prizePrefabs[index]);
             l_prize.transform.position = new Vector3(0, 0, 0);
             m_PrizeObjects.Add(l_prize.GetComponent<PrizeObject>());
         }
@@ -225,12 +223,12 @@ namespace AssemblyCSharp
                 throw new Exception("Prize prefabs cannot be empty...");
             }
 
-            SoundManager.instance.PlaySE(3, true);
+            SoundManager.instance.PlaySE((int)SoundManager.SeIndex.CommonGetItem, true);
 
             // Randomly instantiate one of the prize prefabs in this class...
             int index = UnityEngine.Random.Range(0, prizePrefabs.Length);
 
-            GameObject l_prize = GameObject.Instantiate(prizePrefabs[index]) as GameObject;
+            GameObject l_prize = GameObject.Instantiate(prizePrefabs[index]);
 
             float x = UnityEngine.Random.Range(-1.0f, 1.0f);
             float z = UnityEngine.Random.Range(-1.0f, 1.0f);
@@ -263,20 +261,20 @@ namespace AssemblyCSharp
             if(prefab.GetComponent<PrizeObject>() == null)
                 return null;
 
-            var p = GameObject.Instantiate(prefab);
-            var o = p.GetComponent<PrizeObject>();
+            var createdPrefab = GameObject.Instantiate(prefab);
+            var prizeObject = createdPrefab.GetComponent<PrizeObject>();
 
-            o.m_MCranePrize = a_MCranePrize;
+            prizeObject.m_MCranePrize = a_MCranePrize;
 
-            o.gameObject.SetActive(false);
-            o.GetComponent<Rigidbody>().velocity = Vector3.zero;
-            o.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
-            o.GetComponent<Rigidbody>().isKinematic = true;
-            o.SetAllColliderEnable(false);
+            prizeObject.gameObject.SetActive(false);
+            prizeObject.GetComponent<Rigidbody>().velocity = Vector3.zero;
+            prizeObject.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+            prizeObject.GetComponent<Rigidbody>().isKinematic = true;
+            prizeObject.SetAllColliderEnable(false);
 
-            prize = o.gameObject;
-            m_PrizeObjects.Add(o);
-            return o;
+            prize = prizeObject.gameObject;
+            m_PrizeObjects.Add(prizeObject);
+            return prizeObject;
         }
 
         public byte[] ToOutData()
