@@ -108,9 +108,7 @@ namespace AssemblyCSharp
 			// 13:30:00".
 			DateTime dt = Convert.ToDateTime($"20{date}" + " " + time);
 			// "F" formats the file's own time as full date/time, with no time zone conversion.
-			string fin = $"設定: {parts[2]}  日付: {dt.ToString("F")}";
-
-			return fin;
+			return $"設定: {parts[2]}  日付: {dt.ToString("F")}";
 
 		}
 
@@ -138,7 +136,7 @@ namespace AssemblyCSharp
 				{
 					if (str.Contains(val))
 					{
-						var buttonObj = Instantiate(GameObject.Find("ButtonTemplate")) as GameObject;
+						var buttonObj = Instantiate(GameObject.Find("ButtonTemplate"));
 
 						var image = buttonObj.gameObject.GetComponent<Image>();
 						var button = buttonObj.gameObject.GetComponent<Button>();
