@@ -565,7 +565,7 @@ public class MainGameArmManager : ExtendMonoBehaviour
 		}
 		
 		//アームのモデルを作成する
-		GameObject createdPrefab = Object.Instantiate(prefab) as GameObject;
+		GameObject createdPrefab = Object.Instantiate(prefab);
 		BaseArmClaw newArm = createdPrefab.GetComponent<BaseArmClaw>();
 		newArm.transform.SetParent(this._armJoint, false);
 		newArm.transform.localScale = Vector3.one;
@@ -592,7 +592,7 @@ public class MainGameArmManager : ExtendMonoBehaviour
 		}
 		
 		//ロッドのモデルを作成する
-		GameObject createdPrefab = Object.Instantiate(prefab) as GameObject;
+		GameObject createdPrefab = Object.Instantiate(prefab);
 		MainGameArmRod newRod = createdPrefab.GetComponent<MainGameArmRod>();
 		newRod.transform.SetParent(this.transform, false);
 		newRod.transform.localScale = Vector3.one;
