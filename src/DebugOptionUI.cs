@@ -43,10 +43,6 @@ public class DebugOptionUI : MonoBehaviour
         foreach (KeyValuePair<string, GlobalOptions.GlobalOptionParam> param in SingletonClass<GlobalOptions>.instance.option)
         {
 
-            GlobalOptions.GlobalOptionParam op = param.Value;
-
-            System.Type type = op.GetType();
-
             AddParameterContent(param.Key, param.Value.value);
         }
     }
