@@ -185,8 +185,8 @@ public class CaptureController : MonoBehaviour
     public void OpenCaptureDialog(Action onYes, Action onNo)
     {
         var dialog = DialogContentBase.CreateDialog<DialogContentPostOpenRec>("確認");
-        var c = dialog.GetDialogBase();
-        c.SetTwoButton("はい", () =>
+        var dialogBase = dialog.GetDialogBase();
+        dialogBase.SetTwoButton("はい", () =>
         {
             if (onYes != null)
             {
