@@ -22,8 +22,8 @@ public class MainGameHeaderUI : ContentBody
 
 	IEnumerator UpdateRecordingIconCoroutine()
 	{
-		var go = _TransformDic["icon_rec"].gameObject;
-		go.SetActive(false);
+		var recIcon = _TransformDic["icon_rec"].gameObject;
+		recIcon.SetActive(false);
 
 		CaptureController capture = CaptureController.Instance;
 		// With no capture controller the icon stays hidden and the coroutine ends at once.
@@ -41,11 +41,11 @@ public class MainGameHeaderUI : ContentBody
 				{
 					if (capture.IsRecording)
 					{
-						go.gameObject.SetActive(!go.activeSelf);
+						recIcon.SetActive(!recIcon.activeSelf);
 					}
 					else
 					{
-						go.gameObject.SetActive(false);
+						recIcon.SetActive(false);
 					}
 					time = now;
 				}
@@ -57,25 +57,25 @@ public class MainGameHeaderUI : ContentBody
 
 	public void DisableExitButton()
 	{
-		Button b = _UIBtnDic["btn_exit"]._Button;
+		Button exitButton = _UIBtnDic["btn_exit"]._Button;
 		UIBtn uibutton = _TransformDic["btn_exit"].gameObject.GetComponent<UIBtn>();
 
 		// The guard keeps the UIBtn component and the Button interactable flag changing together.
-		if (b.interactable)
+		if (exitButton.interactable)
 		{
-			b.interactable = false;
+			exitButton.interactable = false;
 			uibutton.enabled = false;
 		}
 	}
 
 	public void EnableExitButton()
 	{
-		Button b = _UIBtnDic["btn_exit"]._Button;
+		Button exitButton = _UIBtnDic["btn_exit"]._Button;
 		UIBtn uibutton = _TransformDic["btn_exit"].gameObject.GetComponent<UIBtn>();
 
-		if (!b.interactable)
+		if (!exitButton.interactable)
 		{
-			b.interactable = true;
+			exitButton.interactable = true;
 			uibutton.enabled = true;
 		}
 	}
@@ -85,7 +85,7 @@ public class MainGameHeaderUI : ContentBody
 		string nick = ClassExtentions.SingletonClass<UserDataManager>.instance.user.nick_name;
 		int points = ClassExtentions.SingletonClass<UserDataManager>.instance.user.user_pt;
 
-		MCrane cr = SingletonMonoBehaviour<MainGameManager> .instance.m_currentCrane;
+		MCrane crane = SingletonMonoBehaviour<MainGameManager> .instance.m_currentCrane;
 
 		_TextDic ["lbl_userpoint"].text = string.Format ("{0}", points);
 
@@ -110,10 +110,10 @@ public class MainGameHeaderUI : ContentBody
 			_TextDic ["lbl_ptsilver"].text = "0";
 }
 
-if (cr != null)
+if (crane != null)
 {
-    _TextDic["lbl_machine_number"].text = string.Format("台番号　{0}", cr.crane_display_id);
-    _TextDic["lbl_cost"].text = string.Format("{0}", cr.point);
+    _TextDic["lbl_machine_number"].text = string.Format("台番号　{0}", crane.crane_display_id);
+    _TextDic["lbl_cost"].text = string.Format("{0}", crane.point);
 }
     }
 
