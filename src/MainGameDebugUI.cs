@@ -50,10 +50,10 @@ public class MainGameDebugUI : GeneralUI.ContentBody {
 	}
 
 	public void CopyPrize(string prefabPath){
-		var obj = Resources.Load<GameObject>("AssetBundleResource/Model/Prize/"+prefabPath);
+		var prefab = Resources.Load<GameObject>("AssetBundleResource/Model/Prize/"+prefabPath);
 		
 		var mainGamePrizeManager = MainGameManager.instance.mainGameMachine._prizeManager;
-		var prize = mainGamePrizeManager.CreatePrizeObject(obj);
+		var prize = mainGamePrizeManager.CreatePrizeObject(prefab);
 		if (prize != null) {
 			// A new prize is placed at a fixed spot only when creation succeeded.
 			prize.transform.position = new Vector3 (-2, 0, 2);
@@ -72,7 +72,7 @@ public class MainGameDebugUI : GeneralUI.ContentBody {
 
 	public void ControllSensivity(float value){
 		// Turns the slider value back into seconds: 25 gives 0.25.
-		MainGameControllerUI._defaultPressCacheTime = 1f * (value / 100);
+		MainGameControllerUI._defaultPressCacheTime = value / 100;
 		_TextDic ["lbl_controll_sensitivity_value"].text = "反応速度:"+ MainGameControllerUI._defaultPressCacheTime.ToString ("F2")+"秒";
 	}
 
