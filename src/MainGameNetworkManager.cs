@@ -17,7 +17,7 @@ public class MainGameNetworkManager : Photon.MonoBehaviour
     /// Next Time.fixedTime at which the owner may send a sync packet; starts at 0 so the first
     /// connected frame sends at once.
     /// </summary>
-    float _recordFrameCount = 0f;
+    float _nextSyncTime = 0f;
 
     MainGameManager mainGameManager;
 
@@ -172,9 +172,9 @@ public class MainGameNetworkManager : Photon.MonoBehaviour
                 case ConnectionState.Connected:
                     // Throttles sync to about 30 sends per second: each send sets the next allowed
                     // time 0.0333 s ahead.
-                    if(_recordFrameCount < Time.fixedTime)
+                    if(_nextSyncTime < Time.fixedTime)
                     {
-                        _recordFrameCount = Time.fixedTime + 0.033333335f;
+                        _nextSyncTime = Time.fixedTime + 0.033333335f;
                         SendSynchroData();
                     }
                 break;
