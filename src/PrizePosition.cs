@@ -87,9 +87,9 @@ public class PrizePosition {
 	/// </summary>
 	public static void WriteString(BinaryWriter a_BinaryWriter, string a_value)
 	{
-		byte[] NegativeModel_value = System.Text.Encoding.UTF8.GetBytes(a_value);
-		a_BinaryWriter.Write(NegativeModel_value.Length);
-		a_BinaryWriter.Write(NegativeModel_value);
+		byte[] t_bytes = System.Text.Encoding.UTF8.GetBytes(a_value);
+		a_BinaryWriter.Write(t_bytes.Length);
+		a_BinaryWriter.Write(t_bytes);
 	}
 
 	public static void ReadString(BinaryReader a_BinaryReader, out string a_value)
