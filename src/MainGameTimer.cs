@@ -9,7 +9,7 @@ public class MainGameTimer : UIParts {
     private static readonly System.DateTime UNIX_EPOCH = new System.DateTime(1970, 1, 1,0,0,0,DateTimeKind.Utc);
 
     protected long _startTime;
-    protected long _limitTimeLeft;
+    protected long _limitSec;
     protected long _lastTimeLeft;
 
 
@@ -18,7 +18,7 @@ public class MainGameTimer : UIParts {
         get
         {
             // End time is start plus allowed seconds, e.g. start 1000 with limit 90 ends at 1090.
-            return _startTime + _limitTimeLeft;
+            return _startTime + _limitSec;
         }
     }
     
@@ -53,7 +53,7 @@ public class MainGameTimer : UIParts {
     public void SetTimer(long startTime,long limit)
     {
         _startTime = startTime;
-        _limitTimeLeft = limit;
+        _limitSec = limit;
         GameObject.Find("_text_anim_camera").transform.position = new Vector3(0, 0, -20);
     }
 
