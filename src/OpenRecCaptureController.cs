@@ -270,7 +270,7 @@ public class OpenRecCaptureController : MonoBehaviour
             {
                 GameObject go = (GameObject)o;
 
-                AudioListener a = (AudioListener)go.GetComponent<AudioListener>();
+                AudioListener a = go.GetComponent<AudioListener>();
                 if (a != null && a.enabled)
                 {
                     audioListenerExist = true;
@@ -550,7 +550,7 @@ public class OpenRecCaptureController : MonoBehaviour
     /// <remarks>This setting is only valid for iOS</remarks>
     public void SetOutPutVideoSize(int width, int height)
     {
-        OpenVideoCaptureInterface.OPENREC_setOutPutVideoSize((int)width, (int)height);
+        OpenVideoCaptureInterface.OPENREC_setOutPutVideoSize(width, height);
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ public class OpenRecCaptureController : MonoBehaviour
     /// <remarks>This setting is only valid for iOS</remarks>
     public void SetGameViewRect(int originX, int originY, int width, int height)
     {
-        OpenVideoCaptureInterface.OPENREC_setGameViewRect((int)originX, (int)originY, (int)width, (int)height);
+        OpenVideoCaptureInterface.OPENREC_setGameViewRect(originX, originY, width, height);
     }
 
     /// <summary>
