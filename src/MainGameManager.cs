@@ -402,7 +402,7 @@ public class MainGameManager : SingletonMonoBehaviour<MainGameManager> {
         m_networkManager = GetComponent<MainGameNetworkManager>();
 
         // のぞき見可否を判定
-        canPeep = m_currentCrane != null && m_currentCrane != null && m_currentCrane.IsPrivate == false;
+        canPeep = m_currentCrane != null && m_currentCrane.IsPrivate == false;
 
         // プレイ中ユーザーを表示
         SetPeepingInfoStandBy();
