@@ -86,8 +86,7 @@ public class SwipeCameraController : MonoBehaviour
         }
         else
         {
-            int touchCount = 0;
-            touchCount = Input.touchCount;
+            int touchCount = Input.touchCount;
 
             if (touchCount >= 2)
             {
