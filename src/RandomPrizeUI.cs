@@ -25,15 +25,15 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 			prizeIndex = Random.Range(0, _prizePrefabs.Length);
 		}
 
-		var prize2 = GameObject.Instantiate(_prizePrefabs[prizeIndex]) as GameObject;
+		var prizeObj = GameObject.Instantiate(_prizePrefabs[prizeIndex]) as GameObject;
 		
 		float x = Random.Range(-1.0f, 1.0f);
 		float z = Random.Range(-1.0f, 1.0f);
 
 		var pos = new Vector3(_randomRange * x, 2f, _randomRange * z);
-		prize2.transform.position = pos;
+		prizeObj.transform.position = pos;
 		
-		var info = prize2.GetComponent<PrizeObject>();
+		var info = prizeObj.GetComponent<PrizeObject>();
 		if (uniqueKey == -1) {
 			info.unique_key = _currentUniqueId;
 			_currentUniqueId++;
@@ -48,9 +48,9 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 	public void AddPrizeAtCenter(int index = 1) {
 		SoundManager.instance.PlaySE((int)CommonSeSettingInfo.Index.CommonGetItem);
 
-		var prize2 = GameObject.Instantiate(_prizePrefabs[index]) as GameObject;
-		prize2.transform.position = new Vector3(0.0f, 0.0f, 0.0f);
-		_prizeObjects.Add(prize2.GetComponent<PrizeObject>());
+		var prizeObj = GameObject.Instantiate(_prizePrefabs[index]) as GameObject;
+		prizeObj.transform.position = new Vector3(0.0f, 0.0f, 0.0f);
+		_prizeObjects.Add(prizeObj.GetComponent<PrizeObject>());
 	}
 	
 	public void RemoveAllPrize() {
@@ -74,21 +74,21 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 	
 	public void InToData(string data) {
 		var datas = data.Split(new char[]{','});
-		int current_ide = 0;
+		int current_index = 0;
 		
-		while(current_ide < datas.Length) {
-			if((current_ide+7) > datas.Length) { break; }
+		while(current_index < datas.Length) {
+			if((current_index+7) > datas.Length) { break; }
 			var pos = new Vector3();
 			var angle = new Vector3();
 			int uniqueKey = -1;
-			int.TryParse(datas[current_ide], out uniqueKey);
-			float.TryParse(datas[current_ide+1], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
-			float.TryParse(datas[current_ide+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
-			float.TryParse(datas[current_ide+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
-			float.TryParse(datas[current_ide+4], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
-			float.TryParse(datas[current_ide+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
-			float.TryParse(datas[current_ide+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
-			current_ide += 7;
+			int.TryParse(datas[current_index], out uniqueKey);
+			float.TryParse(datas[current_index+1], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
+			float.TryParse(datas[current_index+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
+			float.TryParse(datas[current_index+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
+			float.TryParse(datas[current_index+4], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
+			float.TryParse(datas[current_index+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
+			float.TryParse(datas[current_index+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
+			current_index += 7;
 			
 			foreach(var _prize in _prizeObjects) {
 				if (_prize.unique_key == uniqueKey) {
@@ -118,24 +118,24 @@ public class RandomPrizeUI : UnityClassExtentions.SingletonMonoBehaviour<RandomP
 		RemoveAllPrize();
 		
 		var datas = data.Split(new char[]{','});
-		int current_ide = 0;
+		int current_index = 0;
 		
-		while(current_ide < datas.Length) {
-			if((current_ide+8) > datas.Length) { break; }
+		while(current_index < datas.Length) {
+			if((current_index+8) > datas.Length) { break; }
 			var pos = new Vector3();
 			var angle = new Vector3();
 			int uniqueKey = -1;
-			int.TryParse(datas[current_ide], out uniqueKey);
+			int.TryParse(datas[current_index], out uniqueKey);
 			int prizeId = -1;
-			int.TryParse(datas[current_ide+1], out prizeId);
+			int.TryParse(datas[current_index+1], out prizeId);
 			
-			float.TryParse(datas[current_ide+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
-			float.TryParse(datas[current_ide+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
-			float.TryParse(datas[current_ide+4], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
-			float.TryParse(datas[current_ide+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
-			float.TryParse(datas[current_ide+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
-			float.TryParse(datas[current_ide+7], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
-			current_ide += 8;
+			float.TryParse(datas[current_index+2], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x);
+			float.TryParse(datas[current_index+3], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.y);
+			float.TryParse(datas[current_index+4], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.z);
+			float.TryParse(datas[current_index+5], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.x);
+			float.TryParse(datas[current_index+6], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.y);
+			float.TryParse(datas[current_index+7], NumberStyles.Float, CultureInfo.InvariantCulture, out angle.z);
+			current_index += 8;
 			
 			
 			var info = AddPrizeID(prizeId);
